@@ -1,0 +1,6 @@
+using UnityEngine;
+public class Bilweas : MonoBehaviour {
+    private void LateUpdate() {
+        transform.LookAt(Camera.main.transform);
+    }
+}
