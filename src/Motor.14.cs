@@ -14,7 +14,7 @@ using SpiffyBit.Localization;
 
 using TMPro;
 
-public class Motor : MonoBehaviour
+public partial class Motor : MonoBehaviour
 {
 
     public List<ConstruClass> ConstruccionesTodas = new List<ConstruClass>();

@@ -371,14 +371,14 @@ public partial class Motor : MonoBehaviour {
                 for (int q = 0; q < miRe.valorFrecuencia1; q++) {
                     int ini = UnityEngine.Random.Range(2, L - 2);
                     int inj = UnityEngine.Random.Range(2, L - 2);
-                    while (mapa[ini, inj].tipoEsc != TipoEscaque.libre) {
+                    while (mapa[ini, inj].tipoEsc != TipoEscaque.nada) {
                         ini = UnityEngine.Random.Range(2, L - 2);
                         inj = UnityEngine.Random.Range(2, L - 2);
                     }
                     PonerRecurso(miRe.nombreCodigo, ini, inj);                    
                     for (int w = 0; w < (miRe.valorFrecuencia2-1); w++) {
                         ini = Limites(ini + UnityEngine.Random.Range(-1, 2)); inj = Limites(inj + UnityEngine.Random.Range(-1, 2));
-                        while (mapa[ini, inj].tipoEsc != TipoEscaque.libre) {
+                        while (mapa[ini, inj].tipoEsc != TipoEscaque.nada) {
                             ini = Limites(ini + UnityEngine.Random.Range(-1, 2)); inj = Limites(inj + UnityEngine.Random.Range(-1, 2));
                         }                        
                         PonerRecurso(miRe.nombreCodigo, ini, inj);                        
@@ -389,7 +389,7 @@ public partial class Motor : MonoBehaviour {
         for (int i = 0; i < L; i++) {
             for (int j = 0; j < L; j++) {                
                 foreach (RecursosClass miRe in RecursosTodos) {                   
-                    if (mapa[i,j].tipoEsc == TipoEscaque.libre && miRe.frecuenteOBolas) {
+                    if (mapa[i,j].tipoEsc == TipoEscaque.nada && miRe.frecuenteOBolas) {
                         if (UnityEngine.Random.value < miRe.valorFrecuencia1) {
                             PonerRecurso(miRe.nombreCodigo, i, j);                            
                         }
@@ -400,7 +400,7 @@ public partial class Motor : MonoBehaviour {
         for (int i = 0; i < L; i++) {
             for (int j = 0; j < L; j++) {
                 foreach (RecursosClass miRe in RecursosTodos) {
-                    if (mapa[i, j].tipoEsc == TipoEscaque.libre && miRe.fondo) {
+                    if (mapa[i, j].tipoEsc == TipoEscaque.nada && miRe.fondo) {
                         PonerRecurso(miRe.nombreCodigo, i, j);                
                         break;
                     }

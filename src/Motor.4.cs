@@ -769,7 +769,7 @@ public partial class Motor : MonoBehaviour {
 
     public void SumaModificadorProduccionPolitica(politicaClase pol, int suma)
     {
-        for (int k = 0; k < pol.effects.Length; k++)
+        for (int k = 0; k < pol.effects.Count; k++)
         {
             if (pol.effects[k].isResource && pol.effects[k].addition == false)
             {
@@ -790,7 +790,7 @@ public partial class Motor : MonoBehaviour {
     {
         if (DatosEternos.Instance.regionElecta > 0)
         {
-            for (int i = 0; i < InicSc.politicas.Length; i++)
+            for (int i = 0; i < InicSc.politicas.Count; i++)
             {
                 if (InicSc.politicas[i].region == DatosEternos.Instance.regionElecta)
                 {

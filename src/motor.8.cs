@@ -528,7 +528,7 @@ public partial class Motor : MonoBehaviour
         }
         else // es que no era patio o construccion o camino
         {
-            if (mapa[ii, jj].tipoEsc == TipoEscaque.vacio)
+            if (mapa[ii, jj].tipoEsc == TipoEscaque.nada)
             {
                 if (verba) Debug.Log("está vacío");
                 int dx = UnityEngine.Random.Range(-1, 2);
@@ -589,7 +589,7 @@ public partial class Motor : MonoBehaviour
             int prodT1 = ProduccionEnUnRadio(ii, jj, "trabajo1", mapa[ii, jj].constru.stationRange, mapa[ii, jj].constru.cid);
             int prodT2 = ProduccionEnUnRadio(ii, jj, "trabajo2", mapa[ii, jj].constru.stationRange, mapa[ii, jj].constru.cid);
             int prodCie = ProduccionEnUnRadio(ii, jj, "ciencia", mapa[ii, jj].constru.stationRange, mapa[ii, jj].constru.cid);
-            EstacionFijaValores(ii, jj, popLocal, prodT0, prodT1, prodT2, prodCie, acerca, bonusEstacion: mapa[ii, jj].constru.trainBonus, trainLevel: mapa[ii, jj].constru.trainLevel);
+            EstacionFijaValores(ii, jj, popLocal, prodT0, prodT1, prodT2, prodCie, acerca, edificiosConectados: null, bonusEstacion: mapa[ii, jj].constru.trainBonus, nivel: mapa[ii, jj].constru.trainLevel);
             Dictionary<string, int> acercaTotal = new Dictionary<string, int>();
             EstacionClase principal = SeleccionarEstacion(ii, jj);
             float poblacionTotal = 0;
