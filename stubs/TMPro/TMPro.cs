@@ -1,0 +1,71 @@
+// Stand-in for TextMesh Pro: text components that hold their text, with the <link=ID>...</link> tags of
+// the text read as links. Layout: a text is one line, each visible character one unit wide, starting at
+// the text object's x position; FindIntersectingLink answers the link under a point of that line.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public struct TMP_LinkInfo
+    {
+        public string linkID;
+        public int linkTextfirstCharacterIndex, linkTextLength;
+        public string GetLinkID() => linkID;
+    }
+
+    public class TMP_TextInfo { public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0]; }
+
+    public class TMP_Text : MaskableGraphic
+    {
+        public string text = "";
+        public TMP_TextInfo textInfo
+        {
+            get
+            {
+                var links = new List<TMP_LinkInfo>();
+                int visibles = 0, desde = 0;
+                string id = null;
+                foreach (Match m in Regex.Matches(text ?? "", "<[^>]*>|[^<]+|<"))
+                {
+                    Match l = Regex.Match(m.Value, "^<link=\"?([^\">]*)\"?>$", RegexOptions.IgnoreCase);
+                    if (l.Success) { id = l.Groups[1].Value; desde = visibles; }
+                    else if (Regex.IsMatch(m.Value, "^</link>$", RegexOptions.IgnoreCase) && id != null)
+                    {
+                        links.Add(new TMP_LinkInfo { linkID = id, linkTextfirstCharacterIndex = desde, linkTextLength = visibles - desde });
+                        id = null;
+                    }
+                    else if (!m.Value.StartsWith("<") || m.Value == "<") visibles += m.Value.Length;
+                }
+                return new TMP_TextInfo { linkInfo = links.ToArray() };
+            }
+        }
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+
+    public class TMP_InputField : Selectable { public string text = ""; }
+
+    public class TMP_Dropdown : Selectable
+    {
+        public class OptionData { public string text; }
+        public List<OptionData> options = new List<OptionData>();
+        int valor;
+        public int value { get => valor; set => valor = options.Count > 0 ? Mathf.Clamp(value, 0, options.Count - 1) : value; }
+        public void AddOptions(List<string> textos) { foreach (string t in textos) options.Add(new OptionData { text = t }); }
+        public void ClearOptions() { options.Clear(); valor = 0; }
+    }
+
+    public class TMP_TextUtilities
+    {
+        public static int FindIntersectingLink(TMP_Text texto, Vector3 posicion, Camera camara)
+        {
+            int caracter = Mathf.Max(0, (int)Mathf.Floor(posicion.x - texto.transform.position.x));
+            TMP_LinkInfo[] links = texto.textInfo.linkInfo;
+            for (int i = 0; i < links.Length; i++)
+                if (caracter >= links[i].linkTextfirstCharacterIndex && caracter < links[i].linkTextfirstCharacterIndex + links[i].linkTextLength) return i;
+            return -1;
+        }
+    }
+}
