@@ -17,7 +17,7 @@ public partial class Motor : MonoBehaviour {
             Vector3 fbiUp = new Vector3(this.transform.forward.x, 0, this.transform.forward.z);
             Physics.Raycast(transform.position, transform.forward, out hit, 1000f);
             Listeneros.transform.position = new Vector3(hit.point.x, hit.point.y + 0.8f, hit.point.z) - 0 * fbiUp;
-            circulo.GetComponent<RectTransform>().anchoredPosition = new Vector3(Mathf.Max(15, Mathf.Min(185, ControlSc.xtoi(hit.point.x) * TailleMiniMap / L)), Mathf.Max(15, Mathf.Min(185, ControlSc.xtoi(hit.point.z) * TailleMiniMap / L)), 0);
+            circulo.GetComponent<RectTransform>().anchoredPosition = new Vector3(Mathf.Max(15, Mathf.Min(185, xtoi(hit.point.x) * TailleMiniMap / L)), Mathf.Max(15, Mathf.Min(185, xtoi(hit.point.z) * TailleMiniMap / L)), 0);
         }
         if (estaPausado || gameOver) return;
         
@@ -38,9 +38,9 @@ public partial class Motor : MonoBehaviour {
             }
         }
 
-        float auxPob = VariablesEnUnRadio (ControlSc.xtoi(Listeneros.transform.position.x), ControlSc.xtoi(Listeneros.transform.position.z), VariableLocalStrging2VL("densidad"), 5, 0, 0, false);
+        float auxPob = VariablesEnUnRadio (xtoi(Listeneros.transform.position.x), xtoi(Listeneros.transform.position.z), VariableLocalStrging2VL("densidad"), 5, 0, 0, false);
         float auxH = Mathf.Max(0,Camera.main.orthographicSize-35);
-        float cercaMar = MaresEnUnRadio (ControlSc.xtoi(Listeneros.transform.position.x), ControlSc.xtoi(Listeneros.transform.position.z), 6);
+        float cercaMar = MaresEnUnRadio (xtoi(Listeneros.transform.position.x), xtoi(Listeneros.transform.position.z), 6);
         auxPob=Mathf.Min(300,auxPob);
         auxPob = poblacionAntes + (auxPob - poblacionAntes) * 0.05f;
         auxH = alturaAntes + (auxH - alturaAntes) * 0.05f;
@@ -68,7 +68,7 @@ public partial class Motor : MonoBehaviour {
         alturaAntes = auxH;
 
         if (Time.time-stepChincol > nextActionChincol) {
-            chincolMovil.GetComponent<AudioSource>().clip = EligeSonido(ControlSc.xtoi(Listeneros.transform.position.x), ControlSc.xtoi(Listeneros.transform.position.z), out float aa);
+            chincolMovil.GetComponent<AudioSource>().clip = EligeSonido(xtoi(Listeneros.transform.position.x), xtoi(Listeneros.transform.position.z), out float aa);
             if(chincolMovil.GetComponent<AudioSource>().clip == null) {
                 nextActionChincol = Time.time + UnityEngine.Random.Range(0, 6.2f);
             } else {
@@ -108,8 +108,8 @@ public partial class Motor : MonoBehaviour {
             if (!editaMapas) ControlSc.contador++;
             ControlSc.contamigos.text = Contador2Fecha(ControlSc.contador);
             if (bombing) {
-                ControlSc.timerTech.text = ControlSc.Contador2Fecha(ProximaSubidaTech());
-                ControlSc.timerBomba.text = ControlSc.Contador2Fecha(ProximoBombardeo());
+                ControlSc.timerTech.text = Contador2Fecha(ProximaSubidaTech());
+                ControlSc.timerBomba.text = Contador2Fecha(ProximoBombardeo());
             }
             if (ControlSc.contador != empeceContador && autoSaveCada>0 && (ControlSc.contador-empeceContador)%(12*autoSaveCada) == 0) { SavePlayer(true); }
             if (misRecursosAcumulablesTasaX.ContainsKey(RecursosAcumulablesX[recursoAcumulableString2int("carbon")]) &&

@@ -511,8 +511,8 @@ public partial class Motor : MonoBehaviour
         ControlSc.contamigos.text = Contador2Fecha(ControlSc.contador);
         if (this.bombing)
         {
-            ControlSc.timerTech.text = ControlSc.Contador2Fecha(ProximaSubidaTech());
-            ControlSc.timerBomba.text = ControlSc.Contador2Fecha(ProximoBombardeo());
+            ControlSc.timerTech.text = Contador2Fecha(ProximaSubidaTech());
+            ControlSc.timerBomba.text = Contador2Fecha(ProximoBombardeo());
         }
     }
 
