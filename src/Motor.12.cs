@@ -233,7 +233,7 @@ public partial class Motor : MonoBehaviour
 
     }
 
-    bool EsRiel(int i, int j){
+    public bool EsRiel(int i, int j){
 
         if (Fuera(i, j))
         {
