@@ -94,6 +94,7 @@ public class Control : MonoBehaviour
     private List<string> avisosArriba = new List<string>();
     private List<float> avisosHasta = new List<float>();
     private float finAviso;
+    private bool mirandoMiniMapa;
     private List<SystemLanguage> nombresIdiomasLista;
     private Dictionary<Motor.EstacionClase, GameObject> nombresEstaciones = new Dictionary<Motor.EstacionClase, GameObject>();
 
@@ -578,12 +579,16 @@ public class Control : MonoBehaviour
         {
             return MotorSc.misRecursosAcumulablesX[MotorSc.RecursosAcumulablesX[MotorSc.recursoAcumulableString2int(n.type)]] >= n.q;
         }
+        if (!(n.withRiver || n.withSea || n.withWater || n.withSnow))
+        {
+            return MotorSc.cidString2Constru(n.type, false) != null && MotorSc.cidString2Constru(n.type, false).nHay >= n.q;
+        }
         int hay = 0;
         for (int i = 0; i < MotorSc.L; i++)
         {
             for (int j = 0; j < MotorSc.L; j++)
             {
-                if (MotorSc.mapa[i, j].tipoEsc == Motor.TipoEscaque.construccion && MotorSc.mapa[i, j].constru.noCod == n.type
+                if ((MotorSc.mapa[i, j].tipoEsc == Motor.TipoEscaque.construccion || MotorSc.mapa[i, j].tipoEsc == Motor.TipoEscaque.camino) && MotorSc.mapa[i, j].constru.noCod == n.type
                     && (!n.withRiver || MotorSc.VecinoAguaRio(i, j)) && (!n.withSea || MotorSc.VecinoAguaMar(i, j))
                     && (!n.withWater || MotorSc.VecinoAguaRio(i, j) || MotorSc.VecinoAguaMar(i, j) || MotorSc.VecinoAguaArtificial(i, j))
                     && (!n.withSnow || MotorSc.mapa[i, j].bioma == 7))
@@ -789,7 +794,8 @@ public class Control : MonoBehaviour
     public IEnumerator EcharVistazoMiniMapa()
     {
         //en el minimapa parpadean las construcciones del tipo que se está mostrando
-        if (!textoInfo.gameObject.activeSelf || historiaClics.Count == 0) yield break;
+        if (mirandoMiniMapa || !textoInfo.gameObject.activeSelf || historiaClics.Count == 0) yield break;
+        mirandoMiniMapa = true;
         string cual = historiaClics[historiaClics.Count - 1];
         List<SpriteRenderer> cuadros = new List<SpriteRenderer>();
         List<Color> colores = new List<Color>();
@@ -797,7 +803,7 @@ public class Control : MonoBehaviour
         {
             for (int j = 0; j < MotorSc.L; j++)
             {
-                if (MotorSc.mapa[i, j].tipoEsc != Motor.TipoEscaque.construccion || MotorSc.mapa[i, j].constru.noCod != cual || MotorSc.mapa[i, j].Objeto == null) continue;
+                if ((MotorSc.mapa[i, j].tipoEsc != Motor.TipoEscaque.construccion && MotorSc.mapa[i, j].tipoEsc != Motor.TipoEscaque.camino) || MotorSc.mapa[i, j].constru.noCod != cual || MotorSc.mapa[i, j].Objeto == null) continue;
                 foreach (Transform hijo in MotorSc.mapa[i, j].Objeto.transform)
                 {
                     SpriteRenderer cuadro = hijo.GetComponent<SpriteRenderer>();
@@ -817,6 +823,7 @@ public class Control : MonoBehaviour
         {
             if (cuadros[k] != null) cuadros[k].color = colores[k];
         }
+        mirandoMiniMapa = false;
     }
 
     #endregion
@@ -869,11 +876,11 @@ public class Control : MonoBehaviour
                     return;
                 }
             }
-            foreach (string incompatible in pol.incompatible)
+            foreach (politicaClase otra in MotorSc.InicSc.politicas)
             {
-                if (MotorSc.InicSc.politicas[MotorSc.Politica2int(incompatible)].activate)
+                if (otra.activate && (pol.incompatible.Contains(otra.codeName) || otra.incompatible.Contains(pol.codeName)))
                 {
-                    Avisar(Remplazador(Localization.Get("ipolIncompatible"), Localization.Get("pol_" + incompatible)), 5);
+                    Avisar(Remplazador(Localization.Get("ipolIncompatible"), Localization.Get("pol_" + otra.codeName)), 5);
                     return;
                 }
             }
