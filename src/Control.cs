@@ -42,8 +42,8 @@ public class Control : MonoBehaviour
     public float tiempoMuestraInfo;
     public int iInfo; //escaque del panel de info
     public int jInfo;
-    public int xInforma; //escaque que se apunta
-    public int yInforma;
+    public int xInforma = -1; //escaque que se apunta (-1: ninguno)
+    public int yInforma = -1;
 
     //CONSTRUIR
     public int whichBuilding = -1; //-1: ninguna elegida
@@ -381,8 +381,8 @@ public class Control : MonoBehaviour
 
     public bool DentroDelArea(int i, int j)
     {
-        //el área donde actúa el jugador: el escaque que apunta
-        return i == xInforma && j == yInforma;
+        //el área donde actúa el jugador es el escaque que apunta; si no apunta a ninguno, no hay límite
+        return xInforma < 0 || (i == xInforma && j == yInforma);
     }
 
     #endregion
