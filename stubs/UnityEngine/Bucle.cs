@@ -165,7 +165,7 @@ namespace UnityEngine
 
         internal static Coroutine Empezar(MonoBehaviour mb, IEnumerator rutina)
         {
-            var c = new Coroutine { duenio = mb, hasta = cuadro };
+            var c = new Coroutine { duenio = mb, inicio = cuadro };
             c.pila.Push(rutina);
             rutinas.Add(c);
             Avanzar(c);
@@ -212,7 +212,7 @@ namespace UnityEngine
                 Todos(lista, "FixedUpdate");
                 Todos(lista, "Update");
                 foreach (Coroutine c in rutinas.ToList())
-                    if (!c.terminada && c.hasta <= tiempo && c.pila.Count > 0 && c.duenio && c.duenio.gameObject.activeInHierarchy)
+                    if (!c.terminada && c.inicio < cuadro && c.hasta <= tiempo && c.pila.Count > 0 && c.duenio && c.duenio.gameObject.activeInHierarchy)
                         Avanzar(c);
                 rutinas.RemoveAll(c => c.terminada || !c.duenio);
                 Todos(lista, "LateUpdate");

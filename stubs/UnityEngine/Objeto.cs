@@ -99,6 +99,7 @@ namespace UnityEngine
                 return (T)(object)AddComponent(typeof(T));
             return default;
         }
+        public Component GetComponent(Type tipo) => componentes.FirstOrDefault(c => tipo.IsInstanceOfType(c) && !c.destruido);
         public T GetComponentInChildren<T>()
         {
             foreach (Component c in componentes) if (c is T t && !c.destruido) return t;
@@ -143,6 +144,7 @@ namespace UnityEngine
         internal Stack<IEnumerator> pila = new Stack<IEnumerator>();
         internal MonoBehaviour duenio;
         internal float hasta;
+        internal int inicio;
         internal bool terminada;
     }
 

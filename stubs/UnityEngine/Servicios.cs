@@ -289,6 +289,6 @@ namespace UnityEngine
         public static Color ambientLight, fogColor;
         public static bool fog;
         public static float fogDensity;
-        public static Material skybox;
+        public static Material skybox = new Material();
     }
 }

@@ -1,0 +1,125 @@
+// The two scenes of the game, as the Unity scene files hold them: the objects, their components and the
+// references between them. Unset references get the Unity stand-in's placeholders when a scene loads.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Escenas
+{
+    /// <summary>The buttons the scene wires to these methods: a hidden or disabled button can't be pressed.</summary>
+    public static readonly Dictionary<string, Func<MonoBehaviour, GameObject>> Botones = new Dictionary<string, Func<MonoBehaviour, GameObject>>
+    {
+        ["MainMenu.PlayGame"] = m => ((MainMenu)m).pley.gameObject,
+        ["MainMenu.NoEditPlayGame"] = m => ((MainMenu)m).pley.gameObject,
+        ["MainMenu.EditPlayGame"] = m => ((MainMenu)m).botonEditarMapa,
+        ["cadaJuegoScripto.CargarEstaPartida"] = m => m.transform.GetChild(4).gameObject,
+    };
+
+    public static void Registrar()
+    {
+        Bucle.RegistrarEscena(0, Menu);
+        Bucle.RegistrarEscena(1, Juego);
+    }
+
+    static readonly string[] teclas = { "ForwardKey", "BackwardKey", "LeftKey", "RightKey", "JumpKey", "rotaLeft", "rotaRight",
+        "minimapKey", "layersKey", "masRapido", "masLento", "avanzaLuz", "pausar", "politicas", "logros", "copy", "torre",
+        "vistaInicial", "mostrarUI", "isometricar", "sobreconstru", "zoomIn", "zoomOut", "tiltA", "tiltB", "road", "house",
+        "farm", "industria", "park", "train", "buldozer", "rotamela", "urbekopedia" };
+
+    /// <summary>Scene 0, the main menu.</summary>
+    static void Menu()
+    {
+        new GameObject("DatosEternos", typeof(DatosEternos));
+        new GameObject("GameManager", typeof(GameManager));
+        var taller = new GameObject("SteamWorkshop", typeof(SteamWorkshop), typeof(SteamWorkshopDownload));
+        MainMenu importante = new GameObject("MainMenu").AddComponent<MainMenu>();
+        MainMenu cargo = new GameObject("MainMenuCarga").AddComponent<MainMenu>();
+        importante.soyImportante = true;
+        cargo.cargoAca = true;
+        importante.mainMenuScImportante = cargo;
+        cargo.mainMenuScImportante = importante;
+        foreach (MainMenu m in new[] { importante, cargo })
+        {
+            m.sw = taller.GetComponent<SteamWorkshop>();
+            m.menuses = new GameObject[3];
+            m.cadaPartida = Fila("cadaPartida", "cadaJuego", typeof(cadaJuegoScripto), 4, typeof(EventTrigger), typeof(Button));
+            m.cadaMod = Fila("cadaMod", "Untagged", typeof(modScripto), 1, typeof(Toggle), typeof(EventTrigger), typeof(Image), typeof(Image), typeof(Image), typeof(Image));
+            m.cadaCiudadR = Fila("cadaCiudadR", "Untagged", null, 9, typeof(Image), typeof(EventTrigger));
+        }
+        Teclas(null);
+    }
+
+    /// <summary>Scene 1, the game.</summary>
+    static void Juego()
+    {
+        var camara = new GameObject("Main Camera", typeof(Camera), typeof(AudioSource), typeof(Inicializar), typeof(Motor), typeof(Control)) { tag = "MainCamera" };
+        camara.transform.position = new Vector3(100, 80, 60);
+        camara.transform.rotation = Quaternion.Euler(50, 0, 0);
+        Motor motor = camara.GetComponent<Motor>();
+        Control control = camara.GetComponent<Control>();
+        motor.MenuPausa = new GameObject("MenuPausa", typeof(PauseMenu));
+        motor.streamTest = new GameObject("SteamTest", typeof(SteamTest)).GetComponent<SteamTest>();
+        motor.VehiculoObj = Bucle.Prefab("VehiculoObj", typeof(Vehiculo));
+        motor.VehiculoObj.tag = "auto";
+        motor.TrenObj = Bucle.Prefab("TrenObj", typeof(Tren));
+        motor.alerta = Bucle.Prefab("alerta", typeof(MiraDeFrente));
+        motor.alerta.tag = "alerta";
+        motor.Chincol = Bucle.Prefab("Chincol", typeof(efectosSonido), typeof(AudioSource));
+        motor.cuadroMiniMapa = Bucle.Prefab("cuadroMiniMapa", typeof(SpriteRenderer));
+        motor.cuadroMiniMapa.tag = "minimapa";
+        motor.Rotadores = new GameObject[4];
+        for (int i = 0; i < 4; i++) motor.Rotadores[i] = Bucle.Prefab("Rotador" + i, typeof(rotaObjeto));
+        motor.bombs = new[] { Bucle.Prefab("bomba") };
+        control.pedestrians = new GameObject[7];
+        for (int i = 0; i < 7; i++)
+        {
+            control.pedestrians[i] = Bucle.Prefab("peaton" + i, typeof(peaton), typeof(Animator));
+            control.pedestrians[i].tag = "peaton";
+        }
+        Texto(control, "textoArriba", typeof(LinksGOTO));
+        Texto(control, "textoTutorial", typeof(LinksTutorial));
+        Texto(control, "textoInfo", typeof(LinksInfoPost));
+        Texto(control, "textoUrbepedia", typeof(LinksInfoPost));
+        Teclas(control);
+    }
+
+    /// <summary>A row prefab of a list: its script on the root, a text in each child up to textos, then children with the given components.</summary>
+    static GameObject Fila(string nombre, string tag, Type script, int textos, params Type[] hijos)
+    {
+        GameObject fila = script == null ? Bucle.Prefab(nombre, typeof(RectTransform)) : Bucle.Prefab(nombre, typeof(RectTransform), script);
+        fila.tag = tag;
+        for (int i = 0; i < textos + hijos.Length; i++)
+        {
+            GameObject h = i < textos ? Bucle.Prefab("texto" + i, typeof(RectTransform), typeof(TextMeshProUGUI)) : Bucle.Prefab("hijo" + i, typeof(RectTransform), hijos[i - textos]);
+            h.transform.SetParent(fila.transform, false);
+        }
+        return fila;
+    }
+
+    /// <summary>A HUD text of Control's that carries a link handler.</summary>
+    static void Texto(Control control, string campo, Type links)
+    {
+        var g = new GameObject(campo, typeof(RectTransform), typeof(TextMeshProUGUI), links);
+        links.GetField("ControlSc").SetValue(g.GetComponent(links), control);
+        typeof(Control).GetField(campo, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, g.GetComponent<TMP_Text>());
+    }
+
+    /// <summary>The key bindings panel, one button a key with its label.</summary>
+    static void Teclas(Control control)
+    {
+        var panel = new GameObject("menuTeclas", typeof(RectTransform));
+        foreach (string t in teclas)
+        {
+            var boton = new GameObject(t, typeof(RectTransform), typeof(Button));
+            boton.transform.SetParent(panel.transform, false);
+            new GameObject(t + "Texto", typeof(RectTransform), typeof(TextMeshProUGUI)).transform.SetParent(boton.transform, false);
+        }
+        MenuScript menu = new GameObject("MenuScript").AddComponent<MenuScript>();
+        menu.menuPanel = panel.transform;
+        menu.controlSc = control;
+    }
+}

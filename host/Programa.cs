@@ -1,0 +1,131 @@
+// The program's start: does Unity's part. It loads the main menu scene, runs frames, and reads commands
+// from standard input, one a line (see README.md). End of input quits.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Programa
+{
+    public static void Main()
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        Escenas.Registrar();
+        Bucle.CargarEscena(0);
+        Bucle.Cuadro();
+        string linea;
+        while (!Bucle.salir && (linea = Console.ReadLine()) != null)
+            Console.Write(Orden(linea));
+    }
+
+    /// <summary>Runs one command line and answers what it prints.</summary>
+    public static string Orden(string linea)
+    {
+        string[] p = linea.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+        if (p.Length == 0 || p[0].StartsWith("#")) return "";
+        try
+        {
+            switch (p[0])
+            {
+                case "call":
+                    Llamar(p[1], p[2], p.Length > 3 ? p[3] : null);
+                    return "";
+                case "frames":
+                    Bucle.Cuadros(int.Parse(p[1]));
+                    return "";
+                case "key":
+                    var k = Enum.Parse<KeyCode>(p[2], true);
+                    if (p[1] == "down") Bucle.Presionar(k); else Bucle.Soltar(k);
+                    return "";
+                case "folder":
+                    SFB.StandaloneFileBrowser.Respuestas.Enqueue(linea.Trim().Substring(7));
+                    return "";
+                case "screen":
+                    return Pantalla();
+                case "quit":
+                    Bucle.salir = true;
+                    return "";
+            }
+            return "unknown command: " + p[0] + "\n";
+        }
+        catch (Exception ex) when (!(ex is TargetInvocationException))
+        {
+            return "error: " + ex.Message + "\n";
+        }
+    }
+
+    /// <summary>Calls a public method of a scene component, as a button, toggle, slider, dropdown or input field does.
+    /// The component is named by its type, Type@object for one object's, and #n for the n-th of them.</summary>
+    public static void Llamar(string componente, string metodo, string argumento)
+    {
+        string[] n = componente.Split('#'), c = n[0].Split('@');
+        MonoBehaviour mb = Bucle.Vivos()
+            .Where(g => c.Length == 1 || g.name == c[1])
+            .SelectMany(g => g.GetComponents<MonoBehaviour>())
+            .Where(m => m.GetType().Name == c[0])
+            .ElementAtOrDefault(n.Length > 1 ? int.Parse(n[1]) : 0);
+        if (mb == null) throw new ArgumentException("no " + componente + " in the scene");
+        if (Escenas.Botones.TryGetValue(c[0] + "." + metodo, out var boton) && !(boton(mb).activeInHierarchy && boton(mb).GetComponent<Selectable>().interactable))
+            throw new InvalidOperationException("the button for " + metodo + " is not available");
+        MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .First(x => x.Name == metodo && x.GetParameters().Length == (argumento == null ? 0 : 1));
+        object[] args = argumento == null ? new object[0] : new[] { Valor(argumento, m.GetParameters()[0].ParameterType) };
+        try
+        {
+            object r = m.Invoke(mb, args);
+            if (r is System.Collections.IEnumerator e) mb.StartCoroutine(e);
+        }
+        catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+    }
+
+    static object Valor(string s, Type t)
+    {
+        if (t == typeof(string)) return s;
+        if (t == typeof(bool)) return bool.Parse(s);
+        if (t.IsEnum) return Enum.Parse(t, s, true);
+        if (t.IsPrimitive) return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+        if (t == typeof(GameObject)) return Objeto(s);
+        if (typeof(Component).IsAssignableFrom(t)) return Objeto(s).GetComponent(t);
+        if (t == typeof(PointerEventData)) return Clic(s);
+        throw new ArgumentException("cannot pass " + t.Name);
+    }
+
+    static GameObject Objeto(string nombre) =>
+        Bucle.Vivos().FirstOrDefault(g => g.name == nombre) ?? throw new ArgumentException("no object " + nombre);
+
+    /// <summary>A click on the link with this ID, in a text of the object named "object:linkID".</summary>
+    static PointerEventData Clic(string s)
+    {
+        string[] p = s.Split(':', 2);
+        TMP_Text texto = Objeto(p[0]).GetComponent<TMP_Text>();
+        TMP_LinkInfo l = texto.textInfo.linkInfo.First(x => x.GetLinkID() == p[1]);
+        return new PointerEventData { position = new Vector2(texto.transform.position.x + l.linkTextfirstCharacterIndex, 0) };
+    }
+
+    /// <summary>The texts of the active UI: each text, input field and dropdown choice, one a line.</summary>
+    public static string Pantalla()
+    {
+        var s = new System.Text.StringBuilder();
+        foreach (GameObject g in Bucle.Vivos().Where(g => g.activeInHierarchy))
+        {
+            string t = g.GetComponents<Component>().Select(Texto).FirstOrDefault(x => !string.IsNullOrWhiteSpace(x));
+            if (t != null) s.Append(g.name).Append(": ").Append(t.Replace("\n", " | ")).Append('\n');
+        }
+        return s.ToString();
+    }
+
+    static string Texto(Component c) => c switch
+    {
+        TMP_Text t => t.text,
+        InputField i => i.text,
+        TMP_InputField i => i.text,
+        Dropdown d => d.options.Count > d.value && d.value >= 0 ? d.options[d.value].text : null,
+        TMP_Dropdown d => d.options.Count > d.value && d.value >= 0 ? d.options[d.value].text : null,
+        _ => null
+    };
+}
