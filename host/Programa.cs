@@ -45,6 +45,11 @@ public static class Programa
                 case "folder":
                     SFB.StandaloneFileBrowser.Respuestas.Enqueue(linea.Trim().Substring(7));
                     return "";
+                case "build":
+                    return Construir(p[1], int.Parse(p[2]), int.Parse(p[3]));
+                case "bulldoze":
+                    UnityEngine.Object.FindObjectOfType<Motor>().Destruir(int.Parse(p[1]), int.Parse(p[2]), true, conBoton: true);
+                    return "";
                 case "screen":
                     return Pantalla();
                 case "quit":
@@ -81,6 +86,30 @@ public static class Programa
             if (r is System.Collections.IEnumerator e) mb.StartCoroutine(e);
         }
         catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+    }
+
+    /// <summary>The player's click on tile (i, j) with this building chosen: Motor's checks in their order, then Construir.</summary>
+    static string Construir(string codigo, int i, int j)
+    {
+        Motor m = UnityEngine.Object.FindObjectOfType<Motor>();
+        int cid = m.cidString2int(codigo);
+        if (cid < 0) return "no building " + codigo + "\n";
+        m.ControlSc.ayuya = "";
+        string falta = m.Bloqueado(m.ConstruccionesTodas[cid].desbloquea, cid) ? "locked"
+            : !m.TieneEspacio(cid, i, j, null, false) ? "no room"
+            : !m.BiomaPermite(cid, i, j) ? "not on this biome"
+            : !m.TieneRecursosAcumulables(cid, 1, true) ? "resources"
+            : !m.SatisfaceRestricciones(cid, i, j, null, false, true, paraConstruir: true) ? "restrictions" : null;
+        if (falta != null) return "cannot build " + codigo + ": " + falta + m.ControlSc.ayuya.Replace("\n", ". ") + "\n";
+        Motor.EmplazamientoClass figura;
+        if (m.caminos2figura.ContainsKey(codigo))
+        {
+            int[] c = m.CualCamino(i, j, m.ConstruccionesTodas[m.biomizarConstrus(codigo, i, j)].noCod, true);
+            figura = new Motor.EmplazamientoClass(c[0], c[1], 1, 1, 0, 0, 1, 1);
+        }
+        else figura = m.cid2figuraX(codigo, i, j, false, true);
+        m.Construir(cid, i, j, figura, conBoton: true);
+        return "";
     }
 
     static object Valor(string s, Type t)

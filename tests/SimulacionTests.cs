@@ -1,0 +1,295 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J19 month tick, J20 city evolution, J21 global variables and tooltips, J22 place and bulldoze, J24 traffic.
+public class SimulacionTests
+{
+    /// <summary>A new game of map 0, 40 x 40, without sea or river (menu lines run before PlayGame).</summary>
+    static Motor Nuevo(params string[] menu)
+    {
+        Partida.Empezar();
+        Partida.Orden("call MainMenu MudarBioma 0", "call MainMenu MudarTaille 40", "call MainMenu MudarMar 0", "call MainMenu MudarRio 0");
+        Partida.Orden(menu);
+        Partida.Orden("call MainMenu PlayGame", "frames 2");
+        return Partida.Uno<Motor>();
+    }
+
+    /// <summary>The player's clicks: bulldoze the tile (a tree may stand there), then build; answers what the host prints.</summary>
+    static string Hacer(string codigo, int i, int j) => Partida.Orden("bulldoze " + i + " " + j, "build " + codigo + " " + i + " " + j);
+
+    static Motor.RecursosAcumulablesClass Rec(Motor m, string codigo) => m.RecursosAcumulablesX[m.recursoAcumulableString2int(codigo)];
+    static float Stock(Motor m, string codigo) => m.misRecursosAcumulablesX[Rec(m, codigo)];
+    static float Tasa(Motor m, string codigo) => m.misRecursosAcumulablesTasaX.TryGetValue(Rec(m, codigo), out float t) ? t : 0;
+
+    /// <summary>A road along j = 20 from i = 10 to 14, a farm zone south of it and housing zones north, each grown by Motor's update.</summary>
+    static void Pueblo(Motor m, int casas)
+    {
+        for (int i = 10; i <= 14; i++) Assert.Equal("", Hacer("camino", i, 20));
+        Assert.Equal("", Hacer("protoCampo", 10, 19));
+        m.ActualizaConstruccion(0, 10, 19);
+        Partida.Orden("frames 201"); // a month: the farm's food becomes a rate the cabins can count on
+        for (int i = 10; i < 10 + casas; i++)
+        {
+            Assert.Equal("", Hacer("protoCabanha", i, 21));
+            m.ActualizaConstruccion(0, i, 21);
+        }
+    }
+
+    static System.Collections.Generic.List<Vehiculo> Vehiculos() =>
+        Bucle.Vivos().SelectMany(g => g.GetComponents<MonoBehaviour>().OfType<Vehiculo>()).Where(v => v.tipo != null).ToList();
+
+    [Fact] // J19
+    public void CadaMesSumaLaProduccionYAvanzaLaFecha()
+    {
+        Motor m = Nuevo();
+        Pueblo(m, 0);
+        Assert.Equal("campo", m.mapa[10, 19].constru.noCod);
+        float comida = Stock(m, "comida");
+        Assert.Contains("contamigos: Year 1,  April", Partida.Orden("screen"));
+        Partida.Orden("frames 201");
+        Assert.Equal(comida + 3, Stock(m, "comida"));
+        Partida.Orden("frames 60");
+        string despues = Partida.Orden("screen");
+        Assert.Contains("contamigos: Year 1,  May", despues);
+        Assert.Contains("food: " + (comida + 3) + "/170 <color=#69FF69>+3", despues);
+        Partida.SinErrores();
+    }
+
+    [Fact]
+    public void ElMesTopaEnElAlmacenNoBajaDeCeroYDaUnTrabajoMinimo()
+    {
+        Motor m = Nuevo("call MainMenu CambiarNombreCiudad rockgame");
+        Pueblo(m, 1);
+        m.Destruir(10, 19, true, true);
+        Assert.Equal(-1, Tasa(m, "comida"));
+        Assert.Equal(2, Tasa(m, "trabajo0"));
+        m.misRecursosAcumulablesX[Rec(m, "comida")] = 0;
+        m.misRecursosAcumulablesX[Rec(m, "trabajo0")] = 50;
+        float dinero = Stock(m, "dinero");
+        Partida.Orden("frames 201");
+        Assert.Equal(0, Stock(m, "comida"));
+        Assert.Equal(54, Stock(m, "trabajo0")); // 50 + 5 (the minimum), kept to the storage of 54
+        Assert.Equal(dinero + 1, Stock(m, "dinero"));
+        Partida.SinErrores();
+    }
+
+    [Fact]
+    public void ElMesGuardaSoloCadaTantosAnos()
+    {
+        Motor m = Nuevo();
+        Partida.Orden("call Motor CambiarAutoSaveFreq 0");
+        string carpeta = Partida.Datos + DatosEternos.Instance.caminho;
+        m.ControlSc.contador = 11; // the new game began at 0: the next month is the 12th
+        Partida.Orden("frames 201");
+        Assert.Single(Directory.GetFiles(carpeta, "*autosave.urk"));
+        Partida.Orden("frames 201");
+        Assert.Single(Directory.GetFiles(carpeta, "*autosave.urk"));
+        Partida.SinErrores();
+    }
+
+    [Fact]
+    public void ElMesPasaElTutorialDeServiciosHechoAntes()
+    {
+        Motor m = Nuevo("call MainMenu CambiarNombreCiudad rockgame");
+        Assert.Equal("", Hacer("camino", 12, 20));
+        Assert.Equal("", Hacer("minimercado", 12, 19));
+        Pueblo(m, 3);
+        Assert.False(m.InicSc.tutorial[1].done);
+        Partida.Orden("frames 201");
+        Assert.True(m.InicSc.tutorial[0].done);
+        Assert.True(m.InicSc.tutorial[1].done);
+        Partida.SinErrores();
+    }
+
+    [Fact] // J20
+    public void LasZonasCrecenConElPasoDelTiempo()
+    {
+        Motor m = Nuevo();
+        for (int i = 10; i <= 12; i++) Assert.Equal("", Hacer("camino", i, 20));
+        Assert.Equal("", Hacer("protoCampo", 10, 19));
+        Assert.Equal("", Hacer("protoCabanha", 11, 21));
+        Partida.Orden("frames 1100");
+        Assert.Equal("campo", m.mapa[10, 19].constru.noCod);
+        Assert.Equal("cabanha", m.mapa[11, 21].constru.noCod);
+        Assert.Contains("Population: 4", Partida.Orden("screen"));
+        Partida.SinErrores();
+    }
+
+    [Fact]
+    public void SinCaminoSeImpacientaSeMarcaYSeAbandona()
+    {
+        Motor m = Nuevo();
+        Pueblo(m, 1);
+        Assert.Equal("cabanha", m.mapa[10, 21].constru.noCod);
+        Partida.Orden("bulldoze 10 20", "bulldoze 11 20");
+        for (int k = 0; k < 5; k++) m.ActualizaConstruccion(0, 10, 21);
+        Assert.Equal(-5, m.mapa[10, 21].miPaciencia);
+        Assert.True(m.TieneAlerta(10, 21));
+        for (int k = 0; k < 6; k++) m.ActualizaConstruccion(0, 10, 21);
+        Assert.Equal("abandonado", m.mapa[10, 21].constru.noCod);
+        Partida.Orden("frames 1");
+        Assert.Contains("Cabin was abandoned: its needs were not met", Partida.Orden("screen"));
+        Partida.SinErrores();
+    }
+
+    [Fact]
+    public void UnCaminoSueltoAvisaYSeQuita()
+    {
+        Motor m = Nuevo();
+        for (int i = 10; i <= 12; i++) Assert.Equal("", Hacer("camino", i, 20));
+        Partida.Orden("bulldoze 11 20", "frames 201");
+        Assert.Equal(0, m.mapa[12, 20].conectividad);
+        Assert.Equal(1, m.mapa[10, 20].conectividad);
+        for (int k = 0; k < 11; k++) m.ActualizaConstruccion(0, 12, 20);
+        Assert.Equal(Motor.TipoEscaque.nada, m.mapa[12, 20].tipoEsc);
+        Assert.Equal(Motor.TipoEscaque.camino, m.mapa[10, 20].tipoEsc);
+        Partida.Orden("frames 1");
+        Assert.Contains("A road is not connected", Partida.Orden("screen"));
+        Partida.SinErrores();
+    }
+
+    [Fact]
+    public void LosArbolesRebrotanJuntoAOtros()
+    {
+        Motor m = Nuevo();
+        var vacio = Enumerable.Range(1, m.L - 2).SelectMany(i => Enumerable.Range(1, m.L - 2).Select(j => (i, j)))
+            .First(e => m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.nada && m.mapa[e.i + 1, e.j].recurso?.nombreCodigo == "arbol");
+        for (int k = 0; k < 300 && m.mapa[vacio.i, vacio.j].tipoEsc == Motor.TipoEscaque.nada; k++) m.ActualizaConstruccion(0, vacio.i, vacio.j);
+        Assert.Equal("arbol", m.mapa[vacio.i, vacio.j].recurso.nombreCodigo);
+        Assert.Equal(Motor.TipoEscaque.naturaleza, m.mapa[vacio.i, vacio.j].tipoEsc);
+        Partida.SinErrores();
+    }
+
+    [Fact] // J21
+    public void LaPoblacionYSusOrigenesSeMuestran()
+    {
+        Motor m = Nuevo();
+        Pueblo(m, 3);
+        Partida.Orden("frames 101");
+        Assert.Equal(12, m.ControlSc.MiVG("poblacion"));
+        string pantalla = Partida.Orden("screen");
+        Assert.Contains("Population: 12", pantalla);
+        Assert.Contains("Well-being: 1", pantalla);
+        Assert.DoesNotContain("Pollution", pantalla);
+        TooltipTrigger comida = m.ControlSc.listaCadaRecursoSlike[0].GetComponent<TooltipTrigger>();
+        Assert.Contains("3:      Farm", comida.content);
+        Assert.Contains("-3</color>:      Cabin", comida.content);
+        Assert.Equal("Population", m.ControlSc.listaCadaVGSlike[0].GetComponent<TooltipTrigger>().header);
+        Assert.Contains("12:      Cabin", m.ControlSc.listaCadaVGSlike[0].GetComponent<TooltipTrigger>().content);
+        Partida.SinErrores();
+    }
+
+    [Fact]
+    public void ElBienestarPesaLaFelicidadYSumaServiciosYPoliticas()
+    {
+        Motor m = Nuevo("call MainMenu CambiarNombreCiudad rockgame");
+        Pueblo(m, 3);
+        Assert.Equal("", Hacer("feria", 13, 21));
+        for (int i = 12; i <= 15; i++) for (int j = 17; j <= 19; j++) Partida.Orden("bulldoze " + i + " " + j);
+        Assert.Equal("", Hacer("taller", 13, 18));
+        Partida.Orden("frames 101");
+        // (3 cabins x density 4 x happiness 1) / 12 + street market 2 per thousand of at least 100 + free market policy 1
+        Assert.Equal(4, m.ControlSc.MiVG("bienestar"));
+        Assert.Equal(5, m.ControlSc.MiVG("contaminacion"));
+        Assert.Contains("Pollution: 5", Partida.Orden("screen"));
+        string bienestar = m.ControlSc.listaCadaVGSlike[1].GetComponent<TooltipTrigger>().content;
+        Assert.Contains("Street market (x1) (+2 per thousand)", bienestar);
+        Assert.Contains("policies", bienestar);
+        Partida.SinErrores();
+    }
+
+    [Fact] // J22
+    public void ConstruirCobraCuentaYUneCaminosYDemolerLoDeshace()
+    {
+        Motor m = Nuevo();
+        float dinero = Stock(m, "dinero");
+        Assert.Equal("", Hacer("camino", 10, 20));
+        Assert.Equal("", Hacer("camino", 11, 21));
+        Assert.Equal("", Hacer("camino", 11, 20));
+        Assert.Equal(Motor.TipoEscaque.camino, m.mapa[11, 20].tipoEsc);
+        Assert.Contains(m.mapa[11, 20].emplazamiento.figura, m.caminos2figura["camino"][2]); // a corner joining both
+        Assert.Equal("", Hacer("protoCampo", 12, 20));
+        Assert.Equal(dinero - 4, Stock(m, "dinero"));
+        Assert.Equal(3, m.cidString2Constru("camino").nHay);
+        m.ActualizaConstruccion(0, 12, 20);
+        Assert.Equal(3, Tasa(m, "comida"));
+        Partida.Orden("bulldoze 12 20");
+        Assert.Equal(Motor.TipoEscaque.nada, m.mapa[12, 20].tipoEsc);
+        Assert.Equal(0, m.cidString2Constru("campo").nHay);
+        Assert.Equal(0, Tasa(m, "comida"));
+        var arbol = Enumerable.Range(0, m.L).SelectMany(i => Enumerable.Range(0, m.L).Select(j => (i, j))).First(e => m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.naturaleza);
+        Partida.Orden("bulldoze " + arbol.i + " " + arbol.j);
+        Assert.Equal(Motor.TipoEscaque.nada, m.mapa[arbol.i, arbol.j].tipoEsc);
+        Partida.SinErrores();
+    }
+
+    [Theory]
+    [InlineData("", "", "cannot build taller: locked")]
+    [InlineData("", "build camino 20 20", "cannot build protoCabanha: no room")]
+    [InlineData("call MainMenu MudarRecursosInciales 0", "", "cannot build protoCabanha: resources. You need 2 more money")]
+    [InlineData("", "", "cannot build aserradero: restrictions. You have 0 / 2 wood within 3 tiles")]
+    public void ConstruirSeNiegaDondeFallaUnaRegla(string menu, string antes, string respuesta)
+    {
+        Motor m = Nuevo(menu);
+        for (int i = 17; i <= 23; i++) for (int j = 17; j <= 23; j++) Partida.Orden("bulldoze " + i + " " + j);
+        Partida.Orden(antes);
+        string codigo = respuesta.Split(' ')[2].TrimEnd(':');
+        Assert.Equal(respuesta + "\n", Partida.Orden("build " + codigo + " 20 20"));
+        Assert.NotEqual(codigo, m.mapa[20, 20].constru?.noCod);
+        Partida.SinErrores();
+    }
+
+    [Fact]
+    public void UnaZonaDeCampoNoVaEnUnSueloQueSuBiomaNoPermite()
+    {
+        Partida.Empezar();
+        PlayerPrefs.SetInt("Victoria_3_" + Partida.Menu(true).PathsBioma(3)[0].nombreCodigo, 1); // map 4 opens once map 3 is won
+        Partida.Orden("call MainMenu MudarBioma 4", "call MainMenu ValidarBiomas 4", "call MainMenu MudarTaille 40", "call MainMenu PlayGame", "frames 2");
+        Motor m = Partida.Uno<Motor>();
+        var ruina = Enumerable.Range(0, m.L).SelectMany(i => Enumerable.Range(0, m.L).Select(j => (i, j))).First(e => m.mapa[e.i, e.j].bioma == 41 && m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.nada);
+        Assert.Equal("cannot build protoCampo: not on this biome\n", Partida.Orden("build protoCampo " + ruina.i + " " + ruina.j));
+        Partida.SinErrores();
+    }
+
+    [Fact] // J24
+    public void AutosYPeatonesAndanPorLosCaminosYSeVan()
+    {
+        Motor m = Nuevo();
+        for (int i = 5; i <= 30; i++) Assert.Equal("", Hacer("camino", i, 20));
+        for (int k = 0; k < 2000 && (Vehiculos().Count == 0 || Partida.Uno<peaton>() == null); k++) m.ActualizaConstruccion(0, 18, 20);
+        Vehiculo auto = Vehiculos().First();
+        peaton peaton = Partida.Uno<peaton>();
+        Assert.Equal("auto", auto.tipo);
+        Vector3 desde = auto.transform.position, desdeP = peaton.transform.position;
+        Partida.Orden("frames 20");
+        Assert.NotEqual(desde, auto.transform.position);
+        Assert.InRange(auto.transform.position.z, 78, 82); // along the road at z = 20 x 4
+        Assert.True(Vector3.Distance(desdeP, peaton.transform.position) > 0.5f);
+        Partida.Orden("frames 1250");
+        Assert.True(auto == null && peaton == null);
+        Partida.SinErrores();
+    }
+
+    [Theory]
+    [InlineData("muelle", "bote")]
+    [InlineData("aerodromoPista", "avion")]
+    public void BotesYAvionesSalenDeSuConstruccionYSeVan(string codigo, string tipo)
+    {
+        Motor m = Nuevo("call MainMenu MudarMar 1", "call MainMenu CambiarNombreCiudad rockgame");
+        Partida.Orden("call Motor MoverTurkCamino true");
+        var sitio = Enumerable.Range(2, m.L - 4).SelectMany(i => Enumerable.Range(2, m.L - 4).Select(j => (i, j)))
+            .First(e => m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.nada && (tipo == "avion" || m.VecinoAguaMar(e.i, e.j)) && Programa.Orden("build " + codigo + " " + e.i + " " + e.j) == "");
+        for (int k = 0; k < 200 && Vehiculos().Count == 0; k++) m.ActualizaConstruccion(0, sitio.i, sitio.j);
+        Vehiculo v = Vehiculos().Single();
+        Assert.Equal(tipo, v.tipo);
+        Vector3 desde = v.transform.position;
+        Partida.Orden("frames 100");
+        Assert.True(Vector3.Distance(desde, v.transform.position) > 4);
+        Assert.True(tipo == "bote" ? m.mapa[m.xtoi(v.transform.position.x), m.xtoi(v.transform.position.z)].aguaBase : v.transform.position.y > desde.y);
+        Partida.Orden("frames 1200");
+        Assert.True(v == null);
+        Partida.SinErrores();
+    }
+}
