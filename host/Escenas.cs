@@ -50,6 +50,8 @@ public static class Escenas
             m.cadaMod = Fila("cadaMod", "Untagged", typeof(modScripto), 1, typeof(Toggle), typeof(EventTrigger), typeof(Image), typeof(Image), typeof(Image), typeof(Image));
             m.cadaCiudadR = Fila("cadaCiudadR", "Untagged", null, 9, typeof(Image), typeof(EventTrigger));
         }
+        new GameObject("textoLinksProto", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(LinksProtoMenu))
+            .GetComponent<TMP_Text>().text = "<link=\"1\">Discord</link> | <link=\"2\">Steam</link>";
         Teclas(null);
     }
 

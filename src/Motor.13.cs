@@ -445,7 +445,7 @@ public partial class Motor : MonoBehaviour {
     }
     
     public void FijarColor(bool tog){
-        PlayerPrefs.SetInt("configuracion_fog_fijar_color", tog ? 0 : 0);
+        PlayerPrefs.SetInt("configuracion_fog_fijar_color", tog ? 1 : 0);
         fijarColorFog = tog;
         if(!tog){
             colorFog.text = "C0D9D5";
@@ -538,7 +538,7 @@ public partial class Motor : MonoBehaviour {
         mueveTurk.isOn = (PlayerPrefs.GetInt("configuracion_turk", 0) == 1 ? true : false); 
         mueveTurkCaminos.isOn = (PlayerPrefs.GetInt("configuracion_turkCamino", 0) == 1 ? true : false); 
 
-        if(fijarColor.isOn){
+        if(!fijarColor.isOn){
                     colorFog.text = "C0D9D5";
                     colorFog.interactable = false;
 
