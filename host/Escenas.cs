@@ -42,9 +42,12 @@ public static class Escenas
         cargo.cargoAca = true;
         importante.mainMenuScImportante = cargo;
         cargo.mainMenuScImportante = importante;
+        var togleMods = new GameObject("togleMods", typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
+        togleMods.isOn = true;
         foreach (MainMenu m in new[] { importante, cargo })
         {
             m.sw = taller.GetComponent<SteamWorkshop>();
+            m.togleMods = togleMods;
             m.menuses = new GameObject[3];
             m.cadaPartida = Fila("cadaPartida", "cadaJuego", typeof(cadaJuegoScripto), 4, typeof(EventTrigger), typeof(Button));
             m.cadaMod = Fila("cadaMod", "Untagged", typeof(modScripto), 1, typeof(Toggle), typeof(EventTrigger), typeof(Image), typeof(Image), typeof(Image), typeof(Image));

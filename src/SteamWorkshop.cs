@@ -138,7 +138,7 @@ public class SteamWorkshop : MonoBehaviour
 
                 print("x " + existe);
 
-                string idMod = modace.Value.ToString();
+                string idMod = modace.Key.ToString();
                 UInt64.TryParse(idMod, out nomoles);
                 return nomoles;
             }
