@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 
@@ -18,7 +17,6 @@ namespace UnityEngine
         static List<Coroutine> rutinas = new List<Coroutine>();
         static List<(Object o, float cuando)> porDestruir = new List<(Object, float)>();
         static readonly Dictionary<(Type, string), MethodInfo> mensajes = new Dictionary<(Type, string), MethodInfo>();
-        static readonly Stopwatch reloj = Stopwatch.StartNew();
         internal static bool creandoPrefab, construyendo;
         internal static int escenaActual = -1, escenaPendiente = -1, cuadro;
         internal static float tiempo;
@@ -32,7 +30,6 @@ namespace UnityEngine
         public static readonly List<Exception> errores = new List<Exception>();
         public static bool salir;
         public static int Escena => escenaActual;
-        public static float Reloj => (float)reloj.Elapsed.TotalSeconds;
 
         public static void RegistrarEscena(int indice, Action construir) => escenas[indice] = construir;
 
@@ -171,8 +168,6 @@ namespace UnityEngine
             Avanzar(c);
             return c;
         }
-
-        internal static void Parar(MonoBehaviour mb) { foreach (Coroutine c in rutinas) if (c.duenio == mb) c.terminada = true; }
 
         static void Avanzar(Coroutine c)
         {

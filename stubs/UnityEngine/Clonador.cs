@@ -72,7 +72,7 @@ namespace UnityEngine
         {
             Transform tf = f.transform;
             var g = new GameObject(f.name, tf is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes)
-            { tag = f.tag, layer = f.layer, activo = f.activo, marcador = f.marcador };
+            { tag = f.tag, activo = f.activo, marcador = f.marcador };
             Transform t = g.transform;
             t.localPosition = tf.localPosition; t.localRotation = tf.localRotation; t.localScale = tf.localScale;
             if (tf is RectTransform rf) { ((RectTransform)t).sizeDelta = rf.sizeDelta; ((RectTransform)t).anchoredPosition = rf.anchoredPosition; }

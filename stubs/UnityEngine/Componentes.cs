@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float farClipPlane = 1000f, orthographicSize = 5f, fieldOfView = 60f;
+        public float farClipPlane = 1000f, orthographicSize = 5f;
         public bool orthographic;
         public static Camera main
         {
@@ -96,15 +96,9 @@ namespace UnityEngine
     {
         public bool playAutomatically = true;
         public WrapMode wrapMode;
-        public readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
-        public string sonando;
+        readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
         public void AddClip(AnimationClip clip, string nombre) => clips[nombre] = clip;
-        public bool Play(string nombre)
-        {
-            if (!clips.ContainsKey(nombre)) return false;
-            sonando = nombre;
-            return true;
-        }
+        public bool Play(string nombre) => clips.ContainsKey(nombre);
     }
 
     public class Animator : Behaviour { public float speed = 1f; }

@@ -54,7 +54,6 @@ namespace UnityEngine
         internal bool activo = true, persistente, prefab, marcador;
         internal Collider colisor;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] tipos)
@@ -72,7 +71,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activo;
         public bool activeInHierarchy => activo && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool valor)
         {
@@ -115,8 +113,6 @@ namespace UnityEngine
 
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Bucle.Vivos().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-        public static GameObject Find(string nombre) =>
-            Bucle.Vivos().FirstOrDefault(g => g.name == nombre && g.activeInHierarchy);
     }
 
     public class Component : Object
@@ -126,7 +122,6 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -159,7 +154,6 @@ namespace UnityEngine
     {
         internal bool despierto, empezado;
         public Coroutine StartCoroutine(IEnumerator rutina) => Bucle.Empezar(this, rutina);
-        public void StopAllCoroutines() => Bucle.Parar(this);
         public static void print(object mensaje) => Debug.Log(mensaje);
     }
 

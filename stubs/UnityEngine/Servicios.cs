@@ -251,7 +251,6 @@ namespace UnityEngine
     public class Debug
     {
         public static void Log(object mensaje) => Console.Error.WriteLine(mensaje);
-        public static void LogError(object mensaje) => Console.Error.WriteLine("ERROR: " + mensaje);
         public static void LogException(Exception ex)
         {
             Bucle.errores.Add(ex);
