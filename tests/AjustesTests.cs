@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SpiffyBit.Localization;
@@ -25,6 +26,9 @@ public class AjustesTests
                     return;
                 }
     }
+
+    static IEnumerable<(int, int)> Libres(Motor m, int i, int j) => from a in new[] { -4, -2, 0, 2, 4 } from b in new[] { -4, -2, 0, 2, 4 }
+        where m.mapa[i + a, j + b].tipoEsc == Motor.TipoEscaque.nada select (i + a, j + b);
 
     [Fact] // J8
     public void LosAjustesDelMenuRigenEnElJuego()
@@ -122,16 +126,18 @@ public class AjustesTests
         Partida.Empezar();
         Motor motor = Partida.NuevoJuego(0);
         Func<int, float> ambiente = k => Volumen(motor.Listeneros.transform.GetChild(k).gameObject);
+        var (i, j) = (from x in Enumerable.Range(5, motor.L - 10) from z in Enumerable.Range(5, motor.L - 10)
+                      where Libres(motor, x, z).Count() > 15 select (x, z)).First();
+        Vector3 oido = motor.Listeneros.transform.position;
+        Camera.main.transform.position += new Vector3(motor.itox(i) - oido.x, 0, motor.itox(j) - oido.z);
         Partida.Orden("frames 20");
+        Assert.Equal((i, j), (motor.xtoi(motor.Listeneros.transform.position.x), motor.xtoi(motor.Listeneros.transform.position.z)));
         Assert.True(ambiente(0) > 0);
         Assert.Equal(0, ambiente(1));
         Assert.Equal(0, ambiente(2));
 
-        int i = motor.xtoi(motor.Listeneros.transform.position.x), j = motor.xtoi(motor.Listeneros.transform.position.z);
-        for (int x = i - 3; x <= i + 3; x += 2)
-            for (int z = j - 3; z <= j + 3; z += 2)
-                if (motor.mapa[x, z].tipoEsc == Motor.TipoEscaque.nada)
-                    motor.Construir(motor.cidString2int("villa"), x, z, motor.cid2figuraX("villa", x, z, true), true);
+        foreach (var (x, z) in Libres(motor, i, j))
+            motor.Construir(motor.cidString2int("villa"), x, z, motor.cid2figuraX("villa", x, z, true), true);
         Partida.Orden("frames 100");
         Assert.True(ambiente(1) > 0);
 
