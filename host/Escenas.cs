@@ -47,6 +47,7 @@ public static class Escenas
             m.sw = taller.GetComponent<SteamWorkshop>();
             m.menuses = new GameObject[3];
             m.cadaPartida = Fila("cadaPartida", "cadaJuego", typeof(cadaJuegoScripto), 4, typeof(EventTrigger), typeof(Button));
+            m.cadaPartida.transform.GetChild(4).gameObject.AddComponent<Button>();
             m.cadaMod = Fila("cadaMod", "Untagged", typeof(modScripto), 1, typeof(Toggle), typeof(EventTrigger), typeof(Image), typeof(Image), typeof(Image), typeof(Image));
             m.cadaCiudadR = Fila("cadaCiudadR", "Untagged", null, 9, typeof(Image), typeof(EventTrigger));
         }
@@ -72,7 +73,13 @@ public static class Escenas
         motor.cuadroMiniMapa = Bucle.Prefab("cuadroMiniMapa", typeof(SpriteRenderer));
         motor.cuadroMiniMapa.tag = "minimapa";
         motor.Rotadores = new GameObject[4];
-        for (int i = 0; i < 4; i++) motor.Rotadores[i] = Bucle.Prefab("Rotador" + i, typeof(rotaObjeto));
+        for (int i = 0; i < 4; i++)
+        {
+            motor.Rotadores[i] = Bucle.Prefab("Rotador" + i, typeof(rotaObjeto));
+            GameObject aspa = Bucle.Prefab("loRoto");
+            aspa.transform.SetParent(motor.Rotadores[i].transform, false);
+            motor.Rotadores[i].GetComponent<rotaObjeto>().loRoto = aspa;
+        }
         motor.bombs = new[] { Bucle.Prefab("bomba") };
         control.pedestrians = new GameObject[7];
         for (int i = 0; i < 7; i++)
@@ -80,11 +87,45 @@ public static class Escenas
             control.pedestrians[i] = Bucle.Prefab("peaton" + i, typeof(peaton), typeof(Animator));
             control.pedestrians[i].tag = "peaton";
         }
+        Cielo(motor);
+        typeof(Control).GetField("letrero", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, Bucle.Prefab("letrero", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(MiraDeFrente)));
         Texto(control, "textoArriba", typeof(LinksGOTO));
         Texto(control, "textoTutorial", typeof(LinksTutorial));
         Texto(control, "textoInfo", typeof(LinksInfoPost));
         Texto(control, "textoUrbepedia", typeof(LinksInfoPost));
         Teclas(control);
+    }
+
+    /// <summary>The sky: the ecliptic turns the sun and the moon (the sun's forward is the light's direction, 45 degrees up at 9 h),
+    /// and the colours of the day: sunlight, ambient, night filter and fog.</summary>
+    static void Cielo(Motor motor)
+    {
+        motor.Ecliptica = new GameObject("Ecliptica");
+        motor.Ecliptica.transform.rotation = Quaternion.Euler(0, 0, -90);
+        motor.luzSolar = Luz("luzSolar", motor.Ecliptica, new Vector3(0, -1, 1));
+        motor.luzLunar = Luz("luzLunar", motor.Ecliptica, new Vector3(0, 1, -1));
+        motor.DirectionalLight = motor.luzSolar.GetComponent<Light>();
+        Color noche = new Color(0.1f, 0.12f, 0.25f), alba = new Color(1f, 0.6f, 0.35f);
+        motor.AmbientColor = Degradado(noche, alba, Color.white, alba, noche);
+        motor.ColorFondo = Degradado(noche, alba, new Color(0.75f, 0.8f, 0.85f), alba, noche);
+        motor.ColorFog = Degradado(new Color(0.08f, 0.1f, 0.18f), alba, new Color(0.75f, 0.85f, 0.83f), alba, new Color(0.08f, 0.1f, 0.18f));
+        motor.transicionNoche = Degradado(Color.white, new Color(0.09f, 0.11f, 0.14f));
+    }
+
+    static GameObject Luz(string nombre, GameObject ecliptica, Vector3 direccion)
+    {
+        var g = new GameObject(nombre, typeof(Light));
+        g.transform.SetParent(ecliptica.transform, false);
+        g.transform.rotation = Quaternion.LookRotation(direccion);
+        return g;
+    }
+
+    /// <summary>A gradient of colours spread evenly from 0 to 1.</summary>
+    static Gradient Degradado(params Color[] c)
+    {
+        var k = new GradientColorKey[c.Length];
+        for (int i = 0; i < c.Length; i++) k[i] = new GradientColorKey(c[i], i / (c.Length - 1f));
+        return new Gradient { colorKeys = k };
     }
 
     /// <summary>A row prefab of a list: its script on the root, a text in each child up to textos, then children with the given components.</summary>

@@ -72,9 +72,11 @@ public static class Programa
         if (mb == null) throw new ArgumentException("no " + componente + " in the scene");
         if (Escenas.Botones.TryGetValue(c[0] + "." + metodo, out var boton) && !(boton(mb).activeInHierarchy && boton(mb).GetComponent<Selectable>().interactable))
             throw new InvalidOperationException("the button for " + metodo + " is not available");
-        MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .First(x => x.Name == metodo && x.GetParameters().Length == (argumento == null ? 0 : 1));
-        object[] args = argumento == null ? new object[0] : new[] { Valor(argumento, m.GetParameters()[0].ParameterType) };
+        string[] a = argumento == null ? new string[0] : argumento.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        MethodInfo[] ms = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name == metodo).ToArray();
+        MethodInfo m = ms.FirstOrDefault(x => x.GetParameters().Length == a.Length && a.Length != 1) ?? ms.First(x => x.GetParameters().Length == Math.Min(a.Length, 1));
+        if (m.GetParameters().Length == 1) a = new[] { argumento };
+        object[] args = m.GetParameters().Select((x, i) => Valor(a[i], x.ParameterType)).ToArray();
         try
         {
             object r = m.Invoke(mb, args);
