@@ -62,7 +62,7 @@ public class SimulacionTests
     {
         Motor m = Nuevo("call MainMenu CambiarNombreCiudad rockgame");
         Pueblo(m, 1);
-        m.Destruir(10, 19, true, true);
+        Partida.Orden("bulldoze 10 19");
         Assert.Equal(-1, Tasa(m, "comida"));
         Assert.Equal(2, Tasa(m, "trabajo0"));
         m.misRecursosAcumulablesX[Rec(m, "comida")] = 0;
@@ -110,7 +110,7 @@ public class SimulacionTests
         for (int i = 10; i <= 12; i++) Assert.Equal("", Hacer("camino", i, 20));
         Assert.Equal("", Hacer("protoCampo", 10, 19));
         Assert.Equal("", Hacer("protoCabanha", 11, 21));
-        Partida.Orden("frames 1100");
+        Partida.Orden("frames 1700"); // three rounds of Motor's updates over the map
         Assert.Equal("campo", m.mapa[10, 19].constru.noCod);
         Assert.Equal("cabanha", m.mapa[11, 21].constru.noCod);
         Assert.Contains("Population: 4", Partida.Orden("screen"));
@@ -155,7 +155,7 @@ public class SimulacionTests
     {
         Motor m = Nuevo();
         var vacio = Enumerable.Range(1, m.L - 2).SelectMany(i => Enumerable.Range(1, m.L - 2).Select(j => (i, j)))
-            .First(e => m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.nada && m.mapa[e.i + 1, e.j].recurso?.nombreCodigo == "arbol");
+            .First(e => m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.nada && m.mapa[e.i + 1, e.j].recurso?.nombreCodigo == "arbol" && m.mapa[e.i, e.j].bioma == m.mapa[e.i + 1, e.j].bioma);
         for (int k = 0; k < 300 && m.mapa[vacio.i, vacio.j].tipoEsc == Motor.TipoEscaque.nada; k++) m.ActualizaConstruccion(0, vacio.i, vacio.j);
         Assert.Equal("arbol", m.mapa[vacio.i, vacio.j].recurso.nombreCodigo);
         Assert.Equal(Motor.TipoEscaque.naturaleza, m.mapa[vacio.i, vacio.j].tipoEsc);
