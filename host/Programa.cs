@@ -90,19 +90,11 @@ public static class Programa
         catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
     }
 
-    /// <summary>The player's click on tile (i, j) with this building chosen: Motor's checks in their order, then Construir.</summary>
+    /// <summary>The player's click on tile (i, j) with this building chosen: its figure there, Motor's checks in their order, then Construir.</summary>
     static string Construir(string codigo, int i, int j)
     {
         Motor m = UnityEngine.Object.FindObjectOfType<Motor>();
         int cid = m.cidString2int(codigo);
-        if (cid < 0) return "no building " + codigo + "\n";
-        m.ControlSc.ayuya = "";
-        string falta = m.Bloqueado(m.ConstruccionesTodas[cid].desbloquea, cid) ? "locked"
-            : !m.TieneEspacio(cid, i, j, null, false) ? "no room"
-            : !m.BiomaPermite(cid, i, j) ? "not on this biome"
-            : !m.TieneRecursosAcumulables(cid, 1, true) ? "resources"
-            : !m.SatisfaceRestricciones(cid, i, j, null, false, true, paraConstruir: true) ? "restrictions" : null;
-        if (falta != null) return "cannot build " + codigo + ": " + falta + m.ControlSc.ayuya.Replace("\n", ". ") + "\n";
         Motor.EmplazamientoClass figura;
         if (m.caminos2figura.ContainsKey(codigo))
         {
@@ -110,6 +102,13 @@ public static class Programa
             figura = new Motor.EmplazamientoClass(c[0], c[1], 1, 1, 0, 0, 1, 1);
         }
         else figura = m.cid2figuraX(codigo, i, j, false, true);
+        m.ControlSc.ayuya = "";
+        string falta = m.Bloqueado(m.ConstruccionesTodas[cid].desbloquea, cid) ? "locked"
+            : !m.TieneEspacio(cid, i, j, figura, false) ? "no room"
+            : !m.BiomaPermite(cid, i, j) ? "not on this biome"
+            : !m.TieneRecursosAcumulables(cid, 1, true) ? "resources"
+            : !m.SatisfaceRestricciones(cid, i, j, figura, false, true, paraConstruir: true) ? "restrictions" : null;
+        if (falta != null) return "cannot build " + codigo + ": " + falta + m.ControlSc.ayuya.Replace("\n", ". ") + "\n";
         m.Construir(cid, i, j, figura, conBoton: true);
         return "";
     }

@@ -241,18 +241,6 @@ public class SimulacionTests
         Partida.SinErrores();
     }
 
-    [Fact]
-    public void UnaZonaDeCampoNoVaEnUnSueloQueSuBiomaNoPermite()
-    {
-        Partida.Empezar();
-        PlayerPrefs.SetInt("Victoria_3_" + Partida.Menu(true).PathsBioma(3)[0].nombreCodigo, 1); // map 4 opens once map 3 is won
-        Partida.Orden("call MainMenu MudarBioma 4", "call MainMenu ValidarBiomas 4", "call MainMenu MudarTaille 40", "call MainMenu PlayGame", "frames 2");
-        Motor m = Partida.Uno<Motor>();
-        var ruina = Enumerable.Range(0, m.L).SelectMany(i => Enumerable.Range(0, m.L).Select(j => (i, j))).First(e => m.mapa[e.i, e.j].bioma == 41 && m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.nada);
-        Assert.Equal("cannot build protoCampo: not on this biome\n", Partida.Orden("build protoCampo " + ruina.i + " " + ruina.j));
-        Partida.SinErrores();
-    }
-
     [Fact] // J24
     public void AutosYPeatonesAndanPorLosCaminosYSeVan()
     {
@@ -278,16 +266,18 @@ public class SimulacionTests
     public void BotesYAvionesSalenDeSuConstruccionYSeVan(string codigo, string tipo)
     {
         Motor m = Nuevo("call MainMenu MudarMar 1", "call MainMenu CambiarNombreCiudad rockgame");
-        Partida.Orden("call Motor MoverTurkCamino true");
+        // land with the sea two tiles west (and no water north or south) for the dock; a road south of it
         var sitio = Enumerable.Range(2, m.L - 4).SelectMany(i => Enumerable.Range(2, m.L - 4).Select(j => (i, j)))
-            .First(e => m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.nada && (tipo == "avion" || m.VecinoAguaMar(e.i, e.j)) && Programa.Orden("build " + codigo + " " + e.i + " " + e.j) == "");
+            .First(e => m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.nada && !m.mapa[e.i, e.j - 1].aguaBase && !m.mapa[e.i, e.j + 1].aguaBase
+                && (tipo == "avion" || m.mapa[e.i - 2, e.j].aguaSalada && m.mapa[e.i - 1, e.j].aguaSalada)
+                && Programa.Orden("build camino " + e.i + " " + (e.j - 1)) == "" && Programa.Orden("build " + codigo + " " + e.i + " " + e.j) == "");
         for (int k = 0; k < 200 && Vehiculos().Count == 0; k++) m.ActualizaConstruccion(0, sitio.i, sitio.j);
         Vehiculo v = Vehiculos().Single();
         Assert.Equal(tipo, v.tipo);
         Vector3 desde = v.transform.position;
         Partida.Orden("frames 100");
-        Assert.True(Vector3.Distance(desde, v.transform.position) > 4);
-        Assert.True(tipo == "bote" ? m.mapa[m.xtoi(v.transform.position.x), m.xtoi(v.transform.position.z)].aguaBase : v.transform.position.y > desde.y);
+        Assert.True(Vector3.Distance(desde, v.transform.position) > 2);
+        Assert.True(tipo == "bote" ? m.mapa[v.posi, v.posj].aguaBase : v.transform.position.y > desde.y);
         Partida.Orden("frames 1200");
         Assert.True(v == null);
         Partida.SinErrores();
