@@ -610,8 +610,8 @@ public partial class Motor : MonoBehaviour
 
 
 
-                SumarRecursosX(prodBase, misRecursosAcumulablesTasaX);
-                SumarRecursosXAbs(prodBase, misRecursosAcumulablesTasaBruta);
+                SumarRecursosX(prodBase, misRecursosAcumulablesTasaX, false);
+                SumarRecursosXAbs(prodBase, misRecursosAcumulablesTasaBruta, false);
 
                 Dictionary<RecursosAcumulablesClass, float> prodReal = SumaBonusEstacion((int)poblacionTotal, prodT0, prodT1, prodT2, prodCie, principal.edificiosCerca, principal.edificiosConectados, principal);
                 principal.produce = prodReal;
