@@ -84,4 +84,111 @@ public class DlcTests
         Assert.False(a.tieneTren);
         Partida.SinErrores();
     }
+
+    [Theory] // Tren: right-hand lane, turns, stops beside another station or at the end of the rail
+    [InlineData(true, 4)]
+    [InlineData(false, 5)]
+    public void ElTrenVaPorLaDerechaYParaJuntoAOtraEstacionOAlFinDelRiel(bool otraEstacion, int filaFinal)
+    {
+        Motor m = Juego(DLC_2, 0);
+        var (i, j) = Libre(m, 6, 9);
+        Fila(m, "camino", i, j, j + 2);
+        Poner(m, "estacion", i + 1, j);
+        Fila(m, "riel", i + 2, j, j + 6);
+        for (int k = 3; k <= 5; k++) Poner(m, "riel", i + k, j + 6);
+        if (otraEstacion) { Poner(m, "camino", i + 4, j + 8); Poner(m, "estacion", i + 4, j + 7); }
+        Assert.True(m.PonerTren(m.cidString2int("tren"), i + 1, j));
+        Tren maquina = Trenes().Select(g => g.GetComponent<Tren>()).Single(t => t.esMaquina);
+        Assert.NotEmpty(maquina.misCarros);
+        for (int k = 0; k < 1000 && m.trenesActivos > 0; k++)
+        {
+            Assert.True(Mathf.Abs(maquina.target.x - (m.itox(i + 2) + 0.98f)) < 0.01f || Mathf.Abs(maquina.target.z - (m.itox(j + 6) - 0.98f)) < 0.01f, "off the right-hand lane");
+            Bucle.Cuadro();
+        }
+        Assert.Equal((i + filaFinal, j + 6), (maquina.posi, maquina.posj));
+        Assert.Equal(0, m.trenesActivos);
+        Assert.Empty(Trenes());
+        Assert.False(m.SeleccionarEstacion(i + 1, j).tieneTren);
+        Partida.SinErrores();
+    }
+
+    [Theory] // the DLC 2 check: stations and rails stay locked, even with all else unlocked
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SinElDlc2NoHayTrenes(bool compra)
+    {
+        Partida.Empezar(() => { if (compra) SteamApps.ComprarDlcDePrueba(new AppId_t(DLC_2)); });
+        Partida.Orden("call MainMenu MudarRecursosInciales 4", "call MainMenu MudarTren true");
+        Assert.Equal(compra, Partida.Menu(true).pley.gameObject.activeSelf);
+        Assert.Equal(!compra, Partida.Menu(true).botonDLC2.activeSelf);
+        Partida.Orden("call MainMenu MudarTren false");
+        Motor m = Partida.NuevoJuego(0);
+        foreach (string cod in new[] { "estacion", "riel" })
+            Assert.Equal(!compra, m.Bloqueado(m.cidString2Constru(cod).desbloquea, m.cidString2int(cod)));
+    }
+
+    [Theory] // the DLC 1 check: map 6 can't be played without it
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SinElDlc1NoSeJuegaElMapa6(bool compra)
+    {
+        Partida.Empezar(() => { if (compra) SteamApps.ComprarDlcDePrueba(new AppId_t(DLC_1)); });
+        Partida.Orden("call MainMenu MudarBioma 6", "call MainMenu ValidarBiomas 6");
+        Assert.Equal(!compra, Partida.Menu(true).botonDLC.activeSelf);
+        Assert.Equal(!compra, Programa.Orden("call MainMenu PlayGame").Contains("not available"));
+        Bucle.Cuadros(2);
+        Assert.Equal(compra ? 1 : 0, Bucle.Escena);
+    }
+
+    static List<GameObject> Bombas() => Bucle.Vivos().Where(g => g.name.StartsWith("bomba")).ToList();
+
+    [Fact] // J28
+    public void EnElMapa6CaenBombasQueAbandonanEdificiosYRehacenCaminos()
+    {
+        Motor m = Juego(DLC_1, 6, "call MainMenu MudarBombaFrecuencia 36");
+        Assert.True(m.bombing);
+        Assert.True(m.ControlSc.menuBombas.activeSelf);
+        Assert.Contains("timerBomba:", Partida.Orden("screen"));
+        var (i, j) = Libre(m, 3, 8);
+        Fila(m, "protoCabanha", i, j, j + 7);
+        Fila(m, "camino", i + 1, j, j + 7);
+        Fila(m, "protoCampo", i + 2, j, j + 7);
+        GameObject[] caminos = Enumerable.Range(j, 8).Select(l => m.mapa[i + 1, l].Objeto).ToArray();
+        Hasta(() => Bombas().Count > 0, 1200);
+        int x = m.xtoi(Bombas()[0].transform.position.x), z = m.xtoi(Bombas()[0].transform.position.z);
+        Assert.Contains("bomb fell. <b><u><LINK=" + x + "_" + z + ">", Partida.Orden("screen"));
+        int abandonados = 0;
+        for (int a = Math.Max(x - 2, i); a < Math.Min(x + 2, i + 3); a++)
+            for (int b = Math.Max(z - 2, j); b < Math.Min(z + 2, j + 8); b++)
+                if (a == i + 1)
+                {
+                    Assert.Equal(Motor.TipoEscaque.camino, m.mapa[a, b].tipoEsc);
+                    Assert.NotSame(caminos[b - j], m.mapa[a, b].Objeto);
+                }
+                else
+                {
+                    Assert.True(m.EstaAbandonado(a, b));
+                    abandonados++;
+                }
+        Assert.True(abandonados > 0);
+        Partida.SinErrores();
+    }
+
+    [Theory] // DropBomb(true): a bomb near the pointed tile, stopped by a defence in range as strong as the bomb
+    [InlineData("defensaAerea", 0, "A strength 1 bomb was stopped")]
+    [InlineData("antiaereo", 600, "A strength 4 bomb fell")]
+    public void LaDefensaAtajaLasBombasQueNoLaSuperan(string defensa, int mes, string aviso)
+    {
+        Motor m = Juego(DLC_1, 6);
+        var (i, j) = Libre(m, 2, 1);
+        Poner(m, "camino", i, j);
+        Poner(m, defensa, i + 1, j);
+        m.ControlSc.contador = mes;
+        m.ControlSc.xInforma = i + 1;
+        m.ControlSc.yInforma = j;
+        Partida.Orden("call Motor DropBomb true");
+        Assert.Contains("textoArriba: <color=#" + (aviso.EndsWith("fell") ? "CA3030>" : "30CA30>") + aviso, Partida.Orden("screen"));
+        Assert.Equal(aviso.EndsWith("fell"), Bombas().Count > 0);
+        Partida.SinErrores();
+    }
 }
