@@ -84,6 +84,9 @@ public static class Escenas
         Texto(control, "textoTutorial", typeof(LinksTutorial));
         Texto(control, "textoInfo", typeof(LinksInfoPost));
         Texto(control, "textoUrbepedia", typeof(LinksInfoPost));
+        control.textoHistoricoAtras = new GameObject("textoHistoricoAtras", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(LinksInfoPost));
+        control.textoHistoricoAtras.GetComponent<TMP_Text>().text = "<link=atras><u>«</u></link>";
+        control.textoHistoricoAtras.GetComponent<LinksInfoPost>().ControlSc = control;
         Teclas(control);
     }
 

@@ -60,7 +60,8 @@ public static class Programa
     }
 
     /// <summary>Calls a public method of a scene component, as a button, toggle, slider, dropdown or input field does.
-    /// The component is named by its type, Type@object for one object's, and #n for the n-th of them.</summary>
+    /// The component is named by its type, Type@object for one object's, and #n for the n-th of them.
+    /// A method of several parameters takes the argument's words, one a parameter; optional ones left out keep their defaults.</summary>
     public static void Llamar(string componente, string metodo, string argumento)
     {
         string[] n = componente.Split('#'), c = n[0].Split('@');
@@ -72,9 +73,10 @@ public static class Programa
         if (mb == null) throw new ArgumentException("no " + componente + " in the scene");
         if (Escenas.Botones.TryGetValue(c[0] + "." + metodo, out var boton) && !(boton(mb).activeInHierarchy && boton(mb).GetComponent<Selectable>().interactable))
             throw new InvalidOperationException("the button for " + metodo + " is not available");
-        MethodInfo m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .First(x => x.Name == metodo && x.GetParameters().Length == (argumento == null ? 0 : 1));
-        object[] args = argumento == null ? new object[0] : new[] { Valor(argumento, m.GetParameters()[0].ParameterType) };
+        MethodInfo[] ms = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name == metodo).ToArray();
+        string[] partes = argumento == null ? new string[0] : ms.Any(x => x.GetParameters().Length == 1) ? new[] { argumento } : argumento.Split(' ');
+        MethodInfo m = ms.First(x => x.GetParameters().Count(q => !q.IsOptional) <= partes.Length && partes.Length <= x.GetParameters().Length);
+        object[] args = m.GetParameters().Select((q, k) => k < partes.Length ? Valor(partes[k], q.ParameterType) : q.DefaultValue).ToArray();
         try
         {
             object r = m.Invoke(mb, args);

@@ -28,6 +28,8 @@ public static class Partida
         GameManager.GM = null;
         AchievementSystem.CurrentPlatform = StorePlatform.NONE;
         Steamworks.SteamApps.OlvidarDlcs();
+        Steamworks.SteamUserStats.logros.Clear();
+        EpicAchievements.logros.Clear();
         antes?.Invoke();
         Escenas.Registrar();
         Bucle.CargarEscena(0);
