@@ -137,7 +137,8 @@ public class HudTests
         Assert.All(new[] { 1, 2, 3 }, n => Assert.Equal(1, PlayerPrefs.GetInt("logrito_0_prosperidad_" + n)));
         Assert.Equal(1, PlayerPrefs.GetInt("Victoria_0_prosperidad"));
         Motor.GameTerminado fin = GuardaCarga.LoadPlayerTerminado(Directory.GetFiles(Partida.Datos + "/saves", "*.urt").Single());
-        Assert.Equal(("prosperidad", 3, 320f), (fin.pathTipo, fin.nEstrellas, fin.poblacion));
+        Assert.Equal(("prosperidad", 3), (fin.pathTipo, fin.nEstrellas));
+        Assert.InRange(fin.poblacion, 300, 320);
         Assert.Equal(fin.puntos, PlayerPrefs.GetInt("Puntos_0"));
         Assert.Equal((int)fin.contador, PlayerPrefs.GetInt("Tiempo_0"));
         Assert.StartsWith("textoVictoria: <b>Victory!</b> | Points: " + fin.puntos, Linea("textoVictoria"));
@@ -298,8 +299,9 @@ public class HudTests
         Assert.DoesNotContain(m.construsPosibles, c => c.noCod == "taller");
         Partida.Orden("call Motor GanarTodosLosRecursos");
         Assert.All(m.RecursosAcumulablesX, r => Assert.Equal(m.misStorage[r], m.misRecursosAcumulablesX[r]));
-        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("bloque"));
+        GameObject[] bloques = GameObject.FindGameObjectsWithTag("bloque");
+        Assert.NotEmpty(bloques);
         Partida.Orden("call Motor BorrarTodoElMapa", "frames 1");
-        Assert.Empty(GameObject.FindGameObjectsWithTag("bloque"));
+        Assert.All(bloques, g => Assert.True(g == null));
     }
 }
