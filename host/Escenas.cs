@@ -84,7 +84,8 @@ public static class Escenas
             control.pedestrians[i].tag = "peaton";
         }
         Texto(control, "textoArriba", typeof(LinksGOTO));
-        Texto(control, "textoTutorial", typeof(LinksTutorial));
+        control.fondoTutorial = new GameObject("fondoTutorial", typeof(RectTransform));
+        Texto(control, "textoTutorial", typeof(LinksTutorial)).transform.SetParent(control.fondoTutorial.transform, false);
         Texto(control, "textoInfo", typeof(LinksInfoPost));
         Texto(control, "textoUrbepedia", typeof(LinksInfoPost));
         control.textoHistoricoAtras = new GameObject("textoHistoricoAtras", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(LinksInfoPost));
@@ -107,11 +108,12 @@ public static class Escenas
     }
 
     /// <summary>A HUD text of Control's that carries a link handler.</summary>
-    static void Texto(Control control, string campo, Type links)
+    static GameObject Texto(Control control, string campo, Type links)
     {
         var g = new GameObject(campo, typeof(RectTransform), typeof(TextMeshProUGUI), links);
         links.GetField("ControlSc").SetValue(g.GetComponent(links), control);
         typeof(Control).GetField(campo, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, g.GetComponent<TMP_Text>());
+        return g;
     }
 
     /// <summary>The key bindings panel, one button a key with its label.</summary>

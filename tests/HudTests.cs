@@ -189,9 +189,9 @@ public class HudTests
         Poner(m, "minimercado", 1);
         Assert.Contains("close the tutorial. | <link=0><u>«</u></link>  3/3  <link=1>", Linea("textoTutorial"));
         Partida.Orden("frames 61");
-        Assert.True(m.ControlSc.fondoTutorial.activeSelf);
+        Assert.Contains("3/3", Linea("textoTutorial"));
         Partida.Orden("call LinksTutorial OnPointerClick textoTutorial:1");
-        Assert.False(m.ControlSc.fondoTutorial.activeSelf);
+        Assert.Equal("", Linea("textoTutorial"));
         Partida.SinErrores();
     }
 
