@@ -60,8 +60,7 @@ public static class Programa
     }
 
     /// <summary>Calls a public method of a scene component, as a button, toggle, slider, dropdown or input field does.
-    /// The component is named by its type, Type@object for one object's, and #n for the n-th of them.
-    /// A method of several parameters takes the argument's words, one a parameter; optional ones left out keep their defaults.</summary>
+    /// The component is named by its type, Type@object for one object's, and #n for the n-th of them.</summary>
     public static void Llamar(string componente, string metodo, string argumento)
     {
         string[] n = componente.Split('#'), c = n[0].Split('@');
@@ -73,10 +72,11 @@ public static class Programa
         if (mb == null) throw new ArgumentException("no " + componente + " in the scene");
         if (Escenas.Botones.TryGetValue(c[0] + "." + metodo, out var boton) && !(boton(mb).activeInHierarchy && boton(mb).GetComponent<Selectable>().interactable))
             throw new InvalidOperationException("the button for " + metodo + " is not available");
+        string[] a = argumento == null ? new string[0] : argumento.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         MethodInfo[] ms = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name == metodo).ToArray();
-        string[] partes = argumento == null ? new string[0] : ms.Any(x => x.GetParameters().Length == 1) ? new[] { argumento } : argumento.Split(' ');
-        MethodInfo m = ms.First(x => x.GetParameters().Count(q => !q.IsOptional) <= partes.Length && partes.Length <= x.GetParameters().Length);
-        object[] args = m.GetParameters().Select((q, k) => k < partes.Length ? Valor(partes[k], q.ParameterType) : q.DefaultValue).ToArray();
+        MethodInfo m = ms.FirstOrDefault(x => x.GetParameters().Length == a.Length && a.Length != 1) ?? ms.First(x => x.GetParameters().Length == Math.Min(a.Length, 1));
+        if (m.GetParameters().Length == 1) a = new[] { argumento };
+        object[] args = m.GetParameters().Select((x, i) => Valor(a[i], x.ParameterType)).ToArray();
         try
         {
             object r = m.Invoke(mb, args);
