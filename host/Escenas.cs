@@ -46,9 +46,11 @@ public static class Escenas
         {
             m.sw = taller.GetComponent<SteamWorkshop>();
             m.menuses = new GameObject[3];
-            m.cadaPartida = Fila("cadaPartida", "cadaJuego", typeof(cadaJuegoScripto), 4, typeof(EventTrigger), typeof(Button));
+            m.cadaPartida = Fila("cadaPartida", "cadaJuego", typeof(cadaJuegoScripto), 4, typeof(EventTrigger));
+            m.cadaPartida.transform.GetChild(4).gameObject.AddComponent<Button>();
             m.cadaMod = Fila("cadaMod", "Untagged", typeof(modScripto), 1, typeof(Toggle), typeof(EventTrigger), typeof(Image), typeof(Image), typeof(Image), typeof(Image));
-            m.cadaCiudadR = Fila("cadaCiudadR", "Untagged", null, 9, typeof(Image), typeof(EventTrigger));
+            m.cadaCiudadR = Fila("cadaCiudadR", "Untagged", null, 9, typeof(Image));
+            m.cadaCiudadR.transform.GetChild(9).gameObject.AddComponent<EventTrigger>();
         }
         Teclas(null);
     }
