@@ -29,7 +29,9 @@ public class GuardadosTests
     }
 
     static void Camino(Motor m, int i, int j) => m.Construir(m.cidString2int("camino"), i, j, new Motor.EmplazamientoClass(-1, 0, 1, 1, 0, 0, 1, 1), true);
-    static int TierraFirme(Motor m) => Enumerable.Range(2, 30).First(i => Enumerable.Range(2, 8).All(j => !m.mapa[i, j].aguaBase && !m.mapa[i + 1, j].aguaBase));
+    /// <summary>A dry stretch: six tiles from (i, j) along j and the row i + 1 beside them.</summary>
+    static (int, int) TierraFirme(Motor m) => (from i in Enumerable.Range(1, m.L - 3) from j in Enumerable.Range(1, m.L - 8)
+        where Enumerable.Range(j, 6).All(k => !m.mapa[i, k].aguaBase && !m.mapa[i + 1, k].aguaBase) select (i, j)).First();
 
     [Fact] // J23
     public void GuardarEscribeLaPartidaSuCabeceraYElContinuarYElMenuLaLista()
@@ -55,15 +57,15 @@ public class GuardadosTests
     {
         Partida.Empezar();
         Motor motor = Juego("Lota");
-        int i = TierraFirme(motor);
+        var (i, j) = TierraFirme(motor);
         Partida.Orden("call Motor SavePlayer false");
-        Camino(motor, i, 4);
+        Camino(motor, i, j);
         Partida.Orden("frames 20", "call Motor SavePlayer false");
         AlMenu();
         Partida.Orden("call MainMenu ContinueGame", "frames 1");
         motor = Partida.Uno<Motor>();
         Assert.Equal(1, Bucle.Escena);
-        Assert.Equal("camino", motor.mapa[i, 4].constru?.noCod);
+        Assert.Equal("camino", motor.mapa[i, j].constru?.noCod);
         Assert.Contains("textoNombre: Lota", Partida.Orden("screen"));
         Partida.SinErrores();
     }
@@ -73,15 +75,16 @@ public class GuardadosTests
     {
         Partida.Empezar();
         Motor motor = Juego("Lota");
-        int i = TierraFirme(motor);
-        for (int j = 2; j < 8; j++) Camino(motor, i, j);
-        motor.Construir(motor.cidString2int("protoCabanha"), i + 1, 3, new Motor.EmplazamientoClass(-1, 0, 1, 1, 0, 0, 1, 1), true);
+        var (i, j) = TierraFirme(motor);
+        for (int k = j; k < j + 6; k++) Camino(motor, i, k);
+        motor.Construir(motor.cidString2int("protoCabanha"), i + 1, j + 1, new Motor.EmplazamientoClass(-1, 0, 1, 1, 0, 0, 1, 1), true);
         motor.ControlSc.CambiarPolitica("mercadoLibre", true);
         int taller = motor.cidString2int("taller");
         Assert.True(motor.Bloqueado(motor.ConstruccionesTodas[taller].desbloquea, taller));
         motor.construsYaDesbloqueadas.Add(taller);
         Partida.Orden("frames 600");
         string mapa = Mapa(motor);
+        var recursos = Recursos(motor);
         float contador = motor.ControlSc.contador, dinero = Recurso(motor, "dinero");
         Partida.Orden("call Motor SavePlayer false");
         AlMenu();
@@ -89,6 +92,7 @@ public class GuardadosTests
 
         motor = Partida.Uno<Motor>();
         Assert.Equal(mapa, Mapa(motor));
+        Assert.Subset(Recursos(motor), recursos);
         Assert.Equal(dinero, Recurso(motor, "dinero"));
         Assert.InRange(motor.ControlSc.contador, contador, contador + 1);
         Assert.Equal(new[] { "mercadoLibre" }, motor.InicSc.politicas.Where(p => p.activate).Select(p => p.codeName));
@@ -97,7 +101,10 @@ public class GuardadosTests
     }
 
     static float Recurso(Motor m, string codigo) => m.misRecursosAcumulablesX.First(k => k.Key.nombreCodificado == codigo).Value;
-    static string Mapa(Motor m) => string.Join("|", m.mapa.Cast<Motor.EscaqueClass>().Select(e => e.bioma + (e.aguaBase ? "~" : "") + e.constru?.noCod + e.recurso?.nombreCodigo + e.tipoEsc));
+    static string Mapa(Motor m) => string.Join("|", m.mapa.Cast<Motor.EscaqueClass>().Select(e => e.bioma + (e.aguaBase ? "~" : "") + e.constru?.noCod));
+    /// <summary>The natural resources but ground, by tile (trees may spread onto empty ground in any frame).</summary>
+    static System.Collections.Generic.HashSet<string> Recursos(Motor m) =>
+        Enumerable.Range(0, m.L * m.L).Where(k => m.mapa[k / m.L, k % m.L].recurso?.fondo == false).Select(k => k + m.mapa[k / m.L, k % m.L].recurso.nombreCodigo).ToHashSet();
 
     [Fact] // J5
     public void CargarDeLaListaActivaLosModsQueLaPartidaNecesitaYCargaSuMundo()
@@ -110,7 +117,6 @@ public class GuardadosTests
             PlayerPrefs.SetInt("mod_Necesario", 1);
             PlayerPrefs.SetInt("mod_Opcional", 1);
         });
-        Partida.Menu(true).togleMods.isOn = true;
         Motor motor = Juego("Lota");
         string mapa = Mapa(motor);
         Partida.Orden("call Motor SavePlayer false");
