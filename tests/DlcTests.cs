@@ -97,8 +97,9 @@ public class DlcTests
         Fila(m, "riel", i + 2, j, j + 6);
         for (int k = 3; k <= 5; k++) Poner(m, "riel", i + k, j + 6);
         if (otraEstacion) { Poner(m, "camino", i + 4, j + 8); Poner(m, "estacion", i + 4, j + 7); }
+        List<GameObject> antes = Trenes();
         Assert.True(m.PonerTren(m.cidString2int("tren"), i + 1, j));
-        Tren maquina = Trenes().Select(g => g.GetComponent<Tren>()).Single(t => t.esMaquina);
+        Tren maquina = Trenes().Except(antes).Select(g => g.GetComponent<Tren>()).Single(t => t.esMaquina);
         Assert.NotEmpty(maquina.misCarros);
         for (int k = 0; k < 1000 && m.trenesActivos > 0; k++)
         {
