@@ -49,10 +49,11 @@ public static class Escenas
             m.sw = taller.GetComponent<SteamWorkshop>();
             m.togleMods = togleMods;
             m.menuses = new GameObject[3];
-            m.cadaPartida = Fila("cadaPartida", "cadaJuego", typeof(cadaJuegoScripto), 4, typeof(EventTrigger), typeof(Button));
+            m.cadaPartida = Fila("cadaPartida", "cadaJuego", typeof(cadaJuegoScripto), 4, typeof(EventTrigger));
             m.cadaPartida.transform.GetChild(4).gameObject.AddComponent<Button>();
             m.cadaMod = Fila("cadaMod", "Untagged", typeof(modScripto), 1, typeof(Toggle), typeof(EventTrigger), typeof(Image), typeof(Image), typeof(Image), typeof(Image));
-            m.cadaCiudadR = Fila("cadaCiudadR", "Untagged", null, 9, typeof(Image), typeof(EventTrigger));
+            m.cadaCiudadR = Fila("cadaCiudadR", "Untagged", null, 9, typeof(Image));
+            m.cadaCiudadR.transform.GetChild(9).gameObject.AddComponent<EventTrigger>();
         }
         new GameObject("textoLinksProto", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(LinksProtoMenu))
             .GetComponent<TMP_Text>().text = "<link=\"1\">Discord</link> | <link=\"2\">Steam</link>";
@@ -95,9 +96,13 @@ public static class Escenas
         Cielo(motor);
         typeof(Control).GetField("letrero", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, Bucle.Prefab("letrero", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(MiraDeFrente)));
         Texto(control, "textoArriba", typeof(LinksGOTO));
-        Texto(control, "textoTutorial", typeof(LinksTutorial));
+        control.fondoTutorial = new GameObject("fondoTutorial", typeof(RectTransform));
+        Texto(control, "textoTutorial", typeof(LinksTutorial)).transform.SetParent(control.fondoTutorial.transform, false);
         Texto(control, "textoInfo", typeof(LinksInfoPost));
         Texto(control, "textoUrbepedia", typeof(LinksInfoPost));
+        control.textoHistoricoAtras = new GameObject("textoHistoricoAtras", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(LinksInfoPost));
+        control.textoHistoricoAtras.GetComponent<TMP_Text>().text = "<link=atras><u>«</u></link>";
+        control.textoHistoricoAtras.GetComponent<LinksInfoPost>().ControlSc = control;
         Teclas(control);
     }
 
@@ -147,11 +152,12 @@ public static class Escenas
     }
 
     /// <summary>A HUD text of Control's that carries a link handler.</summary>
-    static void Texto(Control control, string campo, Type links)
+    static GameObject Texto(Control control, string campo, Type links)
     {
         var g = new GameObject(campo, typeof(RectTransform), typeof(TextMeshProUGUI), links);
         links.GetField("ControlSc").SetValue(g.GetComponent(links), control);
         typeof(Control).GetField(campo, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, g.GetComponent<TMP_Text>());
+        return g;
     }
 
     /// <summary>The key bindings panel, one button a key with its label.</summary>
