@@ -16,10 +16,14 @@ public class DiaNocheTests
     {
         Partida.Empezar();
         Motor m = Partida.NuevoJuego(0);
-        var (i, j) = (from a in Enumerable.Range(5, m.L - 10) from b in Enumerable.Range(5, m.L - 10)
-                      where m.mapa[a, b].tipoEsc == Motor.TipoEscaque.nada && !m.mapa[a, b].aguaBase select (a, b)).First();
-        m.Construir(m.cidString2int("villa"), i, j, m.cid2figura("villa", i, j), false, true);
-        Renderer luz = m.mapa[i, j].Objeto.transform.Cast<Transform>().First(t => t.tag == "luces").GetComponent<MeshRenderer>();
+        Renderer luz = null; // una casa cuyo modelo tiene ventanas con luz
+        foreach (var (i, j) in from a in Enumerable.Range(5, m.L - 10) from b in Enumerable.Range(5, m.L - 10)
+                               where m.mapa[a, b].tipoEsc == Motor.TipoEscaque.nada && !m.mapa[a, b].aguaBase select (a, b))
+        {
+            m.Construir(m.cidString2int("villa"), i, j, m.cid2figura("villa", i, j), false, true);
+            luz = m.mapa[i, j].Objeto.transform.Cast<Transform>().FirstOrDefault(t => t.tag == "luces")?.GetComponent<MeshRenderer>();
+            if (luz != null) break;
+        }
         Color dia = m.DirectionalLight.color;
         Assert.False(luz.enabled);
 

@@ -24,6 +24,7 @@ public static class Partida
         Environment.SetEnvironmentVariable("ASSETS_PATH", assets);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(dir, "datos"));
         Bucle.Reiniciar();
+        UnityEngine.Random.InitState(7);
         DatosEternos.Instance = null;
         GameManager.GM = null;
         AchievementSystem.CurrentPlatform = StorePlatform.NONE;
