@@ -691,7 +691,7 @@ public partial class Motor : MonoBehaviour
             jESC = UnityEngine.Random.Range(2, L - 5);
             cont = 0;
             bool pase = true; 
-            while (!TengoEspacioYBioma(iESC, jESC, 40, 3))
+            while (!TengoEspacioYBioma(iESC, jESC, 40, 3, true))
             {
                 iESC = UnityEngine.Random.Range(2, L - 2);
                 jESC = UnityEngine.Random.Range(2, L - 2);

@@ -32,4 +32,20 @@ public class JuegoTests
         Assert.Contains(escaques, e => e.aguaBase);
         Partida.SinErrores();
     }
+
+    [Fact] // J17: the ruins map gets its ruins and its nuclear plant, never set over a ruin (seed 46 once did)
+    public void ElMapaDeRuinasTieneSuCentralEnteraYSusRuinas()
+    {
+        Partida.Empezar();
+        PlayerPrefs.SetInt("Victoria_3_" + Partida.Menu(true).PathsBioma(3)[0].nombreCodigo, 1);
+        Partida.Orden("call MainMenu MudarTaille 40");
+        Random.InitState(46);
+        Motor motor = Partida.NuevoJuego(4);
+        Bucle.Cuadros(3);
+        var escaques = motor.mapa.Cast<Motor.EscaqueClass>().ToList();
+        Assert.Contains(escaques, e => e.constru?.noCod == "nuclearAbandonada");
+        Assert.Contains(escaques, e => e.recurso?.nombreCodigo == "radioactividad");
+        Assert.Contains(escaques, e => e.constru?.noCod == "caminoAbandonado");
+        Partida.SinErrores();
+    }
 }
