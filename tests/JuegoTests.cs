@@ -18,18 +18,25 @@ public class JuegoTests
         Partida.SinErrores();
     }
 
-    [Theory] // J17
-    [InlineData(0, 1, 9)]
-    [InlineData(2, 1, 8)]
-    public void ElMundoNuevoTieneLosBiomasDeSuTipo(int bioma, int desde, int hasta)
+    [Theory] // J17, for each map type: tiles of its biomes only, each with its object, and the month ticking
+    [InlineData(0, "1-9")]
+    [InlineData(1, "1 20-23")]
+    [InlineData(2, "1-8")]
+    [InlineData(3, "3 31-33")]
+    [InlineData(4, "40-47")]
+    [InlineData(5, "5-7 51-57")]
+    [InlineData(6, "3 8 9 61")]
+    public void ElMundoNuevoTieneLosBiomasDeSuTipo(int bioma, string biomas)
     {
-        Partida.Empezar();
-        PlayerPrefs.SetInt("Victoria_0_" + Partida.Menu(true).PathsBioma(0)[0].nombreCodigo, 1);
+        Partida.Empezar(() => Steamworks.SteamApps.ComprarDlcDePrueba(new Steamworks.AppId_t(2215480U)));
+        for (int b = 0; b < 4; b++) PlayerPrefs.SetInt("Victoria_" + b + "_" + Partida.Menu(true).PathsBioma(b)[0].nombreCodigo, 1);
+        Partida.Orden("call MainMenu MudarTaille 40");
         Motor motor = Partida.NuevoJuego(bioma);
+        var permitidos = biomas.Split(' ').Select(r => r.Split('-').Select(int.Parse).ToArray()).SelectMany(r => Enumerable.Range(r[0], r[^1] - r[0] + 1)).ToList();
         var escaques = motor.mapa.Cast<Motor.EscaqueClass>().ToList();
-        Assert.All(escaques, e => Assert.InRange(e.bioma, desde, hasta));
+        Assert.All(escaques, e => Assert.Contains(e.bioma, permitidos));
         Assert.All(escaques, e => Assert.NotNull(e.Objeto));
-        Assert.Contains(escaques, e => e.aguaBase);
+        Assert.True(motor.ControlSc.contador > 0);
         Partida.SinErrores();
     }
 
