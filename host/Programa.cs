@@ -154,8 +154,7 @@ public static class Programa
         TMP_Text t => t.text,
         InputField i => i.text,
         TMP_InputField i => i.text,
-        Dropdown d => d.options.Count > d.value && d.value >= 0 ? d.options[d.value].text : null,
-        TMP_Dropdown d => d.options.Count > d.value && d.value >= 0 ? d.options[d.value].text : null,
+        Desplegable d => d.options.Count > d.value && d.value >= 0 ? d.options[d.value].text : null,
         _ => null
     };
 }

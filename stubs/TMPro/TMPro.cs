@@ -47,15 +47,7 @@ namespace TMPro
 
     public class TMP_InputField : Selectable { public string text = ""; }
 
-    public class TMP_Dropdown : Selectable
-    {
-        public class OptionData { public string text; }
-        public List<OptionData> options = new List<OptionData>();
-        int valor;
-        public int value { get => valor; set => valor = options.Count > 0 ? Mathf.Clamp(value, 0, options.Count - 1) : value; }
-        public void AddOptions(List<string> textos) { foreach (string t in textos) options.Add(new OptionData { text = t }); }
-        public void ClearOptions() { options.Clear(); valor = 0; }
-    }
+    public class TMP_Dropdown : Desplegable { }
 
     public class TMP_TextUtilities
     {

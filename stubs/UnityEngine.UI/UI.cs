@@ -15,16 +15,18 @@ namespace UnityEngine.UI
     public class Slider : Selectable { public float value; }
     public class InputField : Selectable { public string text = ""; }
 
-    public class Dropdown : Selectable
+    /// <summary>What Unity UI's and TextMesh Pro's dropdowns share: options and a value kept within them.</summary>
+    public abstract class Desplegable : Selectable
     {
         public class OptionData { public string text; }
         public List<OptionData> options = new List<OptionData>();
         int valor;
-        /// <summary>Kept within the options, as Unity's dropdown keeps it.</summary>
         public int value { get => valor; set => valor = options.Count > 0 ? Mathf.Clamp(value, 0, options.Count - 1) : value; }
         public void AddOptions(List<string> textos) { foreach (string t in textos) options.Add(new OptionData { text = t }); }
         public void ClearOptions() { options.Clear(); valor = 0; }
     }
+
+    public class Dropdown : Desplegable { }
 }
 
 namespace UnityEngine.Events

@@ -191,20 +191,11 @@ namespace UnityEngine
 
     public class ColorUtility
     {
-        // "#RRGGBB", "#RRGGBBAA", "#RGB" or a few colour names, as Unity reads them.
+        // "#RRGGBB", "#RRGGBBAA", "#RGB" or "#RGBA", as Unity reads them.
         public static bool TryParseHtmlString(string s, out Color color)
         {
             color = new Color(0, 0, 0, 0);
-            if (string.IsNullOrEmpty(s)) return false;
-            switch (s.ToLowerInvariant())
-            {
-                case "red": color = new Color(1, 0, 0); return true;
-                case "green": color = new Color(0, 1, 0); return true;
-                case "blue": color = new Color(0, 0, 1); return true;
-                case "white": color = Color.white; return true;
-                case "black": color = Color.black; return true;
-            }
-            if (s[0] != '#') return false;
+            if (string.IsNullOrEmpty(s) || s[0] != '#') return false;
             string h = s.Substring(1);
             if (h.Length == 3 || h.Length == 4) h = string.Concat(System.Linq.Enumerable.Select(h, c => new string(c, 2)));
             if ((h.Length != 6 && h.Length != 8) || !uint.TryParse(h, System.Globalization.NumberStyles.HexNumber, null, out uint v)) return false;
