@@ -55,9 +55,42 @@ public static class Escenas
             m.cadaCiudadR = Fila("cadaCiudadR", "Untagged", null, 9, typeof(Image));
             m.cadaCiudadR.transform.GetChild(9).gameObject.AddComponent<EventTrigger>();
         }
+        Widgets(importante, cargo, "nombreCiudad:CambiarNombreCiudad", "conTren:MudarTren", "conTutorialTren:MudarTutorialTren");
+        Widgets(cargo, importante, "windowed:PlayWindowed", "cliped:Cliped", "colorFog:FogColor", "shadows:Calidad", "fog:Fog",
+            "alertas:SetAlertas", "fov:Fov", "fogDensity:FogDensidad", "fovDistance:FovDistance", "fovApertura:FovApertura",
+            "fovLenght:FovLenght", "autos:SetAutos", "peatones:SetPeatones", "fpslimiter:FPSLimiter", "sync:VSync",
+            "fijarColor:FijarColor", "mueveBordes:MoverBordes", "mueveAlreves:MoverAlreves", "turk:MoverTurk", "turkCamino:MoverTurkCamino");
+        cargo.turk.gameObject.AddComponent<EventTrigger>(); // MainMenu puts its tooltips on these two
+        cargo.turkCamino.gameObject.AddComponent<EventTrigger>();
+        SteamWorkshop sw = taller.GetComponent<SteamWorkshop>();
+        sw.mensajeExito = new GameObject("mensajeExito", typeof(RectTransform));
+        sw.mensajeError = new GameObject("mensajeError", typeof(RectTransform));
+        new GameObject("textoError", typeof(RectTransform), typeof(TextMeshProUGUI)).transform.SetParent(sw.mensajeError.transform, false);
+        sw.mensajeExito.SetActive(false);
+        sw.mensajeError.SetActive(false);
         new GameObject("textoLinksProto", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(LinksProtoMenu))
             .GetComponent<TMP_Text>().text = "<link=\"1\">Discord</link> | <link=\"2\">Steam</link>";
         Teclas(null);
+    }
+
+    /// <summary>The widgets the scene wires to a handler of this MainMenu ("field:Handler" each), called when their value
+    /// changes; both MainMenus hold them.</summary>
+    static void Widgets(MainMenu duenio, MainMenu otro, params string[] pares)
+    {
+        foreach (string par in pares)
+        {
+            string[] p = par.Split(':');
+            FieldInfo campo = typeof(MainMenu).GetField(p[0]);
+            MethodInfo manejador = typeof(MainMenu).GetMethod(p[1]);
+            Type tipo = campo.FieldType == typeof(GameObject) ? typeof(Toggle) : campo.FieldType;
+            Component w = new GameObject(p[0], typeof(RectTransform), tipo).GetComponent(tipo);
+            object evento = tipo.GetField("onValueChanged").GetValue(w);
+            Type accion = typeof(UnityEngine.Events.UnityAction<>).MakeGenericType(manejador.GetParameters()[0].ParameterType);
+            evento.GetType().GetMethod("AddListener").Invoke(evento, new object[] { Delegate.CreateDelegate(accion, duenio, manejador) });
+            object valor = campo.FieldType == typeof(GameObject) ? w.gameObject : w;
+            campo.SetValue(duenio, valor);
+            campo.SetValue(otro, valor);
+        }
     }
 
     /// <summary>Scene 1, the game.</summary>

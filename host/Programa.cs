@@ -48,8 +48,12 @@ public static class Programa
                 case "build":
                     return Construir(p[1], int.Parse(p[2]), int.Parse(p[3]));
                 case "bulldoze":
-                    UnityEngine.Object.FindObjectOfType<Motor>().Destruir(int.Parse(p[1]), int.Parse(p[2]), true, conBoton: true);
+                    Apuntar(int.Parse(p[1]), int.Parse(p[2])).Destruir(int.Parse(p[1]), int.Parse(p[2]), true, conBoton: true);
                     return "";
+                case "objects":
+                    return Objetos(p[1]);
+                case "hover":
+                    return Encima(p[1]);
                 case "screen":
                     return Pantalla();
                 case "quit":
@@ -77,10 +81,17 @@ public static class Programa
         if (mb == null) throw new ArgumentException("no " + componente + " in the scene");
         if (Escenas.Botones.TryGetValue(c[0] + "." + metodo, out var boton) && !(boton(mb).activeInHierarchy && boton(mb).GetComponent<Selectable>().interactable))
             throw new InvalidOperationException("the button for " + metodo + " is not available");
+        Action cambio = Widget(mb.GetType(), metodo, argumento);
+        if (cambio != null)
+        {
+            try { cambio(); } catch (Exception ex) { Debug.LogException(ex); }
+            return;
+        }
         string[] a = argumento == null ? new string[0] : argumento.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         MethodInfo[] ms = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(x => x.Name == metodo).ToArray();
-        MethodInfo m = ms.FirstOrDefault(x => x.GetParameters().Length == a.Length && a.Length != 1) ?? ms.First(x => x.GetParameters().Length == Math.Min(a.Length, 1));
-        if (m.GetParameters().Length == 1) a = new[] { argumento };
+        MethodInfo m = ms.FirstOrDefault(x => x.GetParameters().Length == a.Length && a.Length != 1)
+            ?? ms.First(x => x.GetParameters().Length == 1 && (a.Length > 0 || x.GetParameters()[0].ParameterType == typeof(string)));
+        if (m.GetParameters().Length == 1) a = new[] { argumento ?? "" };
         object[] args = m.GetParameters().Select((x, i) => Valor(a[i], x.ParameterType)).ToArray();
         try
         {
@@ -90,10 +101,43 @@ public static class Programa
         catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
     }
 
+    /// <summary>A handler that the scene wires to a widget is called as the player's change of that widget calls it:
+    /// the change that gives the widget the value, or null where no widget calls it.</summary>
+    static Action Widget(Type tipo, string metodo, string argumento)
+    {
+        foreach (Selectable w in Bucle.Vivos().SelectMany(g => g.GetComponents<Selectable>()))
+            switch (w)
+            {
+                case Toggle t when t.onValueChanged.Llama(tipo, metodo):
+                    bool b = bool.Parse(argumento);
+                    return () => t.isOn = b;
+                case Slider s when s.onValueChanged.Llama(tipo, metodo):
+                    float f = (float)Valor(argumento, typeof(float));
+                    return () => s.value = f;
+                case Desplegable d when d.onValueChanged.Llama(tipo, metodo):
+                    int n = int.Parse(argumento);
+                    return () => d.value = n;
+                case InputField i when i.onValueChanged.Llama(tipo, metodo):
+                    return () => i.text = argumento ?? "";
+                case TMP_InputField i when i.onValueChanged.Llama(tipo, metodo):
+                    return () => i.text = argumento ?? "";
+            }
+        return null;
+    }
+
+    /// <summary>The player's pointer on tile (i, j): Control's pointed tile.</summary>
+    static Motor Apuntar(int i, int j)
+    {
+        Motor m = UnityEngine.Object.FindObjectOfType<Motor>();
+        m.ControlSc.xInforma = i;
+        m.ControlSc.yInforma = j;
+        return m;
+    }
+
     /// <summary>The player's click on tile (i, j) with this building chosen: its figure there, Motor's checks in their order, then Construir.</summary>
     static string Construir(string codigo, int i, int j)
     {
-        Motor m = UnityEngine.Object.FindObjectOfType<Motor>();
+        Motor m = Apuntar(i, j);
         int cid = m.cidString2int(codigo);
         Motor.EmplazamientoClass figura;
         if (m.caminos2figura.ContainsKey(codigo))
@@ -125,8 +169,34 @@ public static class Programa
         throw new ArgumentException("cannot pass " + t.Name);
     }
 
-    static GameObject Objeto(string nombre) =>
-        Bucle.Vivos().FirstOrDefault(g => g.name == nombre) ?? throw new ArgumentException("no object " + nombre);
+    /// <summary>The live object of this name, name#n for the n-th of them.</summary>
+    static GameObject Objeto(string nombre)
+    {
+        string[] n = nombre.Split('#');
+        return Bucle.Vivos().Where(g => g.name == n[0]).ElementAtOrDefault(n.Length > 1 ? int.Parse(n[1]) : 0) ?? throw new ArgumentException("no object " + nombre);
+    }
+
+    /// <summary>Each live object carrying a component of this type (or of a type derived from it): name, position, shown or not.</summary>
+    static string Objetos(string tipo)
+    {
+        var s = new System.Text.StringBuilder();
+        foreach (GameObject g in Bucle.Vivos())
+            if (g.GetComponents<Component>().Any(c => Es(c.GetType(), tipo)))
+                s.Append(g.name).Append(' ').Append(g.transform.position).Append(g.activeInHierarchy ? " shown\n" : " hidden\n");
+        return s.ToString();
+    }
+
+    static bool Es(Type t, string nombre) => t != null && (t.Name == nombre || Es(t.BaseType, nombre));
+
+    /// <summary>What pointing at an object shows: its tooltip's header and content, and what its pointer-enter entries do.</summary>
+    static string Encima(string nombre)
+    {
+        GameObject g = Objeto(nombre);
+        foreach (EventTrigger.Entry e in g.GetComponent<EventTrigger>()?.triggers ?? new List<EventTrigger.Entry>())
+            if (e.eventID == EventTriggerType.PointerEnter) e.callback.Invoke(new PointerEventData());
+        TooltipTrigger t = g.GetComponent<TooltipTrigger>();
+        return t == null ? "" : "header: " + t.header + "\ncontent: " + (t.content ?? "").Replace("\n", " | ") + "\n";
+    }
 
     /// <summary>A click on the link with this ID, in a text of the object named "object:linkID".</summary>
     static PointerEventData Clic(string s)

@@ -39,7 +39,7 @@ public class AjustesTests
             Ajuste("VSync false"), Ajuste("FPSLimiter 2"));
         Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
         Motor motor = Partida.NuevoJuego(0);
-        Partida.Orden("frames 60");
+        Partida.Orden("frames 60", "call Motor FogColor"); // an emptied colour field changes nothing
         Assert.Equal(300, Camera.main.farClipPlane);
         Assert.Equal(0.02f, RenderSettings.fogDensity);
         ColorUtility.TryParseHtmlString("#AABBCC", out Color color);
@@ -93,7 +93,8 @@ public class AjustesTests
         Assert.True(m.fpslimiter.interactable);
         Assert.Equal(0, PlayerPrefs.GetInt("configuracion_autos", 1));
 
-        Partida.Orden(Ajuste("FijarColor true"), Ajuste("FogColor 123456"), Ajuste("RestablecerConfiguracion"));
+        Partida.Orden(Ajuste("PlayWindowed true"), Ajuste("FijarColor true"), Ajuste("FogColor 123456"), Ajuste("RestablecerConfiguracion"));
+        Assert.Equal((FullScreenMode.FullScreenWindow, 1), (Screen.fullScreenMode, QualitySettings.vSyncCount));
         Assert.True(m.shadows.isOn && m.autos.isOn && m.peatones.isOn && m.sync.isOn);
         Assert.Equal(1000, m.cliped.value);
         Assert.Equal(6, m.fpslimiter.value);

@@ -119,10 +119,11 @@ public class DlcTests
     public void SinElDlc2NoHayTrenes(bool compra)
     {
         Partida.Empezar(() => { if (compra) SteamApps.ComprarDlcDePrueba(new AppId_t(DLC_2)); });
-        Partida.Orden("call MainMenu MudarRecursosInciales 4", "call MainMenu MudarTren true");
+        Partida.Orden("call MainMenu MudarRecursosInciales 4", "call MainMenu MudarTutorialTren true"); // it ticks the trains box
         Assert.Equal(compra, Partida.Menu(true).pley.gameObject.activeSelf);
         Assert.Equal(!compra, Partida.Menu(true).botonDLC2.activeSelf);
         Partida.Orden("call MainMenu MudarTren false");
+        Assert.False(DatosEternos.Instance.conTutorialTrenes);
         Motor m = Partida.NuevoJuego(0);
         foreach (string cod in new[] { "estacion", "riel" })
             Assert.Equal(!compra, m.Bloqueado(m.cidString2Constru(cod).desbloquea, m.cidString2int(cod)));

@@ -18,6 +18,7 @@ public class MenuTests
         Assert.Equal(11, Partida.Menu(false).nombresIdiomasLista.Count);
         Assert.Contains(Bucle.Vivos(), g => g.GetComponent<modScripto>()?.cual == "MiMod");
         Assert.Contains("dificultadObj: 100%", Partida.Orden("screen"));
+        Assert.Contains("estrellaTooltip_0: The camera moves like in classic city builders.", Partida.Orden("hover turk", "screen"));
         Partida.SinErrores();
     }
 
@@ -25,12 +26,15 @@ public class MenuTests
     public void UnJuegoNuevoLlevaLoElegidoAlMapa()
     {
         Partida.Empezar();
-        Partida.Orden("call MainMenu CambiarNombreCiudad Atacama", "call MainMenu MudarTaille 40");
+        Partida.Orden("call MainMenu NuevoNombre", "call MainMenu CambiarNombreCiudad"); // an emptied name field
+        Assert.Equal("Nameless", DatosEternos.Instance.nombreCiudad);
+        Partida.Orden("call MainMenu NuevoNombre", "call MainMenu MudarTaille 40");
+        string nombre = Partida.Menu(true).nombreCiudad.text;
         Motor motor = Partida.NuevoJuego(0);
         Assert.Equal(0, DatosEternos.Instance.biomaElecto);
         Assert.Equal(40, motor.L);
         Assert.Equal(40 * 40, motor.mapa.Length);
-        Assert.Contains("textoNombre: Atacama", Partida.Orden("screen"));
+        Assert.Contains("textoNombre: " + nombre, Partida.Orden("screen"));
         Partida.SinErrores();
     }
 

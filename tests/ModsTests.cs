@@ -119,6 +119,7 @@ public class ModsTests
     {
         string dir = null;
         Partida.Empezar(() => dir = Mod("Parque", new[] { "parque" }, "description.txt", "A park", "preview.png", "p"));
+        Assert.False(Partida.Uno<SteamWorkshop>().mensajeExito.activeSelf);
         string taller = Subir(dir);
         Assert.Equal("Parque", File.ReadAllText(Path.Combine(dir, "title.txt")));
         var item = Assert.Single(Partida.Uno<SteamWorkshopDownload>().modNombreID);

@@ -127,6 +127,7 @@ public class SimulacionTests
         for (int k = 0; k < 5; k++) m.ActualizaConstruccion(0, 10, 21);
         Assert.Equal(-5, m.mapa[10, 21].miPaciencia);
         Assert.True(m.TieneAlerta(10, 21));
+        Assert.Matches(@"^alerta\(Clone\) \(40\.00, [\d.]+, 84\.00\) shown$", Partida.Orden("objects MiraDeFrente").Trim());
         for (int k = 0; k < 6; k++) m.ActualizaConstruccion(0, 10, 21);
         Assert.Equal("abandonado", m.mapa[10, 21].constru.noCod);
         Partida.Orden("frames 1");
@@ -173,11 +174,13 @@ public class SimulacionTests
         Assert.Contains("Population: 12", pantalla);
         Assert.Contains("Well-being: 1", pantalla);
         Assert.DoesNotContain("Pollution", pantalla);
-        TooltipTrigger comida = m.ControlSc.listaCadaRecursoSlike[0].GetComponent<TooltipTrigger>();
-        Assert.Contains("3:      Farm", comida.content);
-        Assert.Contains("-3</color>:      Cabin", comida.content);
-        Assert.Equal("Population", m.ControlSc.listaCadaVGSlike[0].GetComponent<TooltipTrigger>().header);
-        Assert.Contains("12:      Cabin", m.ControlSc.listaCadaVGSlike[0].GetComponent<TooltipTrigger>().content);
+        var cajitas = Bucle.Vivos().Where(g => g.name == "cajita(Clone)").ToList();
+        string comida = Partida.Orden("hover cajita(Clone)#" + cajitas.IndexOf(m.ControlSc.listaCadaRecursoSlike[0]));
+        Assert.Contains("3:      Farm", comida);
+        Assert.Contains("-3</color>:      Cabin", comida);
+        string poblacion = Partida.Orden("hover cajita(Clone)#" + cajitas.IndexOf(m.ControlSc.listaCadaVGSlike[0]));
+        Assert.StartsWith("header: Population\n", poblacion);
+        Assert.Contains("12:      Cabin", poblacion);
         Partida.SinErrores();
     }
 
@@ -215,7 +218,7 @@ public class SimulacionTests
         Assert.Equal(3, m.cidString2Constru("camino").nHay);
         m.ActualizaConstruccion(0, 12, 20);
         Assert.Equal(3, Tasa(m, "comida"));
-        Partida.Orden("bulldoze 12 20");
+        Partida.Orden("call Control TextoInformativoYeyuna 5 5 false -1 false", "bulldoze 12 20"); // the click points at its tile
         Assert.Equal(Motor.TipoEscaque.nada, m.mapa[12, 20].tipoEsc);
         Assert.Equal(0, m.cidString2Constru("campo").nHay);
         Assert.Equal(0, Tasa(m, "comida"));

@@ -45,7 +45,12 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text { }
 
-    public class TMP_InputField : Selectable { public string text = ""; }
+    public class TMP_InputField : Selectable
+    {
+        string texto = "";
+        public UnityEngine.Events.UnityEvent<string> onValueChanged = new UnityEngine.Events.UnityEvent<string>();
+        public string text { get => texto; set => Cambiar(ref texto, value, onValueChanged); }
+    }
 
     public class TMP_Dropdown : Desplegable { }
 
