@@ -18,24 +18,30 @@ public class JuegoTests
         Partida.SinErrores();
     }
 
-    [Theory] // J17, for each map type: tiles of its biomes only, each with its object, and the month ticking
-    [InlineData(0, "1-9")]
-    [InlineData(1, "1 20-23")]
-    [InlineData(2, "1-8")]
-    [InlineData(3, "3 31-33")]
-    [InlineData(4, "40-47")]
-    [InlineData(5, "5-7 51-57")]
-    [InlineData(6, "3 8 9 61")]
-    public void ElMundoNuevoTieneLosBiomasDeSuTipo(int bioma, string biomas)
+    [Theory] // J17, for each map type: tiles of its biomes only, each with its object, the menu's sea and river, and the month ticking
+    [InlineData(0, "1-9", 1, 0)]
+    [InlineData(1, "1 20-23", 0, 2)]
+    [InlineData(2, "1-8", 4, 0)] // the archipelago: the only sea and river its menu leaves
+    [InlineData(3, "3 31-33", 0, 1)]
+    [InlineData(4, "40-47", 1, 2)]
+    [InlineData(5, "5-7 51-57", 0, 3)]
+    [InlineData(6, "3 8 9 61", 1, 0)]
+    public void ElMundoNuevoTieneLosBiomasYElAguaDeSuTipo(int bioma, string biomas, int mar, int rio)
     {
         Partida.Empezar(() => Steamworks.SteamApps.ComprarDlcDePrueba(new Steamworks.AppId_t(2215480U)));
         for (int b = 0; b < 4; b++) PlayerPrefs.SetInt("Victoria_" + b + "_" + Partida.Menu(true).PathsBioma(b)[0].nombreCodigo, 1);
         Partida.Orden("call MainMenu MudarTaille 40");
-        Motor motor = Partida.NuevoJuego(bioma);
+        Motor motor = Partida.NuevoJuego(bioma, "call MainMenu MudarMar " + mar, "call MainMenu MudarRio " + rio);
         var permitidos = biomas.Split(' ').Select(r => r.Split('-').Select(int.Parse).ToArray()).SelectMany(r => Enumerable.Range(r[0], r[^1] - r[0] + 1)).ToList();
         var escaques = motor.mapa.Cast<Motor.EscaqueClass>().ToList();
         Assert.All(escaques, e => Assert.Contains(e.bioma, permitidos));
         Assert.All(escaques, e => Assert.NotNull(e.Objeto));
+        // water tiles in each row i: the coast (sea 1) fills the first rows, and without a river leaves the inland dry;
+        // a river without sea crosses every row and fills none
+        var agua = Enumerable.Range(0, motor.L).Select(i => Enumerable.Range(0, motor.L).Count(j => motor.mapa[i, j].aguaBase)).ToList();
+        if (mar == 1) Assert.Equal(motor.L, agua[0]);
+        if (mar == 1 && rio == 0) Assert.All(agua.Skip(motor.L / 4), n => Assert.Equal(0, n));
+        if (mar == 0) Assert.All(agua, n => Assert.InRange(n, 1, motor.L - 1));
         Assert.True(motor.ControlSc.contador > 0);
         Partida.SinErrores();
     }

@@ -45,10 +45,12 @@ public static class Partida
         return r;
     }
 
-    /// <summary>A new game of this map type started from the menu, run until its first month has ticked.</summary>
-    public static Motor NuevoJuego(int bioma)
+    /// <summary>A new game of this map type started from the menu (after these menu lines), run until its first month has ticked.</summary>
+    public static Motor NuevoJuego(int bioma, params string[] menu)
     {
-        Orden("call MainMenu MudarBioma " + bioma, "call MainMenu ValidarBiomas " + bioma, "call MainMenu PlayGame", "frames 2");
+        Orden("call MainMenu MudarBioma " + bioma, "call MainMenu ValidarBiomas " + bioma);
+        Orden(menu);
+        Orden("call MainMenu PlayGame", "frames 2");
         Assert.Equal(1, Bucle.Escena);
         return UnityEngine.Object.FindObjectOfType<Motor>();
     }
