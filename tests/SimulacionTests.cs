@@ -189,11 +189,19 @@ public class SimulacionTests
         Assert.Equal("", Hacer("feria", 13, 21));
         for (int i = 12; i <= 15; i++) for (int j = 17; j <= 19; j++) Partida.Orden("bulldoze " + i + " " + j);
         Assert.Equal("", Hacer("taller", 13, 18));
+        // west of the road: two houses (density 8, happiness 2) by a mini-market, too far from the street market to become apartments
+        for (int i = 4; i <= 9; i++) Assert.Equal("", Hacer("camino", i, 20));
+        Assert.Equal("", Hacer("minimercado", 4, 21));
+        Assert.Equal("", Hacer("villa", 5, 21));
+        Assert.Equal("", Hacer("villa", 6, 21));
         Partida.Orden("frames 101");
-        // (3 cabins x density 4 x happiness 1) / 12 + street market 2 per thousand of at least 100 + free market policy 1
-        Assert.Equal(4, m.ControlSc.MiVG("bienestar"));
+        // (3 cabins x density 4 x happiness 1 + 2 houses x 8 x 2) / 28 = 1.6 + street market 2 per thousand of at least 100 + free market policy 1
+        Assert.Equal(4.6f, m.ControlSc.MiVG("bienestar"), 3);
         Assert.Equal(5, m.ControlSc.MiVG("contaminacion"));
-        Assert.Contains("Pollution: 5", Partida.Orden("screen"));
+        string pantalla = Partida.Orden("screen");
+        Assert.Contains("Population: 28", pantalla);
+        Assert.Contains("Well-being: 4.6", pantalla);
+        Assert.Contains("Pollution: 5", pantalla);
         string bienestar = m.ControlSc.listaCadaVGSlike[1].GetComponent<TooltipTrigger>().content;
         Assert.Contains("Street market (x1) (+2 per thousand)", bienestar);
         Assert.Contains("policies", bienestar);
