@@ -190,11 +190,26 @@ public class AjustesTests
         Assert.Equal((KeyCode.UpArrow, KeyCode.S), (GameManager.GM.forward, GameManager.GM.backward));
         Assert.Equal("UpArrow", PlayerPrefs.GetString("forwardKey"));
         Assert.Contains("ForwardKeyTexto: UpArrow", Partida.Orden("screen"));
+        Partida.Orden("call MenuScript SendText sobreconstruTexto", "call MenuScript StartAssignment sobreconstru", "frames 1",
+            "key down RightShift", "frames 2", "key up RightShift");
+        Assert.Equal("RightShift", PlayerPrefs.GetString("sobreconstruKey"));
 
-        Partida.NuevoJuego(0);
+        Motor motor = Partida.NuevoJuego(0);
         Assert.Contains("ForwardKeyTexto: UpArrow", Partida.Orden("screen"));
         Partida.Orden("call MenuScript SendText houseTexto", "call MenuScript StartAssignment house", "key down Home", "frames 2");
         Assert.Contains(Bucle.Vivos(), g => g.GetComponent<TooltipTrigger>()?.header == "Housing [Home]");
+
+        // building over a road and over a tree takes the build-over key: the rebound one, no longer Left Alt
+        var arboles = (from i in Enumerable.Range(0, motor.L) from j in Enumerable.Range(0, motor.L)
+                       where motor.mapa[i, j].recurso?.nombreCodigo == "arbol" select (i, j)).Take(2).ToList();
+        Assert.Equal("", Partida.Orden("build camino " + arboles[0].i + " " + arboles[0].j));
+        foreach (var (i, j) in arboles)
+        {
+            Func<string, string> sobre = tecla => Partida.Orden("key down " + tecla, "build protoCabanha " + i + " " + j, "key up " + tecla);
+            Assert.Equal("cannot build protoCabanha: no room\n", sobre("LeftAlt"));
+            Assert.Equal("", sobre("RightShift"));
+            Assert.Equal("protoCabanha", motor.mapa[i, j].constru.noCod);
+        }
         Partida.SinErrores();
     }
 
