@@ -398,6 +398,7 @@ public class MainMenu : MonoBehaviour
         PlayerPrefs.DeleteKey("configuracion_preset");
 
         DejaSegunConfiguracion();
+        CambiarCalidadPreset(2);//medio
     }
 
     public void ContinueGame()
@@ -425,7 +426,7 @@ public class MainMenu : MonoBehaviour
     public void LimpiaMods()
     {
         print("anc");
-        foreach (string mpd in DatosEternos.Instance.modsActivados)
+        foreach (string mpd in DatosEternos.Instance.modsActivados.ToList())
         {
             System.IO.DirectoryInfo dirEspfab = new DirectoryInfo(Application.streamingAssetsPath);
             print(dirEspfab + "/" + mpd);
@@ -433,6 +434,7 @@ public class MainMenu : MonoBehaviour
             {
                 print("Eliminado");
                 PlayerPrefs.SetInt("mod_" + mpd, 0);
+                DatosEternos.Instance.modsActivados.Remove(mpd);
             }
         }
     }
@@ -946,7 +948,7 @@ public class MainMenu : MonoBehaviour
         if (!DatosEternos.Instance.DLC_2 & con) {
             pley.gameObject.SetActive(false); botonDLC2.gameObject.SetActive(true);
         }
-        else { pley.gameObject.SetActive(true); botonDLC2.gameObject.SetActive(false); }
+        else { pley.gameObject.SetActive(!botonDLC.activeSelf); botonDLC2.gameObject.SetActive(false); }
     }
 
     public void MudarTutorialTren(bool con)
@@ -1280,7 +1282,7 @@ public class MainMenu : MonoBehaviour
     {
         long temp = Convert.ToInt64(System.DateTime.Now.ToBinary().ToString());
         DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath + DatosEternos.Instance.caminho);
-        FileInfo[] info = dir.GetFiles("*.urt");
+        FileInfo[] info = dir.GetFiles("*.urt").OrderBy(f => f.Name, StringComparer.Ordinal).ToArray();
 
         System.Array.Reverse(info);
 
@@ -1366,7 +1368,7 @@ public class MainMenu : MonoBehaviour
     {
         long temp = Convert.ToInt64(System.DateTime.Now.ToBinary().ToString());
         DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath + DatosEternos.Instance.caminho);
-        FileInfo[] info = dir.GetFiles("*corto.urk");
+        FileInfo[] info = dir.GetFiles("*corto.urk").OrderBy(f => f.Name, StringComparer.Ordinal).ToArray();
 
 
         System.Array.Reverse(info);
@@ -1948,7 +1950,7 @@ public class MainMenu : MonoBehaviour
 
         if (bioma == 1f || bioma == 5f)
         {
-            if (rio == 0 || rio == 4) { estosMultis2[0] = 2f; }
+            if (rio == 0 || rio == 4) { estosMultis2[rio] = 2f; }
         }
 
         if (bioma != 1f && bioma < 3f)

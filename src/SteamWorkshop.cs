@@ -236,8 +236,8 @@ public class SteamWorkshop : MonoBehaviour
         updateHandle = SteamUGC.StartItemUpdate(new AppId_t(SteamAppId), nomoles);
         SteamUGC.SetItemTitle(updateHandle, nombreMod);
         SteamUGC.SetItemDescription(updateHandle, descripcionMod);
-        SteamUGC.SetItemContent(updateHandle, path);
-        SteamUGC.SetItemPreview(updateHandle, path + "/preview.png");
+        SteamUGC.SetItemContent(updateHandle, pathSource);
+        SteamUGC.SetItemPreview(updateHandle, pathSource + "/preview.png");
         SteamUGC.SetItemVisibility(updateHandle, ERemoteStoragePublishedFileVisibility.k_ERemoteStoragePublishedFileVisibilityPublic);
 
         if (!existe)

@@ -100,6 +100,8 @@ public class AjustesTests
         Assert.Equal(6, m.fpslimiter.value);
         Assert.Equal("C0D9D5", m.colorFog.text);
         Assert.False(m.colorFog.interactable);
+        Assert.Contains("calidadPreset: High", Partida.Orden("screen"));
+        Assert.Contains("calidadPreset: Custom", Partida.Orden(Ajuste("haceCustom"), "screen"));
     }
 
     [Fact] // J9

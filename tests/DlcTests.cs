@@ -135,7 +135,7 @@ public class DlcTests
     public void SinElDlc1NoSeJuegaElMapa6(bool compra)
     {
         Partida.Empezar(() => { if (compra) SteamApps.ComprarDlcDePrueba(new AppId_t(DLC_1)); });
-        Partida.Orden("call MainMenu MudarBioma 6", "call MainMenu ValidarBiomas 6");
+        Partida.Orden("call MainMenu MudarBioma 6", "call MainMenu ValidarBiomas 6", "call MainMenu MudarTren true", "call MainMenu MudarTren false");
         Assert.Equal(!compra, Partida.Menu(true).botonDLC.activeSelf);
         Assert.Equal(!compra, Programa.Orden("call MainMenu PlayGame").Contains("not available"));
         Bucle.Cuadros(2);

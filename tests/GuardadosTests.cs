@@ -40,11 +40,13 @@ public class GuardadosTests
         Juego("Lota");
         Partida.Orden("frames 400", "call Motor SavePlayer false");
         string[] urk = Archivos("*.urk");
+        for (int k = 0; k < 4; k++) Partida.Orden("frames 1", "call Motor SavePlayer false");
         string largo = urk.Single(f => f != "player.urk" && !f.EndsWith("corto.urk"));
         Assert.Matches("^[0-9]{17}\\.urk$", largo);
         Assert.Equal(new[] { "player.urk", largo.Replace(".urk", "corto.urk"), largo }.OrderBy(f => f), urk.OrderBy(f => f));
         AlMenu();
-        cadaJuegoScripto fila = Filas().Single();
+        Assert.Equal(Archivos("*corto.urk").OrderByDescending(f => f, System.StringComparer.Ordinal), Filas().Select(f => Path.GetFileName(f.path).Replace(".urk", "corto.urk")));
+        cadaJuegoScripto fila = Filas().Last(); // the first save, the oldest
         Assert.Equal("Lota", Texto(fila, 1));
         Assert.Equal("1", Texto(fila, 2));
         Assert.Equal("Temperate", Texto(fila, 3));
@@ -167,21 +169,30 @@ public class GuardadosTests
         Partida.SinErrores();
     }
 
-    [Fact] // J7
+    [Fact] // J7: cities newest first, each with the difficulty the menu showed for its map (a desert with lagoons)
     public void LaVictoriaDejaLaCiudadEnElRankingDelMenu()
     {
         Partida.Empezar();
-        MainMenu.PathClass camino = Partida.Menu(true).PathsBioma(0)[0];
-        Juego("Lota").pathTipo = camino.nombreCodigo;
-        Partida.Orden("frames 200", "call Control Victoria false");
-        Assert.Single(Archivos("*.urt"));
+        PlayerPrefs.SetInt("Victoria_0_" + Partida.Menu(true).PathsBioma(0)[0].nombreCodigo, 1);
+        MainMenu.PathClass camino = Partida.Menu(true).PathsBioma(1)[0];
+        Partida.Orden("call MainMenu MudarBioma 1", "call MainMenu ValidarBiomas 1", "call MainMenu MudarRio 4");
+        string dificultad = Partida.Orden("screen").Split('\n').First(l => l.StartsWith("dificultadObj")).Substring(15);
+        Partida.Orden("call MainMenu PlayGame", "frames 200");
+        Partida.Uno<Motor>().pathTipo = camino.nombreCodigo;
+        for (int k = 0; k < 4; k++)
+        {
+            DatosEternos.Instance.nombreCiudad = "Lota" + k;
+            Partida.Orden("call Control Victoria false");
+            System.Threading.Thread.Sleep(2); // a file a millisecond
+        }
+        Assert.Equal(4, Archivos("*.urt").Length);
         AlMenu();
-        Partida.Orden("call MainMenu MudarTaille 40");
-        string pantalla = Partida.Orden("screen"), dificultad = pantalla.Split('\n').First(l => l.StartsWith("dificultadObj")).Substring(15);
-        Assert.DoesNotContain("No cities in the ranking", pantalla);
-        Transform fila = Bucle.Vivos().Single(g => g.name == "cadaCiudadR(Clone)").transform;
-        Assert.Equal(new[] { "Lota", "1", "Temperate", dificultad }, Enumerable.Range(1, 4).Select(h => Texto(fila, h)));
-        Assert.Equal(camino.color, fila.GetChild(9).GetComponent<UnityEngine.UI.Image>().color);
+        Assert.DoesNotContain("No cities in the ranking", Partida.Orden("screen"));
+        Transform[] filas = Bucle.Vivos().Where(g => g.name == "cadaCiudadR(Clone)").Select(g => g.transform).ToArray();
+        Assert.Equal(new[] { "Lota3", "Lota2", "Lota1", "Lota0" }, filas.Select(f => Texto(f, 1)));
+        Assert.Equal(new[] { "Lota3", "1", "Desert" }, Enumerable.Range(1, 3).Select(h => Texto(filas[0], h)));
+        Assert.Equal(float.Parse(dificultad.TrimEnd('%')), float.Parse(Texto(filas[0], 4).TrimEnd('%')), 3); // the row prints the float as it is
+        Assert.Equal(camino.color, filas[0].GetChild(9).GetComponent<UnityEngine.UI.Image>().color);
         Partida.SinErrores();
     }
 

@@ -94,6 +94,9 @@ public class ModsTests
         Partida.Orden("call MainMenu LimpiaMods");
         Assert.Equal(1, PlayerPrefs.GetInt("mod_Queda"));
         Assert.Equal(0, PlayerPrefs.GetInt("mod_Borrado"));
+        Partida.NuevoJuego(0);
+        Assert.Equal(new[] { "Queda" }, DatosEternos.Instance.modsActivados);
+        Partida.SinErrores();
     }
 
     [Fact]
@@ -129,11 +132,11 @@ public class ModsTests
         Partida.SinErrores();
     }
 
-    [Fact] // a mod named by digits, as an item id is
+    [Fact] // a mod named by digits, as an item id is, chosen outside the mods folder
     public void SubirOtraVezElMismoModActualizaSuItem()
     {
-        string dir = null;
-        Partida.Empezar(() => dir = Mod("1942", new string[0], "preview.png", "p"));
+        string dir = Path.Combine(Path.GetTempPath(), "ciudad-pruebas", System.Guid.NewGuid().ToString("N"), "1942");
+        Partida.Empezar(() => { Directory.CreateDirectory(Path.GetDirectoryName(dir)); Directory.Move(Mod("1942", new string[0], "preview.png", "p"), dir); });
         Subir(dir);
         File.WriteAllText(Path.Combine(dir, "replace.txt"), "x,estatua_a,estatua2\n");
         string taller = Subir(dir);
