@@ -224,7 +224,7 @@ public partial class Motor : MonoBehaviour {
 			return false;
 		}
 		if(mapa[i,j].tipoEsc == TipoEscaque.camino || mapa[i,j].tipoEsc == TipoEscaque.puente){
-			if(tipo == "auto" && !mapa[i, j].constru.isRail){
+			if(tipo != "tren" && !mapa[i, j].constru.isRail){
 				return true;
 			}
 		}

@@ -254,8 +254,9 @@ public class SimulacionTests
         Partida.Orden("frames 20");
         Assert.NotEqual(desde, auto.transform.position);
         Assert.InRange(auto.transform.position.z, 78, 82); // along the road at z = 20 x 4
-        Assert.True(Vector3.Distance(desdeP, peaton.transform.position) > 0.5f);
-        Partida.Orden("frames 1250");
+        Partida.Orden("frames 200");
+        Assert.True(peaton != null && Vector3.Distance(desdeP, peaton.transform.position) > 5); // past its first tile (4 units)
+        Partida.Orden("frames 1050");
         Assert.True(auto == null && peaton == null);
         Partida.SinErrores();
     }
