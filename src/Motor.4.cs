@@ -815,6 +815,7 @@ public partial class Motor : MonoBehaviour {
                 {
                     for (int l = j - editorRadio + 1; l < j + editorRadio; l++)
                     {
+                        if (Fuera(k, l)) { continue; }
                         Destruir(k, l, true, true);
                         PonerAgua(k, l, "salada");
                     }
@@ -834,6 +835,7 @@ public partial class Motor : MonoBehaviour {
                 {
                     for (int l = j - editorRadio + 1; l < j + editorRadio; l++)
                     {
+                        if (Fuera(k, l)) { continue; }
                         Destruir(k, l, true, true);
                         PonerAgua(k, l, "dulce");
                     }
@@ -853,6 +855,7 @@ public partial class Motor : MonoBehaviour {
                 {
                     for (int l = j - editorRadio + 1; l < j + editorRadio; l++)
                     {
+                        if (Fuera(k, l)) { continue; }
                         Destruir(k, l, true, true);
                         PonerAgua(k, l, "pond");
                     }
@@ -872,6 +875,7 @@ public partial class Motor : MonoBehaviour {
                 {
                     for (int l = j - editorRadio + 1; l < j + editorRadio; l++)
                     {
+                        if (Fuera(k, l)) { continue; }
                         if (recurso2constru(whichBuilding) == "")
                         {
                             PonerRecurso(RecursosTodos[whichBuilding].nombreCodigo, k, l, "");

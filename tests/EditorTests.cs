@@ -58,7 +58,8 @@ public class EditorTests
         Partida.Orden($"call Motor ConstruyeRecurso {d.i} {d.j} {Recurso(m, "aguaDulce")} 0",
             $"call Motor ConstruyeRecurso {p.i} {p.j} {Recurso(m, "aguaPond")} 0",
             $"call Motor ConstruyeRecurso {r.i} {r.j} {Recurso(m, "arbol")} 0",
-            $"call Motor ConstruyeRecurso {a7.i} {a7.j} {Recurso(m, "pasto7")} 2");
+            $"call Motor ConstruyeRecurso {a7.i} {a7.j} {Recurso(m, "pasto7")} 2",
+            $"call Motor ConstruyeRecurso 20 0 {Recurso(m, "aguaSalada")} 2", $"call Motor ConstruyeRecurso 39 39 {Recurso(m, "pasto7")} 2"); // brushes over the map's edge
         Assert.True(m.mapa[d.i, d.j].aguaBase && !m.mapa[d.i, d.j].aguaSalada);
         Assert.Equal(Motor.TipoEscaque.agua, m.mapa[p.i, p.j].tipoEsc);
         Assert.False(m.mapa[p.i, p.j].aguaBase);
@@ -66,6 +67,8 @@ public class EditorTests
         Assert.Equal("arbol", m.mapa[r.i, r.j].recurso.nombreCodigo);
         Assert.All(new[] { (-1, -1), (0, 1), (1, 0) }, v => Assert.Equal(7, m.mapa[a7.i + v.Item1, a7.j + v.Item2].bioma));
         Assert.Equal(fuera, m.mapa[a7.i + 2, a7.j].recurso?.nombreCodigo);
+        Assert.True(m.mapa[19, 0].aguaSalada && m.mapa[21, 1].aguaSalada);
+        Assert.Equal(7, m.mapa[39, 39].bioma);
         Partida.SinErrores();
     }
 
