@@ -339,6 +339,7 @@ public partial class Motor : MonoBehaviour {
 			}
 			contaTutoriales++;
 		}
+		game.tutorialHechoCargar = contaTutoriales;
 		game.caminoReali = this.caminoReali;
 		game.caminoRealj = this.caminoRealj;
 		game.construyoCamino = this.haConstruidoUnCamino;

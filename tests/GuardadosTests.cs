@@ -82,6 +82,7 @@ public class GuardadosTests
         int taller = motor.cidString2int("taller");
         Assert.True(motor.Bloqueado(motor.ConstruccionesTodas[taller].desbloquea, taller));
         motor.construsYaDesbloqueadas.Add(taller);
+        motor.InicSc.tutorial.ForEach(t => t.done = true);
         Partida.Orden("frames 600");
         string mapa = Mapa(motor);
         var recursos = Recursos(motor);
@@ -97,6 +98,8 @@ public class GuardadosTests
         Assert.InRange(motor.ControlSc.contador, contador, contador + 1);
         Assert.Equal(new[] { "mercadoLibre" }, motor.InicSc.politicas.Where(p => p.activate).Select(p => p.codeName));
         Assert.False(motor.Bloqueado(motor.ConstruccionesTodas[taller].desbloquea, taller));
+        Assert.All(motor.InicSc.tutorial, t => Assert.True(t.done));
+        Assert.DoesNotContain("textoTutorial", Partida.Orden("screen"));
         Partida.SinErrores();
     }
 
