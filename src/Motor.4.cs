@@ -760,7 +760,7 @@ public partial class Motor : MonoBehaviour {
                     ControlSc.CambiarPolitica(InicSc.politicas[Politica2int(ConstruccionesTodas[cidInt].policyEffect)].codeName, false);
                 }
                 else { }
-            else
+            else if (InicSc.politicas[Politica2int(ConstruccionesTodas[cidInt].policyEffect)].activate)
             {
                 ControlSc.CambiarPolitica(InicSc.politicas[Politica2int(ConstruccionesTodas[cidInt].policyEffect)].codeName, false);
             }

@@ -103,6 +103,9 @@ public class HudTests
         m.Destruir(otra[0], otra[1], true, true);
         Assert.Equal(0, m.cidString2Constru("feria").nHay);
         Assert.False(Pol(m, "mercadoLibre").activate);
+        int[] tercera = Poner(m, "feria", 1)[0];
+        Partida.Orden("call Control CambiarPolitica mercadoLibre true", $"bulldoze {tercera[0]} {tercera[1]}");
+        Assert.False(Pol(m, "mercadoLibre").activate); // turned off by the player, it stays off
     }
 
     [Theory] // Motor.4.cs:789
