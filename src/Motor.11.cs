@@ -188,6 +188,7 @@ public partial class Motor : MonoBehaviour {
 				}
 				alert.GetComponent<MiraDeFrente>().listenero = Listeneros;
 				alert.GetComponent<MiraDeFrente>().ControlSc = this.ControlSc;
+				alert.SetActive(verAlertas && ControlSc.airMode);
 			}
 
 		}

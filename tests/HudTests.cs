@@ -227,7 +227,7 @@ public class HudTests
     [Fact] // J31, and J30's link to a notice's tile
     public void UnCaminoSueltoAvisaPonePinYElEnlaceLlevaLaCamara()
     {
-        Motor m = Juego();
+        Motor m = Juego("call MainMenu SetAlertas false");
         int[] a = Enumerable.Range(0, 30 * 38).Select(k => new[] { 1 + k % 30, 1 + k / 30 })
             .First(t => Enumerable.Range(0, 9).All(d => m.mapa[t[0] + d, t[1]].tipoEsc == Motor.TipoEscaque.nada));
         foreach (int d in new[] { 0, 1, 2, 6, 7, 8 }) Assert.True(Poner(m, "camino", a[0] + d, a[1]));
@@ -235,16 +235,16 @@ public class HudTests
         string aviso = Linea("textoArriba");
         Assert.Contains("A road is not connected <b><u><LINK=", aviso);
         string link = aviso.Split("<LINK=")[1].Split('>')[0];
-        GameObject pin = GameObject.FindGameObjectsWithTag("alerta").First();
+        Assert.Empty(GameObject.FindGameObjectsWithTag("alerta")); // alerts off in the menu: the new pins hidden
 
         Partida.Orden("call LinksGOTO OnPointerClick textoArriba:" + link);
         Physics.Raycast(m.transform.position, m.transform.forward, out RaycastHit hit, 1000f);
         Assert.Equal(link, m.xtoi(hit.point.x) + "_" + m.xtoi(hit.point.z));
 
+        Partida.Orden("call Motor SetAlertas true");
+        GameObject pin = GameObject.FindGameObjectsWithTag("alerta").First();
         Partida.Orden("call Motor SetAlertas false");
         Assert.False(pin.activeSelf);
-        Partida.Orden("call Motor SetAlertas true");
-        Assert.True(pin.activeSelf);
     }
 
     [Fact]
