@@ -188,6 +188,7 @@ public partial class Motor : MonoBehaviour {
 				}
 				alert.GetComponent<MiraDeFrente>().listenero = Listeneros;
 				alert.GetComponent<MiraDeFrente>().ControlSc = this.ControlSc;
+				alert.SetActive(verAlertas && ControlSc.airMode);
 			}
 
 		}
@@ -224,7 +225,7 @@ public partial class Motor : MonoBehaviour {
 			return false;
 		}
 		if(mapa[i,j].tipoEsc == TipoEscaque.camino || mapa[i,j].tipoEsc == TipoEscaque.puente){
-			if(tipo == "auto" && !mapa[i, j].constru.isRail){
+			if(tipo != "tren" && !mapa[i, j].constru.isRail){
 				return true;
 			}
 		}
@@ -339,6 +340,7 @@ public partial class Motor : MonoBehaviour {
 			}
 			contaTutoriales++;
 		}
+		game.tutorialHechoCargar = contaTutoriales;
 		game.caminoReali = this.caminoReali;
 		game.caminoRealj = this.caminoRealj;
 		game.construyoCamino = this.haConstruidoUnCamino;
