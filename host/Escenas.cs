@@ -35,7 +35,7 @@ public static class Escenas
     {
         new GameObject("DatosEternos", typeof(DatosEternos));
         new GameObject("GameManager", typeof(GameManager));
-        var taller = new GameObject("SteamWorkshop", typeof(SteamWorkshop), typeof(SteamWorkshopDownload));
+        SteamWorkshop sw = new GameObject("SteamWorkshop", typeof(SteamWorkshop), typeof(SteamWorkshopDownload)).GetComponent<SteamWorkshop>();
         MainMenu importante = new GameObject("MainMenu").AddComponent<MainMenu>();
         MainMenu cargo = new GameObject("MainMenuCarga").AddComponent<MainMenu>();
         importante.soyImportante = true;
@@ -46,7 +46,7 @@ public static class Escenas
         togleMods.isOn = true;
         foreach (MainMenu m in new[] { importante, cargo })
         {
-            m.sw = taller.GetComponent<SteamWorkshop>();
+            m.sw = sw;
             m.togleMods = togleMods;
             m.menuses = new GameObject[3];
             m.cadaPartida = Fila("cadaPartida", "cadaJuego", typeof(cadaJuegoScripto), 4, typeof(EventTrigger));
@@ -62,7 +62,6 @@ public static class Escenas
             "fijarColor:FijarColor", "mueveBordes:MoverBordes", "mueveAlreves:MoverAlreves", "turk:MoverTurk", "turkCamino:MoverTurkCamino");
         cargo.turk.gameObject.AddComponent<EventTrigger>(); // MainMenu puts its tooltips on these two
         cargo.turkCamino.gameObject.AddComponent<EventTrigger>();
-        SteamWorkshop sw = taller.GetComponent<SteamWorkshop>();
         sw.mensajeExito = new GameObject("mensajeExito", typeof(RectTransform));
         sw.mensajeError = new GameObject("mensajeError", typeof(RectTransform));
         new GameObject("textoError", typeof(RectTransform), typeof(TextMeshProUGUI)).transform.SetParent(sw.mensajeError.transform, false);
