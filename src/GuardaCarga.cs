@@ -1,4 +1,5 @@
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -59,10 +60,26 @@ public static class GuardaCarga
         return Cargar(path) as Motor.GameTerminado;
     }
 
+    //Un guardado solo trae estas clases: cualquier otro tipo en el archivo no se lee
+    public class SoloPartidas : SerializationBinder
+    {
+        private static readonly System.Type[] permitidos = { typeof(Motor.Game), typeof(Motor.GameCorto), typeof(Motor.GameTerminado),
+            typeof(Motor.ConstruClaseCargar), typeof(Motor.EmplazamientoClass) };
+
+        public override System.Type BindToType(string assemblyName, string typeName)
+        {
+            foreach (System.Type permitido in permitidos)
+            {
+                if (permitido.FullName == typeName) return permitido;
+            }
+            throw new SerializationException("Un guardado no lleva " + typeName);
+        }
+    }
+
     private static void Guardar(object data, string path)
     {
         BinaryFormatter formatter = new BinaryFormatter();
-        FileStream stream = new FileStream(path, FileMode.Create);
+        using FileStream stream = new FileStream(path, FileMode.Create);
         formatter.Serialize(stream, data);
         stream.Close();
     }
@@ -70,7 +87,8 @@ public static class GuardaCarga
     private static object Cargar(string path)
     {
         BinaryFormatter formatter = new BinaryFormatter();
-        FileStream stream = new FileStream(path, FileMode.Open);
+        formatter.Binder = new SoloPartidas();
+        using FileStream stream = new FileStream(path, FileMode.Open);
         object data = formatter.Deserialize(stream);
         stream.Close();
         return data;

@@ -262,7 +262,7 @@ public class MainMenu : MonoBehaviour
         }
         else
         {
-            Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
+            Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, PlayerPrefs.GetInt("configuracion_windowed", 0) == 0);
         }
         
         PlayerPrefs.SetInt("configuracion_resolucion", tog);
@@ -445,7 +445,8 @@ public class MainMenu : MonoBehaviour
         if (File.Exists(path))
         {
             BinaryFormatter formatter = new BinaryFormatter();
-            FileStream stream = new FileStream(path, FileMode.Open);
+            formatter.Binder = new GuardaCarga.SoloPartidas();
+            using FileStream stream = new FileStream(path, FileMode.Open);
 
             Motor.Game data = formatter.Deserialize(stream) as Motor.Game;
             stream.Close();
@@ -753,7 +754,7 @@ public class MainMenu : MonoBehaviour
 
     public void MostrarTooltip(string queDice, GameObject gRef, float vy = 0f)
     {
-        float canvasRatio = Screen.height / 1000;
+        float canvasRatio = Screen.height / 1000f;
 
         if (queDice.Length == 0)
         {
@@ -1514,7 +1515,7 @@ public class MainMenu : MonoBehaviour
 
         foreach (var f in info)
         {
-            if (f.ToString() == "player.urk" || f.ToString().Contains("corto"))
+            if (f.Name == "player.urk" || f.Name.Contains("corto"))
             {
             }
             else
@@ -1885,8 +1886,8 @@ public class MainMenu : MonoBehaviour
 
     public void ValidaBiomasDespuesMods()
     {
-        ValidarBiomas(DatosEternos.Instance.biomaElecto);
         MudarBioma(DatosEternos.Instance.biomaElecto);
+        ValidarBiomas(DatosEternos.Instance.biomaElecto);
     }
 
     public string BiomaInt2String(int biomid)

@@ -498,7 +498,7 @@ public partial class Motor : MonoBehaviour {
             }
             Screen.SetResolution(h,v, w== 0? false: true);
         }else{
-            Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
+            Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, PlayerPrefs.GetInt("configuracion_windowed", 0) == 0);
         }
         PlayerPrefs.SetInt("configuracion_resolucion", tog);
         

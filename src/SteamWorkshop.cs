@@ -14,6 +14,8 @@ public class SteamWorkshop : MonoBehaviour
     public InputField description;
     private SteamAPICall_t createItemCall;
     private CallResult<CreateItemResult_t> createCallRes;
+    private SteamAPICall_t submitItemCall;
+    private CallResult<SubmitItemUpdateResult_t> submitCallRes;
     private UGCUpdateHandle_t updateHandle;
     private string path;
     public AudioSource click, negativeTone;
@@ -35,6 +37,7 @@ public class SteamWorkshop : MonoBehaviour
     {
         klikd = false;
         existe = false;
+        submitCallRes = CallResult<SubmitItemUpdateResult_t>.Create(OnSubmitItem);
     }
     public void TaskOnClick()
     {
@@ -96,6 +99,7 @@ public class SteamWorkshop : MonoBehaviour
                     if (fail)
                     {
                         print("Failed to create a new workshop item: ");
+                        ErrorCargarMod(SpiffyBit.Localization.Localization.Get("703"));
                         return;
                     }
 
@@ -181,18 +185,18 @@ public class SteamWorkshop : MonoBehaviour
 
             if (!existe)
             {
-                SteamUGC.SubmitItemUpdate(updateHandle, "New workshop item");
+                submitItemCall = SteamUGC.SubmitItemUpdate(updateHandle, "New workshop item");
             }
             else
             {
-                SteamUGC.SubmitItemUpdate(updateHandle, "Updated item");
+                submitItemCall = SteamUGC.SubmitItemUpdate(updateHandle, "Updated item");
             }
 
             
 
             SteamFriends.ActivateGameOverlayToWebPage("steam://url/CommunityFilePage/" + pCallback.m_nPublishedFileId, EActivateGameOverlayToWebPageMode.k_EActivateGameOverlayToWebPageMode_Default);
             Application.OpenURL("https://steamcommunity.com/sharedfiles/filedetails/?id=" + pCallback.m_nPublishedFileId);
-            CargarModExito();
+            submitCallRes.Set(submitItemCall);
 
         }
         else
@@ -242,17 +246,26 @@ public class SteamWorkshop : MonoBehaviour
 
         if (!existe)
         {
-            SteamUGC.SubmitItemUpdate(updateHandle, "New workshop item");
+            submitItemCall = SteamUGC.SubmitItemUpdate(updateHandle, "New workshop item");
         }
         else
         {
-            SteamUGC.SubmitItemUpdate(updateHandle, "Updated item");
+            submitItemCall = SteamUGC.SubmitItemUpdate(updateHandle, "Updated item");
         }
         SteamFriends.ActivateGameOverlayToWebPage("steam://url/CommunityFilePage/" + nomoles, EActivateGameOverlayToWebPageMode.k_EActivateGameOverlayToWebPageMode_Default);
         Application.OpenURL("https://steamcommunity.com/sharedfiles/filedetails/?id=" + nomoles);
         print("y " + existe);
-        CargarModExito();
+        submitCallRes.Set(submitItemCall);
 
+    }
+    private void OnSubmitItem(SubmitItemUpdateResult_t pCallback, bool bIOFailure)
+    {
+        if (bIOFailure || pCallback.m_eResult != EResult.k_EResultOK)
+        {
+            ErrorCargarMod(SpiffyBit.Localization.Localization.Get("703"));
+            return;
+        }
+        CargarModExito();
     }
     public void ErrorCargarMod(string quoi)
     {
@@ -270,6 +283,7 @@ public class SteamWorkshop : MonoBehaviour
         if(Time.realtimeSinceStartup > cuandoEliminaMG)
         {
             mensajeError.SetActive(false);
+            mensajeExito.SetActive(false);
             cuandoEliminaMG = Mathf.Infinity;
         }
     }

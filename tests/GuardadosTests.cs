@@ -72,6 +72,34 @@ public class GuardadosTests
         Partida.SinErrores();
     }
 
+    /// <summary>Not a city: what a save file that comes from someone else may hold instead.</summary>
+    [System.Serializable]
+    class Ajena
+    {
+        public static int leidas;
+        [System.Runtime.Serialization.OnDeserialized] void Leida(System.Runtime.Serialization.StreamingContext c) => leidas++;
+    }
+
+    [Fact] // J4, J5: the menu's list and Continue read no other type than a save's
+    public void UnGuardadoQueTraeOtraCosaNoSeLee()
+    {
+        Partida.Empezar();
+        Juego("Lota");
+        Partida.Orden("call Motor SavePlayer false");
+#pragma warning disable SYSLIB0011
+        foreach (string f in Directory.GetFiles(Saves))
+            using (FileStream s = File.Create(f)) new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(s, new Ajena());
+#pragma warning restore SYSLIB0011
+        Ajena.leidas = 0;
+        AlMenu();
+        Assert.Equal(0, Ajena.leidas);
+        Partida.Orden("call MainMenu ContinueGame");
+        Assert.Equal(0, Ajena.leidas);
+        Assert.Equal(0, Bucle.Escena);
+        Assert.NotEmpty(Bucle.errores);
+        Assert.All(Bucle.errores, e => Assert.IsType<System.Runtime.Serialization.SerializationException>(e));
+    }
+
     [Fact] // J18
     public void CargarRestauraMapaEdificiosRecursosPoliticasDesbloqueosYFecha()
     {

@@ -132,6 +132,19 @@ public class ModsTests
         Partida.SinErrores();
     }
 
+    [Fact] // J14: Steam refuses the upload (the player's Steam Cloud is full)
+    public void UnEnvioQueSteamRechazaMuestraElErrorYNoElExito()
+    {
+        string dir = null;
+        Partida.Empezar(() => dir = Mod("Parque", new[] { "parque" }, "preview.png", "p"));
+        Steamworks.SteamUGC.FallarProximoEnvioDePrueba(Steamworks.EResult.k_EResultLimitExceeded);
+        Subir(dir);
+        SteamWorkshop sw = Partida.Uno<SteamWorkshop>();
+        Assert.False(sw.mensajeExito.activeSelf);
+        Assert.True(sw.mensajeError.activeSelf);
+        Assert.Equal("The mod could not be loaded.", sw.mensajeError.transform.GetChild(0).GetComponent<TMPro.TMP_Text>().text);
+    }
+
     [Fact] // a mod named by digits, as an item id is, chosen outside the mods folder
     public void SubirOtraVezElMismoModActualizaSuItem()
     {

@@ -29,6 +29,13 @@ namespace Steamworks
         public PublishedFileId_t m_nPublishedFileId;
         public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
     }
+    public enum EResult { k_EResultOK = 1, k_EResultFail = 2, k_EResultFileNotFound = 9, k_EResultLimitExceeded = 25 }
+    public struct SubmitItemUpdateResult_t
+    {
+        public EResult m_eResult;
+        public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
+        public PublishedFileId_t m_nPublishedFileId;
+    }
     public enum EWorkshopFileType { k_EWorkshopFileTypeCommunity = 0 }
     public enum ERemoteStoragePublishedFileVisibility { k_ERemoteStoragePublishedFileVisibilityPublic = 0, k_ERemoteStoragePublishedFileVisibilityPrivate = 2 }
     public enum EActivateGameOverlayToWebPageMode { k_EActivateGameOverlayToWebPageMode_Default = 0 }
@@ -139,12 +146,19 @@ namespace Steamworks
         public static bool SetItemPreview(UGCUpdateHandle_t h, string archivo) => Poner(h, "preview", archivo);
         public static bool SetItemVisibility(UGCUpdateHandle_t h, ERemoteStoragePublishedFileVisibility v) => Poner(h, "visibility", v.ToString());
 
-        /// <summary>Uploads the item: its content folder's files, and its title as title.txt.</summary>
+        static EResult proximoEnvio = EResult.k_EResultOK;
+        /// <summary>For a test's own use only: the next upload fails with this result and uploads nothing (a full Steam Cloud gives k_EResultLimitExceeded).</summary>
+        public static void FallarProximoEnvioDePrueba(EResult r) => proximoEnvio = r;
+
+        /// <summary>Uploads the item: its content folder's files, and its title as title.txt; the result tells whether it did (an unknown item is k_EResultFileNotFound).</summary>
         public static SteamAPICall_t SubmitItemUpdate(UGCUpdateHandle_t h, string nota)
         {
             ulong id = h.m_UGCUpdateHandle;
             string destino = Item(id);
-            if (pendientes.Remove(id, out var p) && Directory.Exists(destino))
+            EResult r = proximoEnvio;
+            proximoEnvio = EResult.k_EResultOK;
+            if (!pendientes.Remove(id, out var p) || !Directory.Exists(destino)) r = EResult.k_EResultFileNotFound;
+            if (r == EResult.k_EResultOK)
             {
                 if (p.TryGetValue("content", out string fuente) && Directory.Exists(fuente))
                     foreach (string a in Directory.GetFiles(fuente, "*", SearchOption.AllDirectories))
@@ -155,7 +169,7 @@ namespace Steamworks
                     }
                 if (p.TryGetValue("title", out string titulo)) File.WriteAllText(Path.Combine(destino, "title.txt"), titulo);
             }
-            return Llamada(null);
+            return Llamada(new SubmitItemUpdateResult_t { m_eResult = r, m_nPublishedFileId = new PublishedFileId_t(id) });
         }
     }
 }
