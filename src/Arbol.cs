@@ -5,7 +5,7 @@ public class Arbol : MonoBehaviour {
                    // Start is called before the first frame update
     
     void Start() {
-        
+        escalai = transform.localScale.y;
     }
 
     // Update is called once per frame

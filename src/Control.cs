@@ -253,8 +253,8 @@ public class Control : MonoBehaviour
                 }
             }
         }
-        bool cambio = rehacer || !botonesPuestos || posiblesAntes != MotorSc.construsPosibles.Count;
-        if (cambio || visiblesAntes != MotorSc.construsVisibles.Count)
+        bool cambio = rehacer || !botonesPuestos || posiblesAntes != MotorSc.construsPosibles.Count || visiblesAntes != MotorSc.construsVisibles.Count;
+        if (cambio)
         {
             PonerBotones();
         }

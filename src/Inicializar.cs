@@ -61,7 +61,7 @@ public class Inicializar : MonoBehaviour
         {
             foreach (var itemFile2 in new DirectoryInfo(Application.streamingAssetsPath+"/"+mod).GetFiles("newBuildings*.txt"))
             {
-                StreamReader sr = new StreamReader(itemFile2.ToString());
+                using StreamReader sr = new StreamReader(itemFile2.ToString());
 
                 List<construsClases> newCons =JsonUtility.FromJson<construsClasesTodas>(sr.ReadToEnd()).construs.ToList();
                 
@@ -119,11 +119,12 @@ public class Inicializar : MonoBehaviour
         {
             foreach (var itemFile2 in new DirectoryInfo(Application.streamingAssetsPath + "/" + mod).GetFiles("replace*.txt"))
             {
-                StreamReader sr = new StreamReader(itemFile2.ToString());
+                using StreamReader sr = new StreamReader(itemFile2.ToString());
 
                 while (!sr.EndOfStream)
                 {
                     string[] lineaSplit = sr.ReadLine().Split(',');
+                    if (lineaSplit.Length < 3) continue; // una línea vacía o incompleta
 
                     if (modReemplaza.ContainsKey(lineaSplit[1]))
                     {
@@ -488,6 +489,7 @@ public class Inicializar : MonoBehaviour
                 (item.mapAble.Count > 0 && (!item.mapAble.Contains(DatosEternos.Instance.biomaElecto))))
             {
                 print(item.name + " no va en " + DatosEternos.Instance.biomaElecto);
+                if (k < tuVieja) tuVieja--; // una del juego: k no avanza, y las del mod empiezan en k == tuVieja
                 continue;
             }
 
@@ -877,7 +879,7 @@ public class Inicializar : MonoBehaviour
                         trenPic = datito[6];
                     }
 
-                    motorSc.trenesLista[datito[0]] = new Motor.TrenesClase(datito[5],esLoco,float.Parse(datito[3])*0.11f,trenPic, int.Parse(datito[4]));
+                    motorSc.trenesLista[datito[0]] = new Motor.TrenesClase(datito[5],esLoco,float.Parse(datito[3], System.Globalization.CultureInfo.InvariantCulture)*0.11f,trenPic, int.Parse(datito[4]));
                 }
 
                 float escala = 10;
@@ -1111,7 +1113,7 @@ public class Inicializar : MonoBehaviour
                     foreach (string a in item.trainNeedsConnectTo)
                     {
                     string[] ee = a.Split(',');
-                    traines.Add(ee[0], float.Parse(ee[1]));
+                    traines.Add(ee[0], float.Parse(ee[1], System.Globalization.CultureInfo.InvariantCulture));
                     }
              
             }
@@ -1168,6 +1170,8 @@ public class Inicializar : MonoBehaviour
                 if (repa==null)
                 {
                     Debug.Log("ERROR: Can't find "+ conreg[1]);
+                    resta++;
+                    continue;
                 }
 
 
@@ -1227,6 +1231,7 @@ public class Inicializar : MonoBehaviour
             string[] conreg = con.Split(',');
 
             Motor.ConstruClass repa = motorSc.cidString2Constru(conreg[1],true);
+            if (repa == null) { resta++; continue; }
 
             repa.evoluciona.Insert(0, conreg[0]);
             repa.evolucionaVisual.Insert(0, conreg[0]);
@@ -1268,6 +1273,7 @@ public class Inicializar : MonoBehaviour
         
 
 
+        Destroy(go);
         go = creacion2.transform.GetChild(0).gameObject;
         Texture2D texto = new Texture2D(2, 2);
         byte[] bytes = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.streamingAssetsPath, dir + ".png"));

@@ -35,7 +35,7 @@ public class LinksInfoPost : MonoBehaviour, IPointerClickHandler
 			    ((ControlSc.MotorSc.cidString2Constru(hizo1,true)).muestraConstruible==null && (ControlSc.MotorSc.cidString2Constru(hizo1,true)).preview!=null) 
 			   ))
 
-			{ControlSc.prevInfo.sprite = (ControlSc.MotorSc.cidString2Constru(hizo1,true)).preview;
+			{ControlSc.prevInfo.sprite = (ControlSc.MotorSc.cidString2Constru(hizo1,true)).muestraConstruible!=null ? (ControlSc.MotorSc.cidString2Constru(ControlSc.MotorSc.cidString2Constru(hizo1,true).muestraConstruible,true)).preview : (ControlSc.MotorSc.cidString2Constru(hizo1,true)).preview;
 				ControlSc.prevInfo.gameObject.SetActive (true);}
 			else
 				{ControlSc.prevInfo.gameObject.SetActive (false);}

@@ -337,7 +337,7 @@ public class Vehiculo : MonoBehaviour
                                 transform.eulerAngles = rotamInicial + new Vector3((Mathf.Min(Mathf.Round(despegando / 2) * 5,20f)), 0, 0);
                             }
                             else {
-                                transform.eulerAngles = rotamInicial + new Vector3((Mathf.Max(Mathf.Round(8-despegando / 2) * 5,0f)), 0, 0);
+                                transform.eulerAngles = rotamInicial + new Vector3((Mathf.Max(Mathf.Round((8-despegando) / 2) * 5,0f)), 0, 0);
                             }
                         }
                         

@@ -63,6 +63,7 @@ public class ConductasTests
         mascara.maxH = 200;
         var arbol = new GameObject("arbol").AddComponent<Arbol>();
         arbol.edad = 50;
+        arbol.transform.localScale = new Vector3(.1f, .02f, .1f);
         new GameObject("control").AddComponent<Controller>();
         var salida = new StringWriter();
         TextWriter antes = Console.Error;
@@ -85,6 +86,7 @@ public class ConductasTests
         Partida.Orden("frames 1");
         Assert.True(mascara.queMato.activeSelf);
         Assert.Equal(0.02f, arbol.transform.position.y, 3);
+        Assert.Equal(0.1f, arbol.transform.localScale.y, 3); // its starting height times edad / 10
         Partida.SinErrores();
     }
 }

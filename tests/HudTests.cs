@@ -300,6 +300,7 @@ public class HudTests
         Partida.Orden("call Motor CambiarPreDesbloquear true", "frames 200");
         Assert.Contains(m.construsVisibles, c => c.noCod == "taller");
         Assert.DoesNotContain(m.construsPosibles, c => c.noCod == "taller");
+        Assert.False(Bucle.Vivos().Single(g => g.GetComponent<TooltipTrigger>()?.header == "Workshop" && g.GetComponent<UnityEngine.UI.Button>() != null).GetComponent<UnityEngine.UI.Button>().interactable);
         Partida.Orden("call Motor GanarTodosLosRecursos");
         Assert.All(m.RecursosAcumulablesX, r => Assert.Equal(m.misStorage[r], m.misRecursosAcumulablesX[r]));
         GameObject[] bloques = GameObject.FindGameObjectsWithTag("bloque");

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -55,11 +56,37 @@ public class ModsTests
     [Theory]
     [InlineData("villa,before,villa", new[] { "edificio", "parque", "villa", "cabanha" })]
     [InlineData("villa,after,ninguno", new[] { "parque", "edificio", "villa", "cabanha" })]
+    [InlineData("ninguno,after,villa", new[] { "edificio", "villa", "cabanha" })] // a building the rules lack: the mod's still comes in
     public void UnaConstruccionDelModSeMeteEntreLasMejorasDeOtra(string updatesFrom, string[] mejoras)
     {
         Partida.Empezar(() => { Mod("Parque", new[] { "parque" }, "newBuildings.txt", Parque(updatesFrom)); PlayerPrefs.SetInt("mod_Parque", 1); });
         Motor motor = Partida.NuevoJuego(0);
         Assert.Equal(mejoras, motor.cidString2Constru("villa", true).evoluciona);
+        Partida.SinErrores();
+    }
+
+    [Fact] // a built-in building barred from the map, a blank line in replace.txt, a train car of decimal length on a comma-decimal system
+    public void UnModCargaSusModelosTrasUnaConstruccionQueNoVaEnElMapa()
+    {
+        Partida.Empezar(() =>
+        {
+            string res = Path.Combine(Application.dataPath, "Resources"), real = Directory.ResolveLinkTarget(res, false).FullName;
+            Directory.Delete(res);
+            Directory.CreateDirectory(Path.Combine(res, "Reglas"));
+            foreach (string d in Directory.GetDirectories(real).Where(d => Path.GetFileName(d) != "Reglas")) Directory.CreateSymbolicLink(Path.Combine(res, Path.GetFileName(d)), d);
+            foreach (string f in Directory.GetFiles(Path.Combine(real, "Reglas")))
+                File.WriteAllText(Path.Combine(res, "Reglas", Path.GetFileName(f)), File.ReadAllText(f).Replace("\"codeName\": \"marina\",", "\"codeName\": \"marina\", \"mapUnable\": [0],"));
+            Mod("Parque", new[] { "parque", "estatua2", "vagon" }, "newBuildings.txt", Parque("villa,after,villa"), "replace.txt", "x,estatua_a,estatua2\n\n", "add3dModels.txt", "tren,vagon,1,1,18.5,0,passenger\n");
+            PlayerPrefs.SetInt("mod_Parque", 1);
+        });
+        CultureInfo sistema = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        Motor motor;
+        try { motor = Partida.NuevoJuego(0); } finally { CultureInfo.CurrentCulture = sistema; }
+        Assert.Null(motor.cidString2Constru("marina", true));
+        Assert.Equal(3, Malla(motor, "parque").vertices.Length);
+        Assert.Equal(3, Malla(motor, "estatua").vertices.Length);
+        Assert.Equal(18.5f * 0.11f, motor.trenesLista["Parque/3dModels/vagon"].largo, 3);
         Partida.SinErrores();
     }
 
