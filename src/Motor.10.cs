@@ -819,7 +819,7 @@ public partial class Motor : MonoBehaviour
 		// calculo el área de influencia
 		for (int k = Limites(i - radio); k <= Limites(i + radio + eTaille[0] - 1); k++)
 		{
-			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[0] - 1); l++)
+			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[1] - 1); l++)
 			{
 
 				if (k != i || l != j)
@@ -852,7 +852,7 @@ public partial class Motor : MonoBehaviour
 		// calculo el área de influencia
 		for (int k = Limites(i - radio); k <= Limites(i + radio + eTaille[0] - 1); k++)
 		{
-			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[0] - 1); l++)
+			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[1] - 1); l++)
 			{
 
 				if (mapa[k, l].tipoEsc == TipoEscaque.naturaleza && mapa[k, l].recurso.recurso == rec)
@@ -912,7 +912,7 @@ public partial class Motor : MonoBehaviour
 
 		for (int k = Limites(i - radio); k <= Limites(i + radio + eTaille[0] - 1); k++)
 		{
-			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[0] - 1); l++)
+			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[1] - 1); l++)
 			{
 				if (mapa[k, l].tipoEsc == TipoEscaque.construccion)
 				{
@@ -960,7 +960,7 @@ public partial class Motor : MonoBehaviour
 
 		for (int k = Limites(i - radio); k <= Limites(i + radio + eTaille[0] - 1); k++)
 		{
-			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[0] - 1); l++)
+			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[1] - 1); l++)
 			{
 
 				okey = false;
@@ -1069,7 +1069,7 @@ public partial class Motor : MonoBehaviour
 
 		for (int k = Limites(i - radio); k <= Limites(i + radio + eTaille[0] - 1); k++)
 		{
-			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[0] - 1); l++)
+			for (int l = Limites(j - radio); l <= Limites(j + radio + eTaille[1] - 1); l++)
 			{
 
 				okey = false;

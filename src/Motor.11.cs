@@ -23,7 +23,7 @@ public partial class Motor : MonoBehaviour {
 					n = n + " " + Localization.Get("ior").ToLower()+ " " + Localization.Get("iartif").ToLower();
 				}
 				if(ConstruccionesTodas[cid].canWaterRiver && ConstruccionesTodas[cid].canWaterArtificial){
-					n = n + Localization.Get("ior").ToLower()+ " " + Localization.Get("iriver").ToLower() + " " + Localization.Get("ior").ToLower() + " " + Localization.Get("iartif").ToLower();
+					n = Localization.Get("isea").ToLower() + " " + Localization.Get("ior").ToLower()+ " " + Localization.Get("iriver").ToLower() + " " + Localization.Get("ior").ToLower() + " " + Localization.Get("iartif").ToLower();
 				}
 			}else{
 				if(ConstruccionesTodas[cid].canWaterRiver){

@@ -590,6 +590,7 @@ public partial class Motor : MonoBehaviour
     {
 
         GameObject[] listaL = GameObject.FindGameObjectsWithTag("luces");
+        UnityEngine.Random.State estadoAzar = UnityEngine.Random.state;
         foreach (GameObject o in listaL)
         {
             UnityEngine.Random.InitState((int)(o.transform.position.x * 55 + o.transform.position.y));
@@ -600,6 +601,7 @@ public partial class Motor : MonoBehaviour
             }
 
         }
+        UnityEngine.Random.state = estadoAzar;
 
 
 
@@ -973,20 +975,20 @@ public void DesPausarCicloDia()
     {
         if (cid == -1)
         {
-            return new Color(0, 200, 0);
+            return new Color(0, 200.0f / 255, 0);
         }
         else if (cid == -2)
             {
-            return new Color(50, 100, 0);
+            return new Color(50.0f / 255, 100.0f / 255, 0);
         }
 
         else if (ConstruccionesTodas[cid].esCamino)
         {
-            return new Color(100, 100, 100);
+            return new Color(100.0f / 255, 100.0f / 255, 100.0f / 255);
         }
         else
         {
-            return new Color(0, 0, 200);
+            return new Color(0, 0, 200.0f / 255);
         }
 
 

@@ -149,7 +149,7 @@ public partial class Motor : MonoBehaviour {
                 ActualizaConstruccion(i);
             }
             primero += (int)escaquesPorTurno;
-            if (primero > L * L) {
+            if (primero >= L * L) {
                 primero = 0;
             }
         }        
@@ -246,8 +246,8 @@ public partial class Motor : MonoBehaviour {
     }
     public void ExplodeBomb(int i, int j, int radio) {
         Instantiate(bombs[UnityEngine.Random.Range(0,bombs.Length)], new Vector3(itox(i),0.1f,itox(j)), Quaternion.Euler(0,0,0));
-        for (int ii = i - radio; ii < i + radio; ii++)        {
-            for (int jj = j - radio; jj < j + radio; jj++)            {
+        for (int ii = i - radio; ii <= i + radio; ii++)        {
+            for (int jj = j - radio; jj <= j + radio; jj++)            {
                 if (Fuera(ii, jj) == false)                    
                 {
                     if (mapa[ii, jj].tipoEsc == TipoEscaque.camino) {
@@ -263,7 +263,7 @@ public partial class Motor : MonoBehaviour {
         if (mapa[i, j].tipoEsc == TipoEscaque.construccion && mapa[i, j].constru.noCod.ToUpper().Contains("ABAND")) return true;
         if (mapa[i, j].tipoEsc == TipoEscaque.patio) {
             int[] ijP = ijPatio2ijLonko(i, j);
-            if (mapa[i, j].constru.noCod.ToUpper().Contains("ABAND")) return true;
+            if (mapa[ijP[0], ijP[1]].constru.noCod.ToUpper().Contains("ABAND")) return true;
         }
         return false;
     }

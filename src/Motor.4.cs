@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using static UnityEngine.EventSystems.EventTrigger;
@@ -36,7 +37,7 @@ public partial class Motor : MonoBehaviour {
         { adys[1] = 1; };
         if (EsRiel(Limites(i + 1), j) && !Fuera(i + 1, j))
         { adys[2] = 1; };
-        if (EsRiel(Limites(i - 1), j) && !Fuera(i, j))
+        if (EsRiel(Limites(i - 1), j) && !Fuera(i - 1, j))
         { adys[3] = 1; };
         d = Direcciones2Direccion(adys, false);
 
@@ -510,7 +511,7 @@ public partial class Motor : MonoBehaviour {
                 return kvp.Key;
             }
         }
-        return weightedElements.Keys.GetEnumerator().Current;
+        return weightedElements.Keys.First();
     }
     public float Emplazamiento2Lenght(EmplazamientoClass em)
     {

@@ -478,7 +478,7 @@ foreach (object obj in this.mapa[i, j].Objeto.transform)
 Transform transform = (Transform)obj;
 if (transform.transform.tag != "alerta")
 {
-UnityEngine.Object.Destroy(transform, tiempoTransicion);
+UnityEngine.Object.Destroy(transform.gameObject, tiempoTransicion);
 }
 }
 }
@@ -677,7 +677,7 @@ public Motor.ConstruClass cidString2Constru(string cid, bool habla = true)
 {
 if (this.cidString2int(cid) < 0)
 {
-if (habla && cid == "")
+if (habla && cid != "")
 {
 print("No encontró " + cid);
 }

@@ -237,6 +237,7 @@ public partial class Motor : MonoBehaviour
             "n"
         };
 
+        UnityEngine.Random.State estadoAzar = UnityEngine.Random.state;
         UnityEngine.Random.InitState(semilla);
         int silabas = UnityEngine.Random.Range(5,9);
         bool consonanteAntes = (UnityEngine.Random.Range(0,2) == 1) ? true : false;
@@ -283,6 +284,7 @@ public partial class Motor : MonoBehaviour
             consonanteAntes = !consonanteAntes;
         }
 
+        UnityEngine.Random.state = estadoAzar;
         return(ControlSc.Mayuscula(palabra));
     }
 

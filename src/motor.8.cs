@@ -678,7 +678,7 @@ public partial class Motor : MonoBehaviour
     public void MuestraCuantoProduce(string quoi, Dictionary<RecursosAcumulablesClass, float> info)
     {
         int rsca = recursoAcumulableString2int(quoi);
-        if (rsca > 0)
+        if (RecursosAcumulablesX[rsca].nombreCodificado == quoi)
         {
             RecursosAcumulablesClass mirsca = RecursosAcumulablesX[rsca];
             if (info.ContainsKey(mirsca))

@@ -238,6 +238,9 @@ namespace UnityEngine
     {
         static System.Random r = new System.Random();
         public static void InitState(int semilla) => r = new System.Random(semilla);
+        // the state holds the generator itself: InitState replaces it, so a state taken before InitState comes back whole
+        public struct State { internal System.Random r; }
+        public static State state { get => new State { r = r }; set => r = value.r; }
         public static float value => (float)r.NextDouble();
         public static float Range(float min, float max) => min + (float)r.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : r.Next(min, max);
