@@ -1102,9 +1102,10 @@ public partial class Motor : MonoBehaviour
 
 					}
 
-					if (soyTambienMiVecino)
+					if (soyTambienMiVecino && kk == i && ll == j && !codCreditados.Contains(kk.ToString() + "-" + ll.ToString()))
 					{
 						okey = true;
+						codCreditados.Add(kk.ToString() + "-" + ll.ToString());
 					}
 
 					if (mirarATodos)

@@ -1463,6 +1463,7 @@ public void DesPausarCicloDia()
 
                         // Aviso que debo reevaluar su producción real
                         incrementos.Add(cidString2Constru(nex.building, true).cid);
+                        cambios = true;
 
                     }
                 else if (nex.isBuilding && nex.isVariable)

@@ -55,7 +55,7 @@ public partial class Motor : MonoBehaviour {
             if(grosorRio1 == 0) {break;}
 
             if (DatosEternos.Instance.rioElecto == 1 && rio == 1) {grosorRio1 = 1; grosorRio2 = 1;} // Dos riachuelos
-            if (DatosEternos.Instance.rioElecto == 2) {grosorRio1 = 1; grosorRio2 = 2;} // Biggie pero con el otro grosor
+            if (DatosEternos.Instance.rioElecto == 2 && rio == 1) {grosorRio1 = 1; grosorRio2 = 2;} // Biggie pero con el otro grosor
             if (DatosEternos.Instance.rioElecto == 3 && rio == 1) {grosorRio1 = 1; grosorRio2 = 2;} // Dos ríos
 
             if (rio > 0) {AguaL = Aguaoriginal;}
@@ -132,7 +132,7 @@ public partial class Motor : MonoBehaviour {
                     if(DatosEternos.Instance.biomaElecto == 5) {
                         for (int k = Limites(-2 + i); k <= Limites(i + 2 + 1); k++) {
                             for (int l = Limites(-2 + j); l <= Limites(2 + j + 1); l++) {
-                                int distacni = Mathf.Max(Mathf.Abs(i - k), Mathf.Abs(AguaL - l));
+                                int distacni = Mathf.Max(Mathf.Abs(i - k), Mathf.Abs(j - l));
                                 int bicho = InicSc.CalcularBioma(k, l, L, semilla);
                                 if (bicho > 51 && bicho < 56) {
                                     if (distacni == 1) {mapa[k, l].bioma = Mathf.Min(51, mapa[k, l].bioma);}
@@ -260,7 +260,7 @@ public partial class Motor : MonoBehaviour {
                 if (L >= 240)   {recurso.valorFrecuencia1 += 2;}
                 else if (L >=120)  {recurso.valorFrecuencia1 += 1;}
 
-                if (recurso.valorFrecuencia2 == 0) {break;}
+                if (recurso.valorFrecuencia2 == 0) {continue;}
                 for(int i = 0; i < recurso.valorFrecuencia1; i++) {
 
                     // GENERAR COORDENADAS Y SIMILARES

@@ -204,11 +204,11 @@ public partial class Motor : MonoBehaviour {
         if (EsRiel(i, Limites(j + 1)) && !Fuera(i, j + 1))
         { adys[0] = 1; };
         if (EsRiel(i, Limites(j - 1)) && !Fuera(i, j - 1))
-        { };
+        { adys[1] = 1; };
         if (EsRiel(Limites(i + 1), j) && !Fuera(i + 1, j))
         { adys[2] = 1; };
-        if (EsRiel(Limites(i - 1), j) && !Fuera(i, j))
-        { };
+        if (EsRiel(Limites(i - 1), j) && !Fuera(i - 1, j))
+        { adys[3] = 1; };
         d = Direcciones2Direccion(adys, false);
 
         float rota;

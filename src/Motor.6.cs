@@ -621,9 +621,9 @@ public EmplazamientoClass cid2figuraX(string cid, int i, int j, bool unoXuno = f
 					aux[2] = 1;
 					aux[3] = 1;
 				}
-				if (ControlSc.rotalo>=0)
+				if (ControlSc.rotalo>=0 || cidString2int(cid)!=-1 && cidString2Constru(cid,true).miraElSol)
 				{
-					aux[1] = ControlSc.rotalo;
+					aux[1] = ControlSc.rotalo>=0 ? ControlSc.rotalo : 90;
 					aux[2] = 1;
 					aux[3] = 1;
 					if (aux[1]%180==0)
@@ -915,22 +915,22 @@ public EmplazamientoClass cid2figuraVagon(string cid, int i, int j, string vagon
 						aux[1] = ControlSc.rotalo;
 						aux[2] = 1;
 						aux[3] = 1;
-						if (aux[1]%180==0)
-						{
-							aux[4] = (modelo.porteX-1)*escala/2;
-							aux[5] = (modelo.porteY-1)*escala/2;
-							aux[6] = modelo.porteX;
-							aux[7] = modelo.porteY;
-						}
-						else
-						{
-							aux[5] = (modelo.porteX-1)*escala/2;
-							aux[4] = (modelo.porteY-1)*escala/2;
-							aux[7] = modelo.porteX;
-							aux[6] = modelo.porteY;
-						}
-
 					}
+					if (aux[1]%180==0)
+					{
+						aux[4] = (modelo.porteX-1)*escala/2;
+						aux[5] = (modelo.porteY-1)*escala/2;
+						aux[6] = modelo.porteX;
+						aux[7] = modelo.porteY;
+					}
+					else
+					{
+						aux[5] = (modelo.porteX-1)*escala/2;
+						aux[4] = (modelo.porteY-1)*escala/2;
+						aux[7] = modelo.porteX;
+						aux[6] = modelo.porteY;
+					}
+
 					nCarrosProbando++;
 					print(aux[1].ToString()+", "+aux[2].ToString()+", "+aux[3].ToString()+", "+aux[4].ToString()+", "+aux[5].ToString()+", "+((int)aux[6]).ToString()+", "+((int)aux[7]).ToString());
 					return new EmplazamientoClass(modelo.mod3d, aux[1], aux[2],aux[3],aux[4],aux[5],(int) aux[6], (int) aux[7]);

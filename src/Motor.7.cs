@@ -164,6 +164,13 @@ public partial class Motor : MonoBehaviour
 
         }
 
+        if (cidString2int(cid) != -1 && cidString2Constru(cid, true).miraElSol)
+        {
+             rotu=90;
+            poX=1;
+            poY=1;
+        }
+
         if (rotu % 180 == 0)
         {
             xu = (modeloElecto.porteX - 1) * escala / 2;
@@ -179,12 +186,6 @@ public partial class Motor : MonoBehaviour
             poXX = modeloElecto.porteY;
         }
 
-        if (cidString2int(cid) != -1 && cidString2Constru(cid, true).miraElSol)
-        {
-             rotu=90;
-            poX=1;
-            poY=1;
-        }
         return new EmplazamientoClass(modeloElecto.mod3d, rotu, poX, poY, xu, yu, poXX, poYY);
     }
     public int itox(int i)

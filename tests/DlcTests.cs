@@ -113,6 +113,23 @@ public class DlcTests
         Partida.SinErrores();
     }
 
+    [Theory] // PonerCarro: a train leaves a station whose rail runs from it only west (j - 1) or only north (i - 1)
+    [InlineData(false)]
+    [InlineData(true)]
+    public void UnCarroSaleDeLaEstacionPorElRielQueVaHaciaAtras(bool traspuesto)
+    {
+        Motor m = Juego(DLC_2, 0);
+        var (i, j) = traspuesto ? Libre(m, 9, 3) : Libre(m, 3, 9);
+        void En(string cod, int a, int b) => Poner(m, cod, traspuesto ? i + b : i + a, traspuesto ? j + a : j + b);
+        for (int b = 6; b <= 8; b++) En("camino", 0, b);
+        En("estacion", 1, 7);
+        for (int b = 0; b <= 6; b++) En("riel", 2, b);
+        List<GameObject> antes = Trenes();
+        Assert.True(m.PonerCarro(m.cidString2int("tren"), traspuesto ? i + 7 : i + 1, traspuesto ? j + 1 : j + 7));
+        Assert.NotEmpty(Trenes().Except(antes));
+        Partida.SinErrores();
+    }
+
     [Theory] // the DLC 2 check: stations and rails stay locked, even with all else unlocked
     [InlineData(false)]
     [InlineData(true)]

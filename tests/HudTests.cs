@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -62,6 +63,23 @@ public class HudTests
         Assert.False(Pol(m, "subsidioAgricola").activate);
         Assert.Equal(comida, Tasa(m, "comida"));
         Assert.Equal(0, m.ControlSc.MiVG("bienestar"));
+        Partida.SinErrores();
+    }
+
+    [Fact] // a policy whose only building effect is what one extracts changes it in those already built, and back
+    public void UnaPoliticaDeExtraccionLlegaALasConstruccionesHechas()
+    {
+        Partida.Empezar(() => Partida.Reglas(0, r => r["policies"].AsArray().First(p => (string)p["codeName"] == "mercadoLibre")["effects"].AsArray().Add(
+            JsonNode.Parse("{\"isBuilding\": true, \"isExploitation\": true, \"building\": \"aserradero\", \"addition\": true, \"value\": 3}"))));
+        Partida.Orden("call MainMenu MudarTaille 40");
+        Motor m = Partida.NuevoJuego(0);
+        int[] a = Poner(m, "aserradero", 1)[0];
+        Motor.RecursosExplotando aserradero = m.misNaturalezaExplotada2.Single(e => e.Key.x == a[0] && e.Key.y == a[1]).Value;
+        Assert.Equal(2, aserradero.cuantoExtrae);
+        Partida.Orden("call Control CambiarPolitica mercadoLibre true");
+        Assert.Equal(5, aserradero.cuantoExtrae);
+        Partida.Orden("call Control CambiarPolitica mercadoLibre true");
+        Assert.Equal(2, aserradero.cuantoExtrae);
         Partida.SinErrores();
     }
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,19 @@ public class JuegoTests
         Partida.SinErrores();
     }
 
+    [Fact] // J16: the game scene played alone (as the editor plays it), with the key bindings but without the menu's DatosEternos
+    public void LaEscenaDelJuegoSinElMenuTomaLasEleccionesDeSiempre()
+    {
+        Partida.Empezar(() => new GameObject("GameManager", typeof(GameManager)), 1);
+        Motor motor = Partida.Uno<Motor>();
+        Partida.Orden("frames 2");
+        Assert.Equal(0, DatosEternos.Instance?.biomaElecto);
+        Assert.Equal(80, motor.L);
+        Assert.NotNull(motor.mapa?[79, 79].Objeto);
+        Assert.Contains("textoTutorial: <size=100%>Construye", Partida.Orden("screen")); // in Spanish
+        Partida.SinErrores();
+    }
+
     [Theory] // J17, for each map type: tiles of its biomes only, each with its object, the menu's sea and river, and the month ticking
     [InlineData(0, "1-9", 1, 0)]
     [InlineData(1, "1 20-23", 0, 2)]
@@ -25,6 +39,7 @@ public class JuegoTests
     [InlineData(3, "3 31-33", 0, 1)]
     [InlineData(4, "40-47", 1, 2)]
     [InlineData(5, "5-7 51-57", 0, 3)]
+    [InlineData(5, "5-7 51-57", 1, 0)] // the sea's shore: snow bands 52-55 give way to 51 beside it
     [InlineData(6, "3 8 9 61", 1, 0)]
     public void ElMundoNuevoTieneLosBiomasYElAguaDeSuTipo(int bioma, string biomas, int mar, int rio)
     {
@@ -42,7 +57,22 @@ public class JuegoTests
         if (mar == 1) Assert.Equal(motor.L, agua[0]);
         if (mar == 1 && rio == 0) Assert.All(agua.Skip(motor.L / 4), n => Assert.Equal(0, n));
         if (mar == 0) Assert.All(agua, n => Assert.InRange(n, 1, motor.L - 1));
+        if (rio == 2) Assert.All(agua, n => Assert.True(n >= 6)); // the big river: 6 tiles wide at least
+        bool costa(int i, int j) => !motor.mapa[i, j].aguaBase && (motor.mapa[i - 1, j].aguaSalada || motor.mapa[i, j - 1].aguaSalada || motor.mapa[i, j + 1].aguaSalada);
+        for (int i = 1; mar == 1 && bioma == 5 && i < motor.L - 1; i++)
+            for (int j = 1; j < motor.L - 1; j++)
+                if (costa(i, j)) Assert.DoesNotContain(motor.mapa[i, j].bioma, new[] { 52, 53, 54, 55 });
         Assert.True(motor.ControlSc.contador > 0);
+        Partida.SinErrores();
+    }
+
+    [Fact] // J17: natural resources listed after one that forms no groups (a ground) are still placed
+    public void LosRecursosTrasUnSueloTambienSePonen()
+    {
+        Partida.Empezar(() => Partida.Reglas(0, r => { var n = r["naturalResources"].AsArray(); JsonNode arbol = n[0]; n.RemoveAt(0); n.Add(arbol); }));
+        Partida.Orden("call MainMenu MudarTaille 40");
+        Motor motor = Partida.NuevoJuego(0);
+        Assert.Contains(motor.mapa.Cast<Motor.EscaqueClass>(), e => e.recurso?.nombreCodigo == "arbol");
         Partida.SinErrores();
     }
 

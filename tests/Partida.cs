@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using SpiffyBit.EpicOnlineServices;
 using UnityEngine;
 using Xunit;
@@ -13,8 +14,8 @@ public static class Partida
     public static string Datos => Application.persistentDataPath;
     public static string Mods => Application.streamingAssetsPath;
 
-    /// <summary>A fresh start: empty saves, settings and mods folders (antes may fill them), the menu scene loaded and one frame run.</summary>
-    public static void Empezar(Action antes = null)
+    /// <summary>A fresh start: empty saves, settings and mods folders (antes may fill them), the menu scene (or that scene) loaded and one frame run.</summary>
+    public static void Empezar(Action antes = null, int escena = 0)
     {
         string dir = Path.Combine(Path.GetTempPath(), "ciudad-pruebas", Guid.NewGuid().ToString("N"));
         string assets = Path.Combine(dir, "Assets");
@@ -33,8 +34,25 @@ public static class Partida
         EpicAchievements.logros.Clear();
         antes?.Invoke();
         Escenas.Registrar();
-        Bucle.CargarEscena(0);
+        Bucle.CargarEscena(escena);
         Bucle.Cuadro();
+    }
+
+    /// <summary>For Empezar's antes: this map type's rules file as cambio leaves it (the rest of Assets/Resources as shipped).</summary>
+    public static void Reglas(int bioma, Action<JsonNode> cambio)
+    {
+        string res = Path.Combine(Application.dataPath, "Resources"), origen = new DirectoryInfo(res).LinkTarget;
+        Directory.Delete(res);
+        foreach (string f in Directory.GetFiles(origen, "*", SearchOption.AllDirectories))
+        {
+            string copia = Path.Combine(res, Path.GetRelativePath(origen, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(copia));
+            File.Copy(f, copia);
+        }
+        string reglas = Path.Combine(res, bioma < 5 ? "Reglas" : "DLC_1", "reglasBioma_" + bioma + ".json");
+        JsonNode r = JsonNode.Parse(File.ReadAllText(reglas));
+        cambio(r);
+        File.WriteAllText(reglas, r.ToJsonString());
     }
 
     /// <summary>Runs host command lines; fails on what the host answers as an error.</summary>

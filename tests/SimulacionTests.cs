@@ -7,9 +7,12 @@ using Xunit;
 public class SimulacionTests
 {
     /// <summary>A new game of map 0, 40 x 40, without sea or river (menu lines run before PlayGame).</summary>
-    static Motor Nuevo(params string[] menu)
+    static Motor Nuevo(params string[] menu) => Nuevo(null, menu);
+
+    /// <summary>The same, after reglas (Empezar's antes) changes the rules.</summary>
+    static Motor Nuevo(System.Action reglas, params string[] menu)
     {
-        Partida.Empezar();
+        Partida.Empezar(reglas);
         Partida.Orden("call MainMenu MudarBioma 0", "call MainMenu MudarTaille 40", "call MainMenu MudarMar 0", "call MainMenu MudarRio 0");
         Partida.Orden(menu);
         Partida.Orden("call MainMenu PlayGame", "frames 2");
@@ -233,6 +236,33 @@ public class SimulacionTests
         var arbol = Enumerable.Range(0, m.L).SelectMany(i => Enumerable.Range(0, m.L).Select(j => (i, j))).First(e => m.mapa[e.i, e.j].tipoEsc == Motor.TipoEscaque.naturaleza);
         Partida.Orden("bulldoze " + arbol.i + " " + arbol.j);
         Assert.Equal(Motor.TipoEscaque.nada, m.mapa[arbol.i, arbol.j].tipoEsc);
+        Partida.SinErrores();
+    }
+
+    [Fact] // a sun-facing building turns to the sun and takes the tiles of that turn: the 1 x 3 airstrip by a road lies 3 x 1
+    public void LoQueMiraAlSolOcupaLosEscaquesDeEsaVuelta()
+    {
+        Motor m = Nuevo(() => Partida.Reglas(0, r => r["construs"].AsArray().First(c => (string)c["codeName"] == "aerodromoPista")["facesSun"] = true),
+            "call MainMenu CambiarNombreCiudad rockgame");
+        for (int i = 10; i <= 14; i++) Assert.Equal("", Hacer("camino", i, 20));
+        for (int i = 10; i <= 14; i++) for (int j = 21; j <= 23; j++) Partida.Orden("bulldoze " + i + " " + j);
+        Assert.Equal("", Partida.Orden("build aerodromoPista 11 21"));
+        Motor.EmplazamientoClass pista = m.mapa[11, 21].emplazamiento;
+        Assert.Equal((90f, 3, 1), (pista.rotacion, pista.patioX, pista.patioZ));
+        Assert.Equal(Motor.TipoEscaque.patio, m.mapa[13, 21].tipoEsc);
+        Assert.Equal(Motor.TipoEscaque.nada, m.mapa[11, 22].tipoEsc);
+        Partida.SinErrores();
+    }
+
+    [Fact] // a building that counts itself counts a many-tile neighbour once, as the others do: the 2 x 2 workshop's pollution 5
+    public void LoQueSeCuentaASiMismoCuentaUnaVezCadaVecino()
+    {
+        Nuevo(() => Partida.Reglas(0, r => r["construs"].AsArray().First(c => (string)c["codeName"] == "villa")["countsItself"] = true),
+            "call MainMenu CambiarNombreCiudad rockgame");
+        for (int i = 10; i <= 14; i++) Assert.Equal("", Hacer("camino", i, 20));
+        for (int i = 10; i <= 14; i++) for (int j = 21; j <= 22; j++) Partida.Orden("bulldoze " + i + " " + j);
+        Assert.Equal("", Partida.Orden("build taller 10 21", "build minimercado 12 21"));
+        Assert.Equal("cannot build villa: restrictions. You have 5 pollution within 3 tiles, you need 4 or less\n", Partida.Orden("build villa 13 21"));
         Partida.SinErrores();
     }
 
