@@ -223,7 +223,6 @@ public partial class Motor : MonoBehaviour
 
         if (DatosEternos.Instance == null)
         {
-            new GameObject("DatosEternos").AddComponent<DatosEternos>(); // escena empezada sin el menú: los datos eternos con sus valores de siempre
             this.L = 80;
             //Localization language
             Localization.Language = SystemLanguage.Spanish;

@@ -19,19 +19,6 @@ public class JuegoTests
         Partida.SinErrores();
     }
 
-    [Fact] // J16: the game scene played alone (as the editor plays it), with the key bindings but without the menu's DatosEternos
-    public void LaEscenaDelJuegoSinElMenuTomaLasEleccionesDeSiempre()
-    {
-        Partida.Empezar(() => new GameObject("GameManager", typeof(GameManager)), 1);
-        Motor motor = Partida.Uno<Motor>();
-        Partida.Orden("frames 2");
-        Assert.Equal(0, DatosEternos.Instance?.biomaElecto);
-        Assert.Equal(80, motor.L);
-        Assert.NotNull(motor.mapa?[79, 79].Objeto);
-        Assert.Contains("textoTutorial: <size=100%>Construye", Partida.Orden("screen")); // in Spanish
-        Partida.SinErrores();
-    }
-
     [Theory] // J17, for each map type: tiles of its biomes only, each with its object, the menu's sea and river, and the month ticking
     [InlineData(0, "1-9", 1, 0)]
     [InlineData(1, "1 20-23", 0, 2)]

@@ -14,8 +14,8 @@ public static class Partida
     public static string Datos => Application.persistentDataPath;
     public static string Mods => Application.streamingAssetsPath;
 
-    /// <summary>A fresh start: empty saves, settings and mods folders (antes may fill them), the menu scene (or that scene) loaded and one frame run.</summary>
-    public static void Empezar(Action antes = null, int escena = 0)
+    /// <summary>A fresh start: empty saves, settings and mods folders (antes may fill them), the menu scene loaded and one frame run.</summary>
+    public static void Empezar(Action antes = null)
     {
         string dir = Path.Combine(Path.GetTempPath(), "ciudad-pruebas", Guid.NewGuid().ToString("N"));
         string assets = Path.Combine(dir, "Assets");
@@ -34,7 +34,7 @@ public static class Partida
         EpicAchievements.logros.Clear();
         antes?.Invoke();
         Escenas.Registrar();
-        Bucle.CargarEscena(escena);
+        Bucle.CargarEscena(0);
         Bucle.Cuadro();
     }
 
