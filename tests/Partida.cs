@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using SpiffyBit.EpicOnlineServices;
 using UnityEngine;
 using Xunit;
@@ -35,6 +36,23 @@ public static class Partida
         Escenas.Registrar();
         Bucle.CargarEscena(0);
         Bucle.Cuadro();
+    }
+
+    /// <summary>For Empezar's antes: this map type's rules file as cambio leaves it (the rest of Assets/Resources as shipped).</summary>
+    public static void Reglas(int bioma, Action<JsonNode> cambio)
+    {
+        string res = Path.Combine(Application.dataPath, "Resources"), origen = new DirectoryInfo(res).LinkTarget;
+        Directory.Delete(res);
+        foreach (string f in Directory.GetFiles(origen, "*", SearchOption.AllDirectories))
+        {
+            string copia = Path.Combine(res, Path.GetRelativePath(origen, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(copia));
+            File.Copy(f, copia);
+        }
+        string reglas = Path.Combine(res, bioma < 5 ? "Reglas" : "DLC_1", "reglasBioma_" + bioma + ".json");
+        JsonNode r = JsonNode.Parse(File.ReadAllText(reglas));
+        cambio(r);
+        File.WriteAllText(reglas, r.ToJsonString());
     }
 
     /// <summary>Runs host command lines; fails on what the host answers as an error.</summary>
