@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -70,12 +71,7 @@ public class ModsTests
     {
         Partida.Empezar(() =>
         {
-            string res = Path.Combine(Application.dataPath, "Resources"), real = Directory.ResolveLinkTarget(res, false).FullName;
-            Directory.Delete(res);
-            Directory.CreateDirectory(Path.Combine(res, "Reglas"));
-            foreach (string d in Directory.GetDirectories(real).Where(d => Path.GetFileName(d) != "Reglas")) Directory.CreateSymbolicLink(Path.Combine(res, Path.GetFileName(d)), d);
-            foreach (string f in Directory.GetFiles(Path.Combine(real, "Reglas")))
-                File.WriteAllText(Path.Combine(res, "Reglas", Path.GetFileName(f)), File.ReadAllText(f).Replace("\"codeName\": \"marina\",", "\"codeName\": \"marina\", \"mapUnable\": [0],"));
+            Partida.Reglas(0, r => r["construs"].AsArray().First(c => (string)c["codeName"] == "marina")["mapUnable"] = new JsonArray(0));
             Mod("Parque", new[] { "parque", "estatua2", "vagon" }, "newBuildings.txt", Parque("villa,after,villa"), "replace.txt", "x,estatua_a,estatua2\n\n", "add3dModels.txt", "tren,vagon,1,1,18.5,0,passenger\n");
             PlayerPrefs.SetInt("mod_Parque", 1);
         });

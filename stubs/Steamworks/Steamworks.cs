@@ -29,12 +29,10 @@ namespace Steamworks
         public PublishedFileId_t m_nPublishedFileId;
         public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
     }
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2, k_EResultFileNotFound = 9, k_EResultLimitExceeded = 25 }
+    public enum EResult { k_EResultOK = 1, k_EResultFileNotFound = 9, k_EResultLimitExceeded = 25 }
     public struct SubmitItemUpdateResult_t
     {
         public EResult m_eResult;
-        public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
-        public PublishedFileId_t m_nPublishedFileId;
     }
     public enum EWorkshopFileType { k_EWorkshopFileTypeCommunity = 0 }
     public enum ERemoteStoragePublishedFileVisibility { k_ERemoteStoragePublishedFileVisibilityPublic = 0, k_ERemoteStoragePublishedFileVisibilityPrivate = 2 }
@@ -169,7 +167,7 @@ namespace Steamworks
                     }
                 if (p.TryGetValue("title", out string titulo)) File.WriteAllText(Path.Combine(destino, "title.txt"), titulo);
             }
-            return Llamada(new SubmitItemUpdateResult_t { m_eResult = r, m_nPublishedFileId = new PublishedFileId_t(id) });
+            return Llamada(new SubmitItemUpdateResult_t { m_eResult = r });
         }
     }
 }
