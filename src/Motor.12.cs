@@ -1142,6 +1142,7 @@ public void DesPausarCicloDia()
                         if (nex.what == vgString)
                         {
 
+                            // un porcentaje no va aquí: lo aplica multiplicadorProduccion (SumaModificadorProduccionPolitica, ConsideraBonusProduccionRecursos)
                             if (nex.addition)
                             {
 
