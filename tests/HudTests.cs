@@ -109,7 +109,7 @@ public class HudTests
         Assert.StartsWith("textoAviso: Incompatible with", Linea("textoAviso"));
     }
 
-    [Fact] // Motor.4.cs:753
+    [Fact] // Motor.ActivaPoliticaAsociadaConstruccion
     public void LaPoliticaDeUnaConstruccionLlegaYSeVaConElla()
     {
         Motor m = Juego();
@@ -126,7 +126,7 @@ public class HudTests
         Assert.False(Pol(m, "mercadoLibre").activate); // turned off by the player, it stays off
     }
 
-    [Theory] // Motor.4.cs:789
+    [Theory] // Motor.ActivaPoliticasRegionales
     [InlineData(1, true)]
     [InlineData(2, false)]
     public void LaPoliticaRegionalSoloExisteEnSuRegion(int region, bool activa)
