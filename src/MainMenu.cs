@@ -277,7 +277,7 @@ public class MainMenu : MonoBehaviour
     public void DejaSegunConfiguracion()
     {
         windowed.isOn = PlayerPrefs.GetInt("configuracion_windowed", 0) == 1;
-        cliped.value = (float)PlayerPrefs.GetInt("configuracion_clip", 1000);
+        cliped.value = PlayerPrefs.GetInt("configuracion_clip", 1000);
 
         colorFog.text = PlayerPrefs.GetString("configuracion_fog_color", "C0D9D5");
 
@@ -936,7 +936,7 @@ public class MainMenu : MonoBehaviour
         }
         else
         {
-            tiempoObj.GetComponent<TMP_Text>().text = Localization.Get("28") + ": " + Contador2Fecha((float)tiempo);
+            tiempoObj.GetComponent<TMP_Text>().text = Localization.Get("28") + ": " + Contador2Fecha(tiempo);
         }
     }
 
