@@ -426,15 +426,15 @@ public class MainMenu : MonoBehaviour
     public void LimpiaMods()
     {
         print("anc");
-        foreach (string mpd in DatosEternos.Instance.modsActivados.ToList())
+        foreach (string mod in DatosEternos.Instance.modsActivados.ToList())
         {
-            System.IO.DirectoryInfo dirEspfab = new DirectoryInfo(Application.streamingAssetsPath);
-            print(dirEspfab + "/" + mpd);
-            if (!System.IO.Directory.Exists(dirEspfab + "/" + mpd))
+            System.IO.DirectoryInfo dirMods = new DirectoryInfo(Application.streamingAssetsPath);
+            print(dirMods + "/" + mod);
+            if (!System.IO.Directory.Exists(dirMods + "/" + mod))
             {
                 print("Eliminado");
-                PlayerPrefs.SetInt("mod_" + mpd, 0);
-                DatosEternos.Instance.modsActivados.Remove(mpd);
+                PlayerPrefs.SetInt("mod_" + mod, 0);
+                DatosEternos.Instance.modsActivados.Remove(mod);
             }
         }
     }
@@ -1086,18 +1086,18 @@ public class MainMenu : MonoBehaviour
         nombresCiudades = ShuffleNombres(nombresCiudades);
     }
 
-    public List<string> ShuffleNombres(List<string> modelos)
+    public List<string> ShuffleNombres(List<string> nombres)
     {
-        var count = modelos.Count;
+        var count = nombres.Count;
         var last = count - 1;
         for (var i = 0; i < last; ++i)
         {
             var r = UnityEngine.Random.Range(i, count);
-            var tmp = modelos[i];
-            modelos[i] = modelos[r];
-            modelos[r] = tmp;
+            var tmp = nombres[i];
+            nombres[i] = nombres[r];
+            nombres[r] = tmp;
         }
-        return modelos;
+        return nombres;
     }
 
     public void NuevoNombre()
@@ -1475,7 +1475,7 @@ public class MainMenu : MonoBehaviour
         {
             return "";
         }
-        string decode = "<b>Needed mods (they will be automatically loaded)</b>:";
+        string titulo = "<b>Needed mods (they will be automatically loaded)</b>:";
         string meco = "";
         foreach (string mod in modos)
         {
@@ -1487,7 +1487,7 @@ public class MainMenu : MonoBehaviour
         }
         if (meco != "")
         {
-            return decode + meco;
+            return titulo + meco;
         }
         return meco;
         
