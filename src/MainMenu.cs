@@ -1242,8 +1242,7 @@ public class MainMenu : MonoBehaviour
 
     public void ShowExplorer()
     {
-        string estoyEnNewobs = Application.streamingAssetsPath.ToString().Replace("/" , "\\");
-        System.Diagnostics.Process.Start("explorer.exe", estoyEnNewobs);
+        System.Diagnostics.Process.Start("explorer.exe", Application.streamingAssetsPath.ToString().Replace("/" , "\\"));
     }
 
     public void SubirMod()
