@@ -80,11 +80,11 @@ public class GameManager : MonoBehaviour
         string rightStr = PlayerPrefs.GetString("rightKey", KeyCode.D.ToString());
         right = (KeyCode)System.Enum.Parse(typeof(KeyCode), rightStr);
 
-        string rotarightStr = PlayerPrefs.GetString("rotaleftKey", KeyCode.Q.ToString());
-        rotaLeft = (KeyCode)System.Enum.Parse(typeof(KeyCode), rotarightStr);
+        string rotaleftStr = PlayerPrefs.GetString("rotaleftKey", KeyCode.Q.ToString());
+        rotaLeft = (KeyCode)System.Enum.Parse(typeof(KeyCode), rotaleftStr);
 
-        string rotaleftStr = PlayerPrefs.GetString("rotarightKey", KeyCode.E.ToString());
-        rotaRight = (KeyCode)System.Enum.Parse(typeof(KeyCode), rotaleftStr);
+        string rotarightStr = PlayerPrefs.GetString("rotarightKey", KeyCode.E.ToString());
+        rotaRight = (KeyCode)System.Enum.Parse(typeof(KeyCode), rotarightStr);
 
         string minimapStr = PlayerPrefs.GetString("minimapKey", KeyCode.M.ToString());
         minimap = (KeyCode)System.Enum.Parse(typeof(KeyCode), minimapStr);
