@@ -1745,8 +1745,8 @@ public class Inicializar : MonoBehaviour
             float bonusRRuinas = (-DatosEternos.Instance.ruinasSize * 0.2f);
             float ruinasWaterBase = 0.19f;
 
-            float playerInfo = 0.47f+ bonusRRuinas;
-            float ruinasYC = playerInfo - 0.08f;
+            float ruinasGranjas = 0.47f+ bonusRRuinas;
+            float ruinasYC = ruinasGranjas - 0.08f;
 
 
             float ruinasPuentes = 0.7f + bonusRRuinas;
@@ -1772,11 +1772,11 @@ public class Inicializar : MonoBehaviour
 
                 return 45; //esq
             }
-            else if (deserto > playerInfo)
+            else if (deserto > ruinasGranjas)
             {
                 if (cosita < 0.5)
                 {
-                    if ((x % 5 == 0 || y % 5 == 0) && deserto > playerInfo + 0.1f)
+                    if ((x % 5 == 0 || y % 5 == 0) && deserto > ruinasGranjas + 0.1f)
                     {
                         return 42;
 
