@@ -107,8 +107,7 @@ public class Vehiculo : MonoBehaviour
 
 	}
 	private bool hayAlgoIzquierda(){
-		Collider[] hitColliders2 = Physics.OverlapBox(transform.position - transform.forward* x1- transform.right*y1 + new Vector3(0, -4f, 0), new Vector3(w1, radioc1, h1), transform.rotation);
-        Collider[] hitColliders = hitColliders2;
+		Collider[] hitColliders = Physics.OverlapBox(transform.position - transform.forward* x1- transform.right*y1 + new Vector3(0, -4f, 0), new Vector3(w1, radioc1, h1), transform.rotation);
         minDist = 1000f;
         foreach (Collider nearbyObject in hitColliders)
         {
@@ -132,8 +131,7 @@ public class Vehiculo : MonoBehaviour
 		if (dirx!=0) {
 			mul = -1;
 		}
-		Collider[] hitColliders2 = Physics.OverlapBox(new Vector3(transform.position.x - dirz *2*d, transform.position.y, transform.position.z - dirx*2*d*mul) + new Vector3(0, -4f, 0), new Vector3(w1, radioc1, h1), transform.rotation);
-        Collider[] hitColliders = hitColliders2;
+		Collider[] hitColliders = Physics.OverlapBox(new Vector3(transform.position.x - dirz *2*d, transform.position.y, transform.position.z - dirx*2*d*mul) + new Vector3(0, -4f, 0), new Vector3(w1, radioc1, h1), transform.rotation);
         minDist = 1000f;
         foreach (Collider nearbyObject in hitColliders)
         {
