@@ -1498,8 +1498,8 @@ public class Inicializar : MonoBehaviour
     public float CalculaAltura(int x, int y, int L, float semilla, float escala)
     {
 
-        float adj = (float)x / (float)L * (escala)+ semilla+500;
-        float fun2 = (float)y / (float)L * (escala);
+        float adj = (float)x / L * (escala)+ semilla+500;
+        float fun2 = (float)y / L * (escala);
 
         return Mathf.PerlinNoise(adj, fun2) + 0.5f * (0.5f - Mathf.PerlinNoise(adj * 2 + 10, fun2 * 2 - 100)) + 0.25f * (0.5f - Mathf.PerlinNoise(adj * 4 + 88, fun2 * 4 + 99));
 
@@ -1514,8 +1514,8 @@ public class Inicializar : MonoBehaviour
 
 
 
-        float adj = (float)x / (float)L * resta + semilla;
-        float fun2 = (float)y / (float)L * resta;
+        float adj = (float)x / L * resta + semilla;
+        float fun2 = (float)y / L * resta;
 
         return Mathf.PerlinNoise(adj, fun2) + 0.5f * (0.5f - Mathf.PerlinNoise(adj * 2 + 10, fun2 * 2 - 100)) + 0.25f * (0.5f - Mathf.PerlinNoise(adj * 4 + 88, fun2 * 4 + 99));
 
@@ -1533,8 +1533,8 @@ public class Inicializar : MonoBehaviour
 
 
 
-        float adj = (float)x / (float)L2 * resta + semilla;
-        float fun2 = (float)y / (float)L2 * resta;
+        float adj = (float)x / L2 * resta + semilla;
+        float fun2 = (float)y / L2 * resta;
 
         float deserto = Mathf.PerlinNoise(adj, fun2) + 0.5f * (0.5f - Mathf.PerlinNoise(adj * 2 + 10, fun2 * 2 - 100)) + 0.25f * (0.5f - Mathf.PerlinNoise(adj * 4 + 88, fun2 * 4+99));
         float cosita = Mathf.PerlinNoise(adj, fun2 + 888) + 0.5f * (0.5f - Mathf.PerlinNoise(adj * 2 + 10, fun2 * 2 + 100)) + 0.25f * (0.5f - Mathf.PerlinNoise(adj * 4 + 88, fun2 * 4-99));
