@@ -1498,8 +1498,8 @@ public class Inicializar : MonoBehaviour
     public float CalculaAltura(int x, int y, int L, float semilla, float escala)
     {
 
-        float adj = (float)x / (float)L * (escala)+ semilla+500;
-        float fun2 = (float)y / (float)L * (escala);
+        float adj = (float)x / L * (escala)+ semilla+500;
+        float fun2 = (float)y / L * (escala);
 
         return Mathf.PerlinNoise(adj, fun2) + 0.5f * (0.5f - Mathf.PerlinNoise(adj * 2 + 10, fun2 * 2 - 100)) + 0.25f * (0.5f - Mathf.PerlinNoise(adj * 4 + 88, fun2 * 4 + 99));
 
@@ -1514,8 +1514,8 @@ public class Inicializar : MonoBehaviour
 
 
 
-        float adj = (float)x / (float)L * resta + semilla;
-        float fun2 = (float)y / (float)L * resta;
+        float adj = (float)x / L * resta + semilla;
+        float fun2 = (float)y / L * resta;
 
         return Mathf.PerlinNoise(adj, fun2) + 0.5f * (0.5f - Mathf.PerlinNoise(adj * 2 + 10, fun2 * 2 - 100)) + 0.25f * (0.5f - Mathf.PerlinNoise(adj * 4 + 88, fun2 * 4 + 99));
 
@@ -1533,8 +1533,8 @@ public class Inicializar : MonoBehaviour
 
 
 
-        float adj = (float)x / (float)L2 * resta + semilla;
-        float fun2 = (float)y / (float)L2 * resta;
+        float adj = (float)x / L2 * resta + semilla;
+        float fun2 = (float)y / L2 * resta;
 
         float deserto = Mathf.PerlinNoise(adj, fun2) + 0.5f * (0.5f - Mathf.PerlinNoise(adj * 2 + 10, fun2 * 2 - 100)) + 0.25f * (0.5f - Mathf.PerlinNoise(adj * 4 + 88, fun2 * 4+99));
         float cosita = Mathf.PerlinNoise(adj, fun2 + 888) + 0.5f * (0.5f - Mathf.PerlinNoise(adj * 2 + 10, fun2 * 2 + 100)) + 0.25f * (0.5f - Mathf.PerlinNoise(adj * 4 + 88, fun2 * 4-99));
@@ -1745,8 +1745,8 @@ public class Inicializar : MonoBehaviour
             float bonusRRuinas = (-DatosEternos.Instance.ruinasSize * 0.2f);
             float ruinasWaterBase = 0.19f;
 
-            float playerInfo = 0.47f+ bonusRRuinas;
-            float ruinasYC = playerInfo - 0.08f;
+            float ruinasGranjas = 0.47f+ bonusRRuinas;
+            float ruinasYC = ruinasGranjas - 0.08f;
 
 
             float ruinasPuentes = 0.7f + bonusRRuinas;
@@ -1772,11 +1772,11 @@ public class Inicializar : MonoBehaviour
 
                 return 45; //esq
             }
-            else if (deserto > playerInfo)
+            else if (deserto > ruinasGranjas)
             {
                 if (cosita < 0.5)
                 {
-                    if ((x % 5 == 0 || y % 5 == 0) && deserto > playerInfo + 0.1f)
+                    if ((x % 5 == 0 || y % 5 == 0) && deserto > ruinasGranjas + 0.1f)
                     {
                         return 42;
 
