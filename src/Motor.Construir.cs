@@ -17,7 +17,7 @@ if (figura.figura < 0)
 {
 figura = cid2figuraX(ConstruccionesTodas[cidInt].noCod, i, j, false, true);
 }
-bool flag = false;
+bool borraAnterior = false;
 if (!construsHechas.Contains(ConstruccionesTodas[cidInt]))
 {
 construsHechas.Add(ConstruccionesTodas[cidInt]);
@@ -35,55 +35,55 @@ ConstruccionesTodas[cidInt].nHechas += figura.patioX * figura.patioZ;
 }
 ActivaPoliticaAsociadaConstruccion(cidInt);
 ControlSc.ModificaLogro(cidInt);
-foreach (int[] array in EscaquesAfectados(i, j, figura))
+foreach (int[] escaque in EscaquesAfectados(i, j, figura))
 {
 if (!ConstruccionesTodas[cidInt].agua && !ConstruccionesTodas[cidInt].esCamino && DatosEternos.Instance.biomaElecto == 6)
 {
-string text = array[0].ToString() + "," + array[1].ToString();
-if (!escaquesConstruidos.Contains(text) && ConstruccionesTodas[cidInt].noCod != "abandonado")
+string clave = escaque[0].ToString() + "," + escaque[1].ToString();
+if (!escaquesConstruidos.Contains(clave) && ConstruccionesTodas[cidInt].noCod != "abandonado")
 {
-escaquesConstruidos.Add(text);
+escaquesConstruidos.Add(clave);
 }
 }
 if (ConstruccionesTodas[cidInt].maritime <= 0 || !conBoton)
 {
-flag = true;
+borraAnterior = true;
 if (ConstruccionesTodas[cidInt].esCamino || ConstruccionesTodas[cidInt].conectaCon.Count > 0 || ConstruccionesTodas[cidInt].noCod == "protoCampo" || ConstruccionesTodas[cidInt].noCod == "protoCampoDesertico" || ConstruccionesTodas[cidInt].agua || ConstruccionesTodas[cidInt].maritime > 0)
 {
 if (ConstruccionesTodas[cidInt].maritime > 0)
 {
-UnityEngine.Object.Destroy(this.mapa[array[0], array[1]].Objeto);
+UnityEngine.Object.Destroy(this.mapa[escaque[0], escaque[1]].Objeto);
 }
 else
 {
-UnityEngine.Object.Destroy(this.mapa[array[0], array[1]].Objeto);
+UnityEngine.Object.Destroy(this.mapa[escaque[0], escaque[1]].Objeto);
 }
 }
 else
 {
-UnityEngine.Object.Destroy(this.mapa[array[0], array[1]].Objeto, tiempoTransicion);
+UnityEngine.Object.Destroy(this.mapa[escaque[0], escaque[1]].Objeto, tiempoTransicion);
 }
 }
-if (array[0] == i && array[1] == j)
+if (escaque[0] == i && escaque[1] == j)
 {
-this.mapa[array[0], array[1]].constru = ConstruccionesTodas[cidInt];
-this.mapa[array[0], array[1]].tipoEsc = Motor.TipoEscaque.construccion;
-this.mapa[array[0], array[1]].emplazamiento = figura;
+this.mapa[escaque[0], escaque[1]].constru = ConstruccionesTodas[cidInt];
+this.mapa[escaque[0], escaque[1]].tipoEsc = Motor.TipoEscaque.construccion;
+this.mapa[escaque[0], escaque[1]].emplazamiento = figura;
 if (ConstruccionesTodas[cidInt].alcanceConexion > 0)
 {
-this.mapa[array[0], array[1]].conectividad = 0;
+this.mapa[escaque[0], escaque[1]].conectividad = 0;
 }
 else
 {
-this.mapa[array[0], array[1]].conectividad = 1;
+this.mapa[escaque[0], escaque[1]].conectividad = 1;
 }
-this.mapa[array[0], array[1]].historia = -1;
-this.mapa[array[0], array[1]].frustracion = frustracionMax;
+this.mapa[escaque[0], escaque[1]].historia = -1;
+this.mapa[escaque[0], escaque[1]].frustracion = frustracionMax;
 }
 else
 {
-this.mapa[array[0], array[1]].tipoEsc = Motor.TipoEscaque.patio;
-this.mapa[array[0], array[1]].celdaLonko = new int[]
+this.mapa[escaque[0], escaque[1]].tipoEsc = Motor.TipoEscaque.patio;
+this.mapa[escaque[0], escaque[1]].celdaLonko = new int[]
 {
 i,
 j
@@ -91,117 +91,117 @@ j
 }
 if (ConstruccionesTodas[cidInt].esCamino)
 {
-this.mapa[array[0], array[1]].tipoEsc = Motor.TipoEscaque.camino;
+this.mapa[escaque[0], escaque[1]].tipoEsc = Motor.TipoEscaque.camino;
 }
 if (ConstruccionesTodas[cidInt].esPuente)
 {
-this.mapa[array[0], array[1]].tipoEsc = Motor.TipoEscaque.puente;
+this.mapa[escaque[0], escaque[1]].tipoEsc = Motor.TipoEscaque.puente;
 }
 if (ConstruccionesTodas[cidInt].agua)
 {
-this.mapa[array[0], array[1]].tipoEsc = Motor.TipoEscaque.agua;
+this.mapa[escaque[0], escaque[1]].tipoEsc = Motor.TipoEscaque.agua;
 }
 }
-GameObject gameObject = this.mapa[i, j].Objeto;
-float num = 0f;
+GameObject objetoAnterior = this.mapa[i, j].Objeto;
+float hundimiento = 0f;
 if (ConstruccionesTodas[cidInt].agua || ConstruccionesTodas[cidInt].maritime > 0)
 {
-num = -0.2f;
+hundimiento = -0.2f;
 }
 else if (ConstruccionesTodas[cidInt].costero)
 {
-num = -0.1998f;
+hundimiento = -0.1998f;
 }
 float x = UnityEngine.Random.Range(-0.001f, 0.001f);
 float z = UnityEngine.Random.Range(-0.001f, 0.001f);
-Vector3 vector = new Vector3((float)this.itox(i) + figura.degalageX + x, -0.02f * escala + num - 2f, (float)this.itox(j) + figura.degalageZ + z);
-Vector3 vector2 = new Vector3((float)this.itox(i) + figura.degalageX + x, -0.02f * escala + num, (float)this.itox(j) + figura.degalageZ + z);
-GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[figura.figura], vector2, Quaternion.Euler(0f, figura.rotacion, 0f));
+Vector3 posicionInicial = new Vector3((float)this.itox(i) + figura.degalageX + x, -0.02f * escala + hundimiento - 2f, (float)this.itox(j) + figura.degalageZ + z);
+Vector3 posicionFinal = new Vector3((float)this.itox(i) + figura.degalageX + x, -0.02f * escala + hundimiento, (float)this.itox(j) + figura.degalageZ + z);
+GameObject nuevoObjeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[figura.figura], posicionFinal, Quaternion.Euler(0f, figura.rotacion, 0f));
 if (this.figura2luces.ContainsKey(figura.figura))
 {
-GameObject gameObject3 = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[this.figura2luces[figura.figura]], vector2, Quaternion.Euler(0f, figura.rotacion, 0f));
-gameObject3.transform.parent = gameObject2.transform;
-gameObject3.GetComponent<MeshRenderer>().enabled = this.noche;
+GameObject luces = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[this.figura2luces[figura.figura]], posicionFinal, Quaternion.Euler(0f, figura.rotacion, 0f));
+luces.transform.parent = nuevoObjeto.transform;
+luces.GetComponent<MeshRenderer>().enabled = this.noche;
 }
 if (this.figura2lucesRojas.ContainsKey(figura.figura))
 {
-GameObject gameObject4 = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[this.figura2lucesRojas[figura.figura]], vector2, Quaternion.Euler(0f, figura.rotacion, 0f));
-gameObject4.transform.parent = gameObject2.transform;
-gameObject4.GetComponent<MeshRenderer>().enabled = this.noche;
+GameObject lucesRojas = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[this.figura2lucesRojas[figura.figura]], posicionFinal, Quaternion.Euler(0f, figura.rotacion, 0f));
+lucesRojas.transform.parent = nuevoObjeto.transform;
+lucesRojas.GetComponent<MeshRenderer>().enabled = this.noche;
 }
-GameObject gameObject5 = UnityEngine.Object.Instantiate<GameObject>(this.cuadroMiniMapa, vector2 - num * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
-gameObject5.transform.parent = gameObject2.transform;
+GameObject cuadro = UnityEngine.Object.Instantiate<GameObject>(this.cuadroMiniMapa, posicionFinal - hundimiento * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
+cuadro.transform.parent = nuevoObjeto.transform;
 if (ConstruccionesTodas[cidInt].noCod == "eolica")
 {
-GameObject gameObject6 = UnityEngine.Object.Instantiate<GameObject>(this.Rotadores[0], vector2 - num * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
-gameObject6.transform.parent = gameObject2.transform;
-gameObject6.GetComponent<rotaObjeto>().aleatorio = true;
+GameObject rotador = UnityEngine.Object.Instantiate<GameObject>(this.Rotadores[0], posicionFinal - hundimiento * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
+rotador.transform.parent = nuevoObjeto.transform;
+rotador.GetComponent<rotaObjeto>().aleatorio = true;
 }
 if (ConstruccionesTodas[cidInt].noCod == "molinoAgua")
 {
-GameObject gameObject7 = UnityEngine.Object.Instantiate<GameObject>(this.Rotadores[1], vector2 - num * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
-gameObject7.transform.parent = gameObject2.transform;
+GameObject rotador = UnityEngine.Object.Instantiate<GameObject>(this.Rotadores[1], posicionFinal - hundimiento * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
+rotador.transform.parent = nuevoObjeto.transform;
 }
 if (ConstruccionesTodas[cidInt].noCod == "petrolera")
 {
-GameObject gameObject8 = UnityEngine.Object.Instantiate<GameObject>(this.Rotadores[2], vector2 - num * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
-gameObject8.transform.parent = gameObject2.transform;
-gameObject8.GetComponent<rotaObjeto>().parcial = true;
+GameObject rotador = UnityEngine.Object.Instantiate<GameObject>(this.Rotadores[2], posicionFinal - hundimiento * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
+rotador.transform.parent = nuevoObjeto.transform;
+rotador.GetComponent<rotaObjeto>().parcial = true;
 }
 if (ConstruccionesTodas[cidInt].noCod == "metroBase")
 {
-GameObject gameObject9 = UnityEngine.Object.Instantiate<GameObject>(this.Rotadores[3], vector2 - num * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
-gameObject9.transform.parent = gameObject2.transform;
-gameObject9.GetComponent<rotaObjeto>().avanzar = true;
-gameObject9.GetComponent<rotaObjeto>().posInicial = gameObject9.GetComponent<rotaObjeto>().loRoto.transform.position;
+GameObject rotador = UnityEngine.Object.Instantiate<GameObject>(this.Rotadores[3], posicionFinal - hundimiento * Vector3.up, Quaternion.Euler(90f, figura.rotacion, 0f));
+rotador.transform.parent = nuevoObjeto.transform;
+rotador.GetComponent<rotaObjeto>().avanzar = true;
+rotador.GetComponent<rotaObjeto>().posInicial = rotador.GetComponent<rotaObjeto>().loRoto.transform.position;
 }
 Color color;
 if (ColorUtility.TryParseHtmlString("#" + ConstruccionesTodas[cidInt].color, out color))
 {
-gameObject5.GetComponent<SpriteRenderer>().color = color;
+cuadro.GetComponent<SpriteRenderer>().color = color;
 }
 else
 {
-gameObject5.GetComponent<SpriteRenderer>().color = this.Constru2Color(cidInt);
+cuadro.GetComponent<SpriteRenderer>().color = this.Constru2Color(cidInt);
 }
-float num2 = 4f / gameObject2.transform.localScale.x;
+float escalaCuadro = 4f / nuevoObjeto.transform.localScale.x;
 if ((figura.rotacion + 9000f) % 180f != 0f)
 {
-gameObject5.transform.localScale = new Vector3((float)figura.patioZ * num2, (float)figura.patioX * num2, num2);
+cuadro.transform.localScale = new Vector3((float)figura.patioZ * escalaCuadro, (float)figura.patioX * escalaCuadro, escalaCuadro);
 }
 else
 {
-gameObject5.transform.localScale = new Vector3((float)figura.patioX * num2, (float)figura.patioZ * num2, num2);
+cuadro.transform.localScale = new Vector3((float)figura.patioX * escalaCuadro, (float)figura.patioZ * escalaCuadro, escalaCuadro);
 }
 if (ConstruccionesTodas[cidInt].conectaCon.Count > 0)
 {
 sinAnimacion = true;
 }
-if (ConstruccionesTodas[cidInt].esCamino || ConstruccionesTodas[cidInt].noCod == "protoCampo" || ConstruccionesTodas[cidInt].noCod == "protoCampoDesertico" || ConstruccionesTodas[cidInt].agua || (sinAnimacion || !flag))
+if (ConstruccionesTodas[cidInt].esCamino || ConstruccionesTodas[cidInt].noCod == "protoCampo" || ConstruccionesTodas[cidInt].noCod == "protoCampoDesertico" || ConstruccionesTodas[cidInt].agua || (sinAnimacion || !borraAnterior))
 {
-this.mapa[i, j].Objeto = gameObject2;
+this.mapa[i, j].Objeto = nuevoObjeto;
 this.mapa[i, j].Objeto.transform.localScale = new Vector3(this.mapa[i, j].Objeto.transform.localScale.x * figura.escalamientoX, this.mapa[i, j].Objeto.transform.localScale.y, this.mapa[i, j].Objeto.transform.localScale.z * figura.escalamientoZ);
 }
 else
 {
-this.mapa[i, j].Objeto = gameObject2;
+this.mapa[i, j].Objeto = nuevoObjeto;
 this.mapa[i, j].Objeto.transform.localScale = new Vector3(this.mapa[i, j].Objeto.transform.localScale.x * figura.escalamientoX, this.mapa[i, j].Objeto.transform.localScale.y, this.mapa[i, j].Objeto.transform.localScale.z * figura.escalamientoZ);
-base.StartCoroutine(this.animacionConstruir(vector, vector2, this.mapa[i, j].Objeto));
+base.StartCoroutine(this.animacionConstruir(posicionInicial, posicionFinal, this.mapa[i, j].Objeto));
 }
-if (!flag)
+if (!borraAnterior)
 {
-this.mapa[i, j].Objeto.transform.parent = gameObject.transform;
+this.mapa[i, j].Objeto.transform.parent = objetoAnterior.transform;
 }
-int num3;
+int unidades;
 if (ConstruccionesTodas[cidInt].porConstruccion)
 {
-num3 = 1;
+unidades = 1;
 }
 else
 {
-num3 = figura.patioX * figura.patioZ;
+unidades = figura.patioX * figura.patioZ;
 }
-for (int k = 0; k < num3; k++)
+for (int k = 0; k < unidades; k++)
 {
 ConstruccionesTodas[cidInt].proAc.ContainsKey(this.RecursosAcumulablesX[4]);
 this.SumarRecursosX(ConstruccionesTodas[cidInt].guarda, this.misStorage, true, true);
@@ -234,14 +234,14 @@ this.caminoRealj = j;
 }
 if (ConstruccionesTodas[cidInt].SE_probability > 0f && UnityEngine.Random.value < ConstruccionesTodas[cidInt].SE_probability && this.conSonido)
 {
-GameObject gameObject10 = UnityEngine.Object.Instantiate<GameObject>(this.Chincol, Vector3.zero, Quaternion.Euler(0f, 0f, 0f));
-gameObject10.transform.parent = this.mapa[i, j].Objeto.transform;
-gameObject10.transform.localPosition = Vector3.zero;
-gameObject10.GetComponent<efectosSonido>().espera = ConstruccionesTodas[cidInt].SE_delay;
-gameObject10.GetComponent<efectosSonido>().clips = new AudioClip[ConstruccionesTodas[cidInt].SE_list.Count];
+GameObject chincol = UnityEngine.Object.Instantiate<GameObject>(this.Chincol, Vector3.zero, Quaternion.Euler(0f, 0f, 0f));
+chincol.transform.parent = this.mapa[i, j].Objeto.transform;
+chincol.transform.localPosition = Vector3.zero;
+chincol.GetComponent<efectosSonido>().espera = ConstruccionesTodas[cidInt].SE_delay;
+chincol.GetComponent<efectosSonido>().clips = new AudioClip[ConstruccionesTodas[cidInt].SE_list.Count];
 for (int l = 0; l < ConstruccionesTodas[cidInt].SE_list.Count; l++)
 {
-gameObject10.GetComponent<efectosSonido>().clips[l] = this.RuidosString2Clip(this.InicSc.ruiditos, ConstruccionesTodas[cidInt].SE_list[l]);
+chincol.GetComponent<efectosSonido>().clips[l] = this.RuidosString2Clip(this.InicSc.ruiditos, ConstruccionesTodas[cidInt].SE_list[l]);
 }
 }
 if (ConstruccionesTodas[cidInt].nivelPolitica > this.nivelPoliticas)
@@ -279,12 +279,12 @@ public Motor.RecursosClass RecursoAExplotar(int i, int j, Motor.ConstruClass con
 {
 if (constru != null && constru.extrae != null)
 {
-int[] array = this.ControlSc.CalcularTailleModelo(constru.noCod);
+int[] eTaille = this.ControlSc.CalcularTailleModelo(constru.noCod);
 for (int k = 1; k <= constru.distanciaExtraccion; k++)
 {
 for (int l = -k; l <= k; l++)
 {
-int i2 = this.Limites(i + k + array[0] - 1);
+int i2 = this.Limites(i + k + eTaille[0] - 1);
 int j2 = this.Limites(j + l);
 if (this.mapa[i2, j2].recurso != null && this.mapa[i2, j2].recurso.recurso != null && !this.misNaturalezaExplotada.ContainsKey(this.mapa[i2, j2].recurso) && this.mapa[i2, j2].recurso.recurso == constru.extrae && this.mapa[i2, j2].edad > this.edadMinimaParaExplotar)
 {
@@ -297,7 +297,7 @@ if (this.mapa[i2, j2].recurso != null && this.mapa[i2, j2].recurso.recurso != nu
 return this.mapa[i2, j2].recurso;
 }
 i2 = this.Limites(i + l + 1);
-j2 = this.Limites(j + k + array[1] - 1);
+j2 = this.Limites(j + k + eTaille[1] - 1);
 if (this.mapa[i2, j2].recurso != null && this.mapa[i2, j2].recurso.recurso != null && !this.misNaturalezaExplotada.ContainsKey(this.mapa[i2, j2].recurso) && this.mapa[i2, j2].recurso.recurso == constru.extrae && this.mapa[i2, j2].edad > this.edadMinimaParaExplotar)
 {
 return this.mapa[i2, j2].recurso;
@@ -315,10 +315,10 @@ return null;
 }
 public void PonerNada(int i, int j)
 {
-string text = "pasto" + this.mapa[i, j].bioma.ToString();
-Motor.EmplazamientoClass emplazamientoClass = this.cid2figura(text, i, j, 0);
+string pasto = "pasto" + this.mapa[i, j].bioma.ToString();
+Motor.EmplazamientoClass emplazamientoClass = this.cid2figura(pasto, i, j, 0);
 this.mapa[i, j].Objeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[emplazamientoClass.figura], new Vector3((float)this.itox(i), -0.02f * this.escala, (float)this.itox(j)), Quaternion.Euler(0f, 0f, 0f));
-if (!this.RecursosTodos[this.recursoString2int(text)].fondo)
+if (!this.RecursosTodos[this.recursoString2int(pasto)].fondo)
 {
 this.mapa[i, j].tipoEsc = Motor.TipoEscaque.naturaleza;
 }
@@ -328,29 +328,29 @@ this.mapa[i, j].tipoEsc = Motor.TipoEscaque.nada;
 }
 this.mapa[i, j].emplazamiento = emplazamientoClass;
 this.mapa[i, j].constru = null;
-this.mapa[i, j].recurso = this.CopiarRecursoClass(this.RecursosTodos[this.recursoString2int(text)]);
+this.mapa[i, j].recurso = this.CopiarRecursoClass(this.RecursosTodos[this.recursoString2int(pasto)]);
 this.mapa[i, j].recurso.xo = i;
 this.mapa[i, j].recurso.yo = j;
-GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.cuadroMiniMapa, this.mapa[i, j].Objeto.transform.position, Quaternion.Euler(90f, emplazamientoClass.rotacion, 0f));
-gameObject.transform.parent = this.mapa[i, j].Objeto.transform;
+GameObject cuadro = UnityEngine.Object.Instantiate<GameObject>(this.cuadroMiniMapa, this.mapa[i, j].Objeto.transform.position, Quaternion.Euler(90f, emplazamientoClass.rotacion, 0f));
+cuadro.transform.parent = this.mapa[i, j].Objeto.transform;
 Color color;
-if (ColorUtility.TryParseHtmlString("#" + this.RecursosTodos[this.recursoString2int(text)].color, out color))
+if (ColorUtility.TryParseHtmlString("#" + this.RecursosTodos[this.recursoString2int(pasto)].color, out color))
 {
-gameObject.GetComponent<SpriteRenderer>().color = color;
+cuadro.GetComponent<SpriteRenderer>().color = color;
 return;
 }
-gameObject.GetComponent<SpriteRenderer>().color = this.Constru2Color(-2);
+cuadro.GetComponent<SpriteRenderer>().color = this.Constru2Color(-2);
 }
 public void BiomizaAguasAdyacentes(int i, int j)
 {
-int j2 = this.Limites(i + 1);
-int j3 = this.Limites(i - 1);
-int j4 = this.Limites(j + 1);
-int j5 = this.Limites(j - 1);
-this.BiomizaAgua(j2, j, this.mapa[i, j].bioma);
-this.BiomizaAgua(j3, j, this.mapa[i, j].bioma);
-this.BiomizaAgua(i, j4, this.mapa[i, j].bioma);
-this.BiomizaAgua(i, j5, this.mapa[i, j].bioma);
+int right = this.Limites(i + 1);
+int left = this.Limites(i - 1);
+int up = this.Limites(j + 1);
+int down = this.Limites(j - 1);
+this.BiomizaAgua(right, j, this.mapa[i, j].bioma);
+this.BiomizaAgua(left, j, this.mapa[i, j].bioma);
+this.BiomizaAgua(i, up, this.mapa[i, j].bioma);
+this.BiomizaAgua(i, down, this.mapa[i, j].bioma);
 }
 public void BiomizaAgua(int i, int j, int biomac)
 {
@@ -361,34 +361,34 @@ this.mapa[i, j].bioma = biomac;
 }
 public void PonerRecurso(string recString, int i, int j, string recBuilding = "")
 {
-bool flag = false;
-int num = -100;
+bool conConstruccion = false;
+int cidInt = -100;
 if (recBuilding == "")
 {
 recBuilding = recString;
 }
 else
 {
-flag = true;
-num = this.cidString2int(recBuilding);
+conConstruccion = true;
+cidInt = this.cidString2int(recBuilding);
 }
 this.Destruir(i, j, true, true);
 this.mapa[i, j].constru = null;
 Motor.EmplazamientoClass emplazamientoClass = this.cid2figura(recBuilding, i, j, 0);
-float num2 = (float)(UnityEngine.Random.Range(0, 4) * 90);
-float num3 = (float)(UnityEngine.Random.Range(0, 2) * 2 - 1);
+float rotacion = (float)(UnityEngine.Random.Range(0, 4) * 90);
+float espejo = (float)(UnityEngine.Random.Range(0, 2) * 2 - 1);
 UnityEngine.Object.Destroy(this.mapa[i, j].Objeto);
-this.mapa[i, j].Objeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[emplazamientoClass.figura], new Vector3((float)this.itox(i), -0.02f * this.escala, (float)this.itox(j)), Quaternion.Euler(0f, num2, 0f));
-this.mapa[i, j].Objeto.transform.localScale = new Vector3(this.mapa[i, j].Objeto.transform.localScale.x * num3, this.mapa[i, j].Objeto.transform.localScale.y, this.mapa[i, j].Objeto.transform.localScale.z);
+this.mapa[i, j].Objeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[emplazamientoClass.figura], new Vector3((float)this.itox(i), -0.02f * this.escala, (float)this.itox(j)), Quaternion.Euler(0f, rotacion, 0f));
+this.mapa[i, j].Objeto.transform.localScale = new Vector3(this.mapa[i, j].Objeto.transform.localScale.x * espejo, this.mapa[i, j].Objeto.transform.localScale.y, this.mapa[i, j].Objeto.transform.localScale.z);
 this.mapa[i, j].Objeto.transform.tag = "bloque";
 this.mapa[i, j].emplazamiento = emplazamientoClass;
 this.mapa[i, j].edad = 100f;
-if (flag)
+if (conConstruccion)
 {
-this.mapa[i, j].constru = ConstruccionesTodas[num];
+this.mapa[i, j].constru = ConstruccionesTodas[cidInt];
 this.mapa[i, j].tipoEsc = Motor.TipoEscaque.construccion;
 this.mapa[i, j].emplazamiento = emplazamientoClass;
-if (ConstruccionesTodas[num].alcanceConexion > 0)
+if (ConstruccionesTodas[cidInt].alcanceConexion > 0)
 {
 this.mapa[i, j].conectividad = 0;
 }
@@ -410,16 +410,16 @@ this.mapa[i, j].tipoEsc = Motor.TipoEscaque.nada;
 this.mapa[i, j].recurso = this.CopiarRecursoClass(this.RecursosTodos[this.recursoString2int(recString)]);
 this.mapa[i, j].recurso.xo = i;
 this.mapa[i, j].recurso.yo = j;
-GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.cuadroMiniMapa, this.mapa[i, j].Objeto.transform.position, Quaternion.Euler(90f, emplazamientoClass.rotacion, 0f));
-gameObject.transform.parent = this.mapa[i, j].Objeto.transform;
+GameObject cuadro = UnityEngine.Object.Instantiate<GameObject>(this.cuadroMiniMapa, this.mapa[i, j].Objeto.transform.position, Quaternion.Euler(90f, emplazamientoClass.rotacion, 0f));
+cuadro.transform.parent = this.mapa[i, j].Objeto.transform;
 Color color;
 if (ColorUtility.TryParseHtmlString("#" + this.RecursosTodos[this.recursoString2int(recString)].color, out color))
 {
-gameObject.GetComponent<SpriteRenderer>().color = color;
+cuadro.GetComponent<SpriteRenderer>().color = color;
 }
 else
 {
-gameObject.GetComponent<SpriteRenderer>().color = this.Constru2Color(-2);
+cuadro.GetComponent<SpriteRenderer>().color = this.Constru2Color(-2);
 }
 this.mapa[i, j].aguaBase = false;
 this.mapa[i, j].aguaSalada = false;
@@ -432,9 +432,9 @@ print(i.ToString() + " y " + j.ToString() + " están fuera!");
 }
 if (this.mapa[i, j].tipoEsc == Motor.TipoEscaque.patio)
 {
-int num = this.mapa[i, j].celdaLonko[0];
+int iLonko = this.mapa[i, j].celdaLonko[0];
 j = this.mapa[i, j].celdaLonko[1];
-i = num;
+i = iLonko;
 }
 return new int[]
 {
@@ -444,8 +444,8 @@ j
 }
 public void Destruir(int i, int j, bool construyeNada = true, bool conBoton = false)
 {
-bool flag = false;
-int num = 1;
+bool maritima = false;
+int nEscaques = 1;
 if (this.Fuera(i, j))
 {
 Debug.Log("Chucha: " + i.ToString() + ", " + j.ToString() + " está fuera del mundo");
@@ -454,31 +454,31 @@ else
 {
 if (this.mapa[i, j].tipoEsc == Motor.TipoEscaque.construccion && this.mapa[i, j].constru.maritime > 0)
 {
-flag = true;
+maritima = true;
 }
 if (this.mapa[i, j].tipoEsc == Motor.TipoEscaque.construccion || this.mapa[i, j].tipoEsc == Motor.TipoEscaque.patio || this.mapa[i, j].tipoEsc == Motor.TipoEscaque.camino || this.mapa[i, j].tipoEsc == Motor.TipoEscaque.puente)
 {
-int[] array = this.ijPatio2ijLonko(i, j);
-i = array[0];
-j = array[1];
+int[] lonko = this.ijPatio2ijLonko(i, j);
+i = lonko[0];
+j = lonko[1];
 if (this.mapa[i, j].constru.indestructible)
 {
 return;
 }
 if (this.mapa[i, j].tipoEsc == Motor.TipoEscaque.construccion)
 {
-num = this.mapa[i, j].emplazamiento.patioX * this.mapa[i, j].emplazamiento.patioZ;
+nEscaques = this.mapa[i, j].emplazamiento.patioX * this.mapa[i, j].emplazamiento.patioZ;
 }
 if (this.mapa[i, j].tipoEsc == Motor.TipoEscaque.construccion && (this.mapa[i, j].constru == null || (!((this.mapa[i, j].constru.noCod == "protoCampo" || this.mapa[i, j].constru.noCod == "protoCampoDesertico") & construyeNada) && !this.mapa[i, j].constru.agua)) && this.ControlSc.whichBuilding != -1)
 {
-if (flag)
+if (maritima)
 {
 foreach (object obj in this.mapa[i, j].Objeto.transform)
 {
-Transform transform = (Transform)obj;
-if (transform.transform.tag != "alerta")
+Transform hijo = (Transform)obj;
+if (hijo.transform.tag != "alerta")
 {
-UnityEngine.Object.Destroy(transform.gameObject, tiempoTransicion);
+UnityEngine.Object.Destroy(hijo.gameObject, tiempoTransicion);
 }
 }
 }
@@ -495,32 +495,32 @@ else
 {
 UnityEngine.Object.Destroy(this.mapa[i, j].Objeto);
 }
-int num2 = this.cidString2int(this.mapa[i, j].constru.noCod);
-if (num2 < 0)
+int cidInt = this.cidString2int(this.mapa[i, j].constru.noCod);
+if (cidInt < 0)
 {
 Debug.Log("Chucha: " + this.mapa[i, j].constru.noCod + " no existe");
 }
 else
 {
-if (ConstruccionesTodas[num2].porConstruccion)
+if (ConstruccionesTodas[cidInt].porConstruccion)
 {
-ConstruccionesTodas[num2].nHay--;
+ConstruccionesTodas[cidInt].nHay--;
 }
 else
 {
-ConstruccionesTodas[num2].nHay -= num;
+ConstruccionesTodas[cidInt].nHay -= nEscaques;
 }
-this.ActivaPoliticaAsociadaConstruccion(num2);
-this.ControlSc.ModificaLogro(num2);
+this.ActivaPoliticaAsociadaConstruccion(cidInt);
+this.ControlSc.ModificaLogro(cidInt);
 Motor.EmplazamientoClass emplazamiento = this.mapa[i, j].emplazamiento;
 for (int k = 0; k < emplazamiento.patioX * emplazamiento.patioZ; k++)
 {
-ConstruccionesTodas[num2].proAc.ContainsKey(this.RecursosAcumulablesX[4]);
-this.SumarRecursosX(ConstruccionesTodas[num2].proAc, this.misRecursosAcumulablesTasaX, false, true);
-this.SumarRecursosXAbs(ConstruccionesTodas[num2].proAc, this.misRecursosAcumulablesTasaBruta, false);
-ConstruccionesTodas[num2].proAc.ContainsKey(this.RecursosAcumulablesX[4]);
-this.SumarRecursosX(ConstruccionesTodas[num2].guarda, this.misStorage, false, true);
-if (ConstruccionesTodas[num2].stationRange > 0)
+ConstruccionesTodas[cidInt].proAc.ContainsKey(this.RecursosAcumulablesX[4]);
+this.SumarRecursosX(ConstruccionesTodas[cidInt].proAc, this.misRecursosAcumulablesTasaX, false, true);
+this.SumarRecursosXAbs(ConstruccionesTodas[cidInt].proAc, this.misRecursosAcumulablesTasaBruta, false);
+ConstruccionesTodas[cidInt].proAc.ContainsKey(this.RecursosAcumulablesX[4]);
+this.SumarRecursosX(ConstruccionesTodas[cidInt].guarda, this.misStorage, false, true);
+if (ConstruccionesTodas[cidInt].stationRange > 0)
 {
 Motor.EstacionClase estacionClase = this.SeleccionarEstacion(i, j);
 if (estacionClase != null && estacionClase.produce != null)
@@ -531,7 +531,7 @@ this.SumarRecursosXAbs(estacionClase.produce, this.misRecursosAcumulablesTasaBru
 this.estaciones.Remove(estacionClase);
 this.EliminaEstacion(estacionClase);
 }
-if (ConstruccionesTodas[num2].porConstruccion || ConstruccionesTodas[num2].stationRange > 0)
+if (ConstruccionesTodas[cidInt].porConstruccion || ConstruccionesTodas[cidInt].stationRange > 0)
 {
 break;
 }
@@ -546,8 +546,8 @@ for (int l = i; l < i + patioX; l++)
 for (int m = j; m < j + patioX; m++)
 {
 this.mapa[l, m].tipoEsc = Motor.TipoEscaque.agua;
-int[] array2 = this.CualAgua(l, m, ConstruccionesTodas[this.biomizarConstrus("agua", l, m)].noCod);
-Motor.EmplazamientoClass figura = new Motor.EmplazamientoClass(array2[0], array2[1], 1f, 1f, 0f, 0f, 1, 1);
+int[] agui = this.CualAgua(l, m, ConstruccionesTodas[this.biomizarConstrus("agua", l, m)].noCod);
+Motor.EmplazamientoClass figura = new Motor.EmplazamientoClass(agui[0], agui[1], 1f, 1f, 0f, 0f, 1, 1);
 this.Construir(this.cidString2int("agua"), l, m, figura, false, true, false);
 this.ActualizaAguasAdjyacentes(l, m);
 this.mapa[l, m].emplazamiento = null;
@@ -558,9 +558,9 @@ this.mapa[l, m].miPaciencia = 0;
 else
 {
 this.mapa[i, j].tipoEsc = Motor.TipoEscaque.agua;
-int[] array3 = this.CualAgua(i, j, ConstruccionesTodas[this.biomizarConstrus("agua", i, j)].noCod);
-Motor.EmplazamientoClass figura2 = new Motor.EmplazamientoClass(array3[0], array3[1], 1f, 1f, 0f, 0f, 1, 1);
-this.Construir(this.cidString2int("agua"), i, j, figura2, false, true, false);
+int[] agui = this.CualAgua(i, j, ConstruccionesTodas[this.biomizarConstrus("agua", i, j)].noCod);
+Motor.EmplazamientoClass figura = new Motor.EmplazamientoClass(agui[0], agui[1], 1f, 1f, 0f, 0f, 1, 1);
+this.Construir(this.cidString2int("agua"), i, j, figura, false, true, false);
 this.ActualizaAguasAdjyacentes(i, j);
 this.mapa[i, j].emplazamiento = null;
 this.mapa[i, j].miPaciencia = 0;
@@ -568,31 +568,31 @@ this.mapa[i, j].miPaciencia = 0;
 }
 else
 {
-foreach (int[] array4 in this.EscaquesAfectados(i, j, this.mapa[i, j].emplazamiento))
+foreach (int[] escaque in this.EscaquesAfectados(i, j, this.mapa[i, j].emplazamiento))
 {
-if (conBoton && !this.ControlSc.DentroDelArea(array4[0], array4[1]) && ConstruccionesTodas[num2].raiz != null)
+if (conBoton && !this.ControlSc.DentroDelArea(escaque[0], escaque[1]) && ConstruccionesTodas[cidInt].raiz != null)
 {
-Motor.EmplazamientoClass emplazamientoClass = this.cid2figuraX(ConstruccionesTodas[num2].raiz, array4[0], array4[1], true, true);
+Motor.EmplazamientoClass emplazamientoClass = this.cid2figuraX(ConstruccionesTodas[cidInt].raiz, escaque[0], escaque[1], true, true);
 if (emplazamientoClass != null && emplazamientoClass.patioZ == 1 && emplazamientoClass.patioX == 1)
 {
-this.Construir(this.cidString2int(ConstruccionesTodas[num2].raiz), array4[0], array4[1], emplazamientoClass, false, true, true);
+this.Construir(this.cidString2int(ConstruccionesTodas[cidInt].raiz), escaque[0], escaque[1], emplazamientoClass, false, true, true);
 }
 else
 {
-this.mapa[array4[0], array4[1]].tipoEsc = Motor.TipoEscaque.nada;
-this.mapa[array4[0], array4[1]].emplazamiento = null;
-this.mapa[array4[0], array4[1]].constru = null;
-this.mapa[array4[0], array4[1]].miPaciencia = 0;
-this.mapa[array4[0], array4[1]].edad = 0f;
+this.mapa[escaque[0], escaque[1]].tipoEsc = Motor.TipoEscaque.nada;
+this.mapa[escaque[0], escaque[1]].emplazamiento = null;
+this.mapa[escaque[0], escaque[1]].constru = null;
+this.mapa[escaque[0], escaque[1]].miPaciencia = 0;
+this.mapa[escaque[0], escaque[1]].edad = 0f;
 if (construyeNada)
 {
-this.PonerNada(array4[0], array4[1]);
+this.PonerNada(escaque[0], escaque[1]);
 if (DatosEternos.Instance.biomaElecto == 6)
 {
-string text = array4[0].ToString() + "," + array4[1].ToString();
-if (this.escaquesConstruidos.Contains(text))
+string clave = escaque[0].ToString() + "," + escaque[1].ToString();
+if (this.escaquesConstruidos.Contains(clave))
 {
-this.escaquesConstruidos.Remove(text);
+this.escaquesConstruidos.Remove(clave);
 }
 }
 }
@@ -600,20 +600,20 @@ this.escaquesConstruidos.Remove(text);
 }
 else
 {
-this.mapa[array4[0], array4[1]].tipoEsc = Motor.TipoEscaque.nada;
-this.mapa[array4[0], array4[1]].emplazamiento = null;
-this.mapa[array4[0], array4[1]].constru = null;
-this.mapa[array4[0], array4[1]].miPaciencia = 0;
-this.mapa[array4[0], array4[1]].edad = 0f;
+this.mapa[escaque[0], escaque[1]].tipoEsc = Motor.TipoEscaque.nada;
+this.mapa[escaque[0], escaque[1]].emplazamiento = null;
+this.mapa[escaque[0], escaque[1]].constru = null;
+this.mapa[escaque[0], escaque[1]].miPaciencia = 0;
+this.mapa[escaque[0], escaque[1]].edad = 0f;
 if (construyeNada)
 {
-this.PonerNada(array4[0], array4[1]);
+this.PonerNada(escaque[0], escaque[1]);
 if (DatosEternos.Instance.biomaElecto == 6)
 {
-string text2 = array4[0].ToString() + "," + array4[1].ToString();
-if (this.escaquesConstruidos.Contains(text2))
+string clave = escaque[0].ToString() + "," + escaque[1].ToString();
+if (this.escaquesConstruidos.Contains(clave))
 {
-this.escaquesConstruidos.Remove(text2);
+this.escaquesConstruidos.Remove(clave);
 }
 }
 }
