@@ -114,8 +114,8 @@ hundimiento = -0.1998f;
 }
 float x = UnityEngine.Random.Range(-0.001f, 0.001f);
 float z = UnityEngine.Random.Range(-0.001f, 0.001f);
-Vector3 posicionInicial = new Vector3((float)this.itox(i) + figura.degalageX + x, -0.02f * escala + hundimiento - 2f, (float)this.itox(j) + figura.degalageZ + z);
-Vector3 posicionFinal = new Vector3((float)this.itox(i) + figura.degalageX + x, -0.02f * escala + hundimiento, (float)this.itox(j) + figura.degalageZ + z);
+Vector3 posicionInicial = new Vector3(this.itox(i) + figura.degalageX + x, -0.02f * escala + hundimiento - 2f, this.itox(j) + figura.degalageZ + z);
+Vector3 posicionFinal = new Vector3(this.itox(i) + figura.degalageX + x, -0.02f * escala + hundimiento, this.itox(j) + figura.degalageZ + z);
 GameObject nuevoObjeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[figura.figura], posicionFinal, Quaternion.Euler(0f, figura.rotacion, 0f));
 if (this.figura2luces.ContainsKey(figura.figura))
 {
@@ -167,11 +167,11 @@ cuadro.GetComponent<SpriteRenderer>().color = this.Constru2Color(cidInt);
 float escalaCuadro = 4f / nuevoObjeto.transform.localScale.x;
 if ((figura.rotacion + 9000f) % 180f != 0f)
 {
-cuadro.transform.localScale = new Vector3((float)figura.patioZ * escalaCuadro, (float)figura.patioX * escalaCuadro, escalaCuadro);
+cuadro.transform.localScale = new Vector3(figura.patioZ * escalaCuadro, figura.patioX * escalaCuadro, escalaCuadro);
 }
 else
 {
-cuadro.transform.localScale = new Vector3((float)figura.patioX * escalaCuadro, (float)figura.patioZ * escalaCuadro, escalaCuadro);
+cuadro.transform.localScale = new Vector3(figura.patioX * escalaCuadro, figura.patioZ * escalaCuadro, escalaCuadro);
 }
 if (ConstruccionesTodas[cidInt].conectaCon.Count > 0)
 {
@@ -317,7 +317,7 @@ public void PonerNada(int i, int j)
 {
 string pasto = "pasto" + this.mapa[i, j].bioma.ToString();
 Motor.EmplazamientoClass emplazamientoClass = this.cid2figura(pasto, i, j, 0);
-this.mapa[i, j].Objeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[emplazamientoClass.figura], new Vector3((float)this.itox(i), -0.02f * this.escala, (float)this.itox(j)), Quaternion.Euler(0f, 0f, 0f));
+this.mapa[i, j].Objeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[emplazamientoClass.figura], new Vector3(this.itox(i), -0.02f * this.escala, this.itox(j)), Quaternion.Euler(0f, 0f, 0f));
 if (!this.RecursosTodos[this.recursoString2int(pasto)].fondo)
 {
 this.mapa[i, j].tipoEsc = Motor.TipoEscaque.naturaleza;
@@ -375,10 +375,10 @@ cidInt = this.cidString2int(recBuilding);
 this.Destruir(i, j, true, true);
 this.mapa[i, j].constru = null;
 Motor.EmplazamientoClass emplazamientoClass = this.cid2figura(recBuilding, i, j, 0);
-float rotacion = (float)(UnityEngine.Random.Range(0, 4) * 90);
-float espejo = (float)(UnityEngine.Random.Range(0, 2) * 2 - 1);
+float rotacion = UnityEngine.Random.Range(0, 4) * 90;
+float espejo = UnityEngine.Random.Range(0, 2) * 2 - 1;
 UnityEngine.Object.Destroy(this.mapa[i, j].Objeto);
-this.mapa[i, j].Objeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[emplazamientoClass.figura], new Vector3((float)this.itox(i), -0.02f * this.escala, (float)this.itox(j)), Quaternion.Euler(0f, rotacion, 0f));
+this.mapa[i, j].Objeto = UnityEngine.Object.Instantiate<GameObject>(this.Figuras3D[emplazamientoClass.figura], new Vector3(this.itox(i), -0.02f * this.escala, this.itox(j)), Quaternion.Euler(0f, rotacion, 0f));
 this.mapa[i, j].Objeto.transform.localScale = new Vector3(this.mapa[i, j].Objeto.transform.localScale.x * espejo, this.mapa[i, j].Objeto.transform.localScale.y, this.mapa[i, j].Objeto.transform.localScale.z);
 this.mapa[i, j].Objeto.transform.tag = "bloque";
 this.mapa[i, j].emplazamiento = emplazamientoClass;

@@ -188,9 +188,9 @@ public partial class Motor : MonoBehaviour {
                         int distanciaX = Mathf.Abs(i - L / 2);
                         int distanciaY = Mathf.Abs(j - L / 2);
                         if (distanciaX > distancia2 || distanciaY > distancia2) {value = 0;}
-                        else if (distanciaX > distancia3 && distanciaY > distancia3) {value = ((float)(distancia2 - distanciaX) * (float)(distancia2 - distanciaY)) / (float)((distancia2 - distancia3) * (distancia2 - distancia3));}
-                        else if (distanciaX > distancia3) {value = (float)(distancia2 - distanciaX) / (float)(distancia2 - distancia3);}
-                        else if (distanciaY > distancia3) {value = (float)(distancia2 - distanciaY) / (float)(distancia2 - distancia3);}
+                        else if (distanciaX > distancia3 && distanciaY > distancia3) {value = ((float)(distancia2 - distanciaX) * (distancia2 - distanciaY)) / ((distancia2 - distancia3) * (distancia2 - distancia3));}
+                        else if (distanciaX > distancia3) {value = (float)(distancia2 - distanciaX) / (distancia2 - distancia3);}
+                        else if (distanciaY > distancia3) {value = (float)(distancia2 - distanciaY) / (distancia2 - distancia3);}
                         else {value = 1;}
                         if (InicSc.CalculaAltura(i, j, L, semilla, 4) > value) {PonerAguaInicial(i, j, true);}
                     }
