@@ -608,7 +608,7 @@ public partial class Motor : MonoBehaviour
     }
     public void ActualizarSol(float delta)
     {
-        float agua = horaDia / 24f;
+        float fraccionDia = horaDia / 24f;
 
         Ecliptica.transform.Rotate(new Vector3(0f, 360f * delta / 24f, 0f));
 
@@ -617,14 +617,14 @@ public partial class Motor : MonoBehaviour
         if (DatosEternos.Instance.tipoCiclo == 0)
         {
 
-        DirectionalLight.color = AmbientColor.Evaluate(agua);
+        DirectionalLight.color = AmbientColor.Evaluate(fraccionDia);
 
 
 
 
 
 
-        RenderSettings.ambientLight = ColorFondo.Evaluate(agua);
+        RenderSettings.ambientLight = ColorFondo.Evaluate(fraccionDia);
         }
 
 
@@ -633,21 +633,21 @@ public partial class Motor : MonoBehaviour
        
       
         float lunaRelativaIntensidad;
-        if (agua < 0.2f)
+        if (fraccionDia < 0.2f)
         {
             lunaRelativaIntensidad = 1;
         }
-        else if (agua >= 0.2f && agua <= 0.3f)
+        else if (fraccionDia >= 0.2f && fraccionDia <= 0.3f)
         {
-            lunaRelativaIntensidad = 1 - (agua - 0.2f) / 0.1f;
+            lunaRelativaIntensidad = 1 - (fraccionDia - 0.2f) / 0.1f;
         }
-        else if (agua > 0.3f && agua < 0.8f)
+        else if (fraccionDia > 0.3f && fraccionDia < 0.8f)
         {
             lunaRelativaIntensidad = 0;
         }
-        else if (agua >= 0.8 && agua <= 0.9f)
+        else if (fraccionDia >= 0.8 && fraccionDia <= 0.9f)
         {
-            lunaRelativaIntensidad = (agua - 0.8f) / 0.1f;
+            lunaRelativaIntensidad = (fraccionDia - 0.8f) / 0.1f;
         }
 
         else
@@ -661,21 +661,21 @@ public partial class Motor : MonoBehaviour
             {
 
                 float amenor;
-                if (agua < 0.2f)
+                if (fraccionDia < 0.2f)
                 {
                     amenor = 1;
                 }
-                else if (agua >= 0.2f && agua <= 0.3f)
+                else if (fraccionDia >= 0.2f && fraccionDia <= 0.3f)
                 {
-                    amenor = 1 - (agua - 0.2f) / 0.1f;
+                    amenor = 1 - (fraccionDia - 0.2f) / 0.1f;
                 }
-                else if (agua > 0.3f && agua < 0.9f)
+                else if (fraccionDia > 0.3f && fraccionDia < 0.9f)
                 {
                     amenor = 0;
                 }
-                else if (agua >= 0.9 && agua <= 1.0f)
+                else if (fraccionDia >= 0.9 && fraccionDia <= 1.0f)
                 {
-                    amenor = (agua - 0.9f) / 0.1f;
+                    amenor = (fraccionDia - 0.9f) / 0.1f;
                 }
                 else
                 {
@@ -688,7 +688,7 @@ public partial class Motor : MonoBehaviour
             {
 
 
-                RenderSettings.fogColor = ColorFog.Evaluate(agua);
+                RenderSettings.fogColor = ColorFog.Evaluate(fraccionDia);
 
             }
 
@@ -700,21 +700,21 @@ public partial class Motor : MonoBehaviour
 
 
         float lunaRelativaIntensidadMenor;
-        if (agua < 0.2f)
+        if (fraccionDia < 0.2f)
         {
             lunaRelativaIntensidadMenor = 1;
         }
-        else if (agua >= 0.2f && agua <= 0.3f)
+        else if (fraccionDia >= 0.2f && fraccionDia <= 0.3f)
         {
-            lunaRelativaIntensidadMenor = 1 - (agua - 0.2f) / 0.1f;
+            lunaRelativaIntensidadMenor = 1 - (fraccionDia - 0.2f) / 0.1f;
         }
-        else if (agua > 0.3f && agua < 0.7f)
+        else if (fraccionDia > 0.3f && fraccionDia < 0.7f)
         {
             lunaRelativaIntensidadMenor = 0;
         }
-        else if (agua >= 0.7 && agua <= 0.8f)
+        else if (fraccionDia >= 0.7 && fraccionDia <= 0.8f)
         {
-            lunaRelativaIntensidadMenor = (agua - 0.7f) / 0.1f;
+            lunaRelativaIntensidadMenor = (fraccionDia - 0.7f) / 0.1f;
         }
 
         else
@@ -775,7 +775,7 @@ public partial class Motor : MonoBehaviour
 
 
         luzLunar.GetComponent<Light>().intensity = lunaRelativaIntensidadMenor;
-        float m = (agua * 360 - 90 + 3600) % 360;
+        float m = (fraccionDia * 360 - 90 + 3600) % 360;
         if (m >= 180 && noche == false)
         {
             noche = true;
@@ -790,7 +790,7 @@ public partial class Motor : MonoBehaviour
         }
        
     
-        if (agua < 0.25f || agua > 0.75f)
+        if (fraccionDia < 0.25f || fraccionDia > 0.75f)
         {
             luzSolar.SetActive(false);
            

@@ -507,14 +507,14 @@ public partial class Motor : MonoBehaviour {
             }
 
             // Poner pix peaton
-            GameObject miCarroC = Instantiate(ControlSc.pedestrians[cidInt], new Vector3(itox(i) + ofsetX, 0.1f, itox(j) + ofsetZ), Quaternion.Euler(0, rotacion+180, 0));
-            miCarroC.GetComponent<peaton>().MotorSc = GetComponent<Motor>();
-            miCarroC.GetComponent<peaton>().dirx = dirRealX;
-            miCarroC.GetComponent<peaton>().dirz = dirRealZ;
-            miCarroC.GetComponent<peaton>().posi = i + dirRealX;
-            miCarroC.GetComponent<peaton>().posj = j + dirRealZ;
-            miCarroC.GetComponent<peaton>().giro = false;
-            miCarroC.GetComponent<peaton>().target = new Vector3(miCarroC.transform.position.x + dirRealX * escala, miCarroC.transform.position.y, miCarroC.transform.position.z + dirRealZ * escala);
+            GameObject miPeaton = Instantiate(ControlSc.pedestrians[cidInt], new Vector3(itox(i) + ofsetX, 0.1f, itox(j) + ofsetZ), Quaternion.Euler(0, rotacion+180, 0));
+            miPeaton.GetComponent<peaton>().MotorSc = GetComponent<Motor>();
+            miPeaton.GetComponent<peaton>().dirx = dirRealX;
+            miPeaton.GetComponent<peaton>().dirz = dirRealZ;
+            miPeaton.GetComponent<peaton>().posi = i + dirRealX;
+            miPeaton.GetComponent<peaton>().posj = j + dirRealZ;
+            miPeaton.GetComponent<peaton>().giro = false;
+            miPeaton.GetComponent<peaton>().target = new Vector3(miPeaton.transform.position.x + dirRealX * escala, miPeaton.transform.position.y, miPeaton.transform.position.z + dirRealZ * escala);
         }
     }
 
