@@ -188,9 +188,9 @@ public partial class Motor : MonoBehaviour {
                         int distanciaX = Mathf.Abs(i - L / 2);
                         int distanciaY = Mathf.Abs(j - L / 2);
                         if (distanciaX > distancia2 || distanciaY > distancia2) {value = 0;}
-                        else if (distanciaX > distancia3 && distanciaY > distancia3) {value = ((float)(distancia2 - distanciaX) * (float)(distancia2 - distanciaY)) / (float)((distancia2 - distancia3) * (distancia2 - distancia3));}
-                        else if (distanciaX > distancia3) {value = (float)(distancia2 - distanciaX) / (float)(distancia2 - distancia3);}
-                        else if (distanciaY > distancia3) {value = (float)(distancia2 - distanciaY) / (float)(distancia2 - distancia3);}
+                        else if (distanciaX > distancia3 && distanciaY > distancia3) {value = ((float)(distancia2 - distanciaX) * (distancia2 - distanciaY)) / ((distancia2 - distancia3) * (distancia2 - distancia3));}
+                        else if (distanciaX > distancia3) {value = (float)(distancia2 - distanciaX) / (distancia2 - distancia3);}
+                        else if (distanciaY > distancia3) {value = (float)(distancia2 - distanciaY) / (distancia2 - distancia3);}
                         else {value = 1;}
                         if (InicSc.CalculaAltura(i, j, L, semilla, 4) > value) {PonerAguaInicial(i, j, true);}
                     }
@@ -507,14 +507,14 @@ public partial class Motor : MonoBehaviour {
             }
 
             // Poner pix peaton
-            GameObject miCarroC = Instantiate(ControlSc.pedestrians[cidInt], new Vector3(itox(i) + ofsetX, 0.1f, itox(j) + ofsetZ), Quaternion.Euler(0, rotacion+180, 0));
-            miCarroC.GetComponent<peaton>().MotorSc = GetComponent<Motor>();
-            miCarroC.GetComponent<peaton>().dirx = dirRealX;
-            miCarroC.GetComponent<peaton>().dirz = dirRealZ;
-            miCarroC.GetComponent<peaton>().posi = i + dirRealX;
-            miCarroC.GetComponent<peaton>().posj = j + dirRealZ;
-            miCarroC.GetComponent<peaton>().giro = false;
-            miCarroC.GetComponent<peaton>().target = new Vector3(miCarroC.transform.position.x + dirRealX * escala, miCarroC.transform.position.y, miCarroC.transform.position.z + dirRealZ * escala);
+            GameObject miPeaton = Instantiate(ControlSc.pedestrians[cidInt], new Vector3(itox(i) + ofsetX, 0.1f, itox(j) + ofsetZ), Quaternion.Euler(0, rotacion+180, 0));
+            miPeaton.GetComponent<peaton>().MotorSc = GetComponent<Motor>();
+            miPeaton.GetComponent<peaton>().dirx = dirRealX;
+            miPeaton.GetComponent<peaton>().dirz = dirRealZ;
+            miPeaton.GetComponent<peaton>().posi = i + dirRealX;
+            miPeaton.GetComponent<peaton>().posj = j + dirRealZ;
+            miPeaton.GetComponent<peaton>().giro = false;
+            miPeaton.GetComponent<peaton>().target = new Vector3(miPeaton.transform.position.x + dirRealX * escala, miPeaton.transform.position.y, miPeaton.transform.position.z + dirRealZ * escala);
         }
     }
 
