@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using Xunit;
 
-// J8 settings, J9 volume, J10 language, J12 keys, J15 links and quit.
+// settings, volume, language, keys, links and quit.
 public class AjustesTests
 {
     static string Ajuste(string orden) => "call MainMenu@MainMenuCarga " + orden;
@@ -30,7 +30,7 @@ public class AjustesTests
     static IEnumerable<(int, int)> Libres(Motor m, int i, int j) => from a in new[] { -4, -2, 0, 2, 4 } from b in new[] { -4, -2, 0, 2, 4 }
         where m.mapa[i + a, j + b].tipoEsc == Motor.TipoEscaque.nada select (i + a, j + b);
 
-    [Fact] // J8
+    [Fact]
     public void LosAjustesDelMenuRigenEnElJuego()
     {
         Partida.Empezar();
@@ -104,7 +104,7 @@ public class AjustesTests
         Assert.Contains("calidadPreset: Custom", Partida.Orden(Ajuste("haceCustom"), "screen"));
     }
 
-    [Fact] // J9
+    [Fact]
     public void ElVolumenDelMenuSuenaEnElJuego()
     {
         Partida.Empezar();
@@ -152,7 +152,7 @@ public class AjustesTests
         Partida.SinErrores();
     }
 
-    [Fact] // J10
+    [Fact]
     public void ElIdiomaElegidoEnElMenuSigueEnElJuego()
     {
         Partida.Empezar();
@@ -184,7 +184,7 @@ public class AjustesTests
         Partida.SinErrores();
     }
 
-    [Fact] // J12
+    [Fact]
     public void UnaTeclaReasignadaSeGuardaYSeVeEnElJuego()
     {
         Partida.Empezar();
@@ -229,7 +229,7 @@ public class AjustesTests
         Assert.False(PlayerPrefs.HasKey("trenKey"));
     }
 
-    [Fact] // J15
+    [Fact]
     public void LosEnlacesAbrenSuPaginaYSalirCierraElPrograma()
     {
         Partida.Empezar();

@@ -10,7 +10,7 @@ public class ConductasTests
     static T Poner<T>(GameObject molde, Vector3 pos) where T : Component =>
         UnityEngine.Object.Instantiate(molde, pos, Quaternion.Euler(90f, 0f, 0f)).GetComponent<T>();
 
-    [Fact] // J33: los objetos que el Motor instancia
+    [Fact] // los objetos que el Motor instancia
     public void LasAlertasAspasYSonidosDelMundoSeMuevenCuadroACuadro()
     {
         Partida.Empezar();
@@ -49,7 +49,7 @@ public class ConductasTests
         Partida.SinErrores();
     }
 
-    [Fact] // J33: las conductas que ningún código pone; en un objeto propio
+    [Fact] // las conductas que ningún código pone; en un objeto propio
     public void LasConductasSueltasCambianCuadroACuadro()
     {
         Partida.Empezar();

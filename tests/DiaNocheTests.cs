@@ -11,7 +11,7 @@ public class DiaNocheTests
         return e;
     }
 
-    [Fact] // J29
+    [Fact]
     public void LaNocheApagaElSolYPrendeLasLucesDeLasCasas()
     {
         Partida.Empezar();

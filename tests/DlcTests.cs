@@ -1,4 +1,4 @@
-// J25 trains and stations (DLC 2), J28 bombing on map 6 (DLC 1).
+// trains and stations (DLC 2), bombing on map 6 (DLC 1).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +10,7 @@ public class DlcTests
 {
     const uint DLC_1 = 2215480, DLC_2 = 2696580;
 
-    /// <summary>Builds as the build tool does, through J22's chain of Motor's public calls.</summary>
+    /// <summary>Builds as the build tool does, through Motor's public calls: its checks, then Construir.</summary>
     static void Poner(Motor m, string cod, int i, int j)
     {
         int cid = m.cidString2int(cod);
@@ -55,7 +55,7 @@ public class DlcTests
         Assert.True(listo());
     }
 
-    [Fact] // J25
+    [Fact]
     public void LasEstacionesUnidasPorRielDanBonusYSacanTrenes()
     {
         Motor m = Juego(DLC_2, 0, "call MainMenu MudarTren true");
@@ -161,7 +161,7 @@ public class DlcTests
 
     static List<GameObject> Bombas() => Bucle.Vivos().Where(g => g.name.StartsWith("bomba")).ToList();
 
-    [Fact] // J28
+    [Fact]
     public void EnElMapa6CaenBombasQueAbandonanEdificiosYRehacenCaminos()
     {
         Motor m = Juego(DLC_1, 6, "call MainMenu MudarBombaFrecuencia 36");

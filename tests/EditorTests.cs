@@ -16,7 +16,7 @@ public class EditorTests
     static GameObject[] Filas(string lista) =>
         Bucle.Vivos().Where(g => g.GetComponent<cadaJuegoScripto>() != null && g.transform.parent?.name == lista).ToArray();
 
-    [Fact] // J3
+    [Fact]
     public void UnMapaPintadoEnElEditorSeGuardaYSeJuega()
     {
         Partida.Empezar();

@@ -33,7 +33,7 @@ public class GuardadosTests
     static (int, int) TierraFirme(Motor m) => (from i in Enumerable.Range(1, m.L - 3) from j in Enumerable.Range(1, m.L - 8)
         where Enumerable.Range(j, 6).All(k => !m.mapa[i, k].aguaBase && !m.mapa[i + 1, k].aguaBase) select (i, j)).First();
 
-    [Fact] // J23
+    [Fact]
     public void GuardarEscribeLaPartidaSuCabeceraYElContinuarYElMenuLaLista()
     {
         Partida.Empezar();
@@ -54,7 +54,7 @@ public class GuardadosTests
         Partida.SinErrores();
     }
 
-    [Fact] // J4
+    [Fact]
     public void ContinuarCargaElUltimoGuardado()
     {
         Partida.Empezar();
@@ -80,7 +80,7 @@ public class GuardadosTests
         [System.Runtime.Serialization.OnDeserialized] void Leida(System.Runtime.Serialization.StreamingContext c) => leidas++;
     }
 
-    [Fact] // J4, J5: the menu's list and Continue read no other type than a save's
+    [Fact] // the menu's list and Continue read no other type than a save's
     public void UnGuardadoQueTraeOtraCosaNoSeLee()
     {
         Partida.Empezar();
@@ -100,7 +100,7 @@ public class GuardadosTests
         Assert.All(Bucle.errores, e => Assert.IsType<System.Runtime.Serialization.SerializationException>(e));
     }
 
-    [Fact] // J18
+    [Fact]
     public void CargarRestauraMapaEdificiosRecursosPoliticasDesbloqueosYFecha()
     {
         Partida.Empezar();
@@ -139,7 +139,7 @@ public class GuardadosTests
     static System.Collections.Generic.HashSet<string> Recursos(Motor m) =>
         Enumerable.Range(0, m.L * m.L).Where(k => m.mapa[k / m.L, k % m.L].recurso?.fondo == false).Select(k => k + m.mapa[k / m.L, k % m.L].recurso.nombreCodigo).ToHashSet();
 
-    [Fact] // J5
+    [Fact]
     public void CargarDeLaListaActivaLosModsQueLaPartidaNecesitaYCargaSuMundo()
     {
         Partida.Empezar(() =>
@@ -180,7 +180,7 @@ public class GuardadosTests
         Assert.Equal(0, Bucle.Escena);
     }
 
-    [Fact] // J6
+    [Fact]
     public void EliminarBorraSusDosArchivosEscondeLaFilaYSubeLasDeAbajo()
     {
         Partida.Empezar();
@@ -200,7 +200,7 @@ public class GuardadosTests
         Partida.SinErrores();
     }
 
-    [Fact] // J7: cities newest first, each with the difficulty the menu showed for its map (a desert with lagoons)
+    [Fact] // cities newest first, each with the difficulty the menu showed for its map (a desert with lagoons)
     public void LaVictoriaDejaLaCiudadEnElRankingDelMenu()
     {
         Partida.Empezar();
@@ -227,7 +227,7 @@ public class GuardadosTests
         Partida.SinErrores();
     }
 
-    [Fact] // J11
+    [Fact]
     public void ElMenuFijaCadaCuantosAniosSeAutoguarda()
     {
         Partida.Empezar();

@@ -1,4 +1,4 @@
-// J26 policies, J27 achievements/paths/victory, J30 tutorial/info/links, J31 notices/alerts/minimap, J32 cheats.
+// policies, achievements/paths/victory, tutorial/info/links, notices/alerts/minimap, cheats.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -46,7 +46,7 @@ public class HudTests
     static float Tasa(Motor m, string rec) => m.misRecursosAcumulablesTasaX.TryGetValue(m.RecursosAcumulablesX.First(r => r.nombreCodificado == rec), out float v) ? v : 0;
     static bool Bloqueado(Motor m, string modelo) => m.ModelosTodos.First(x => x.archivo == modelo).bloqueado;
 
-    [Fact] // J26
+    [Fact]
     public void UnaPoliticaDelMenuCambiaLaProduccionDeSusConstruccionesYElBienestar()
     {
         Motor m = Juego();
@@ -137,7 +137,7 @@ public class HudTests
         Assert.Equal(activa ? 10f : 0f, m.multiplicadorProduccion.GetValueOrDefault("comida"));
     }
 
-    [Fact] // J27
+    [Fact]
     public void UnaCiudadSubeElCaminoPorEstrellasYGana()
     {
         Motor m = Juego();
@@ -194,7 +194,7 @@ public class HudTests
         Assert.Equal(mes, m.ControlSc.contador);
     }
 
-    [Fact] // J30
+    [Fact]
     public void ElTutorialAvanzaRetrocedeYSeCierraConSusEnlaces()
     {
         Motor m = Juego();
@@ -242,7 +242,7 @@ public class HudTests
         Partida.SinErrores();
     }
 
-    [Fact] // J31, and J30's link to a notice's tile
+    [Fact]
     public void UnCaminoSueltoAvisaPonePinYElEnlaceLlevaLaCamara()
     {
         Motor m = Juego("call MainMenu SetAlertas false");
@@ -297,7 +297,7 @@ public class HudTests
         Assert.Equal(antes, cuadros.Select(s => s.color));
     }
 
-    [Theory] // J32
+    [Theory]
     [InlineData("call MainMenu CambiarNombreCiudad rockgame", true)]
     [InlineData("call MainMenu MudarRecursosInciales 4", true)]
     [InlineData("call MainMenu MudarRecursosInciales 3", false)]

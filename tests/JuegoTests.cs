@@ -5,7 +5,7 @@ using Xunit;
 
 public class JuegoTests
 {
-    [Fact] // J16
+    [Fact]
     public void LaEscenaDelJuegoCargaLasReglasYPoneElHud()
     {
         Partida.Empezar();
@@ -19,7 +19,7 @@ public class JuegoTests
         Partida.SinErrores();
     }
 
-    [Theory] // J17, for each map type: tiles of its biomes only, each with its object, the menu's sea and river, and the month ticking
+    [Theory] // for each map type: tiles of its biomes only, each with its object, the menu's sea and river, and the month ticking
     [InlineData(0, "1-9", 1, 0)]
     [InlineData(1, "1 20-23", 0, 2)]
     [InlineData(2, "1-8", 4, 0)] // the archipelago: the only sea and river its menu leaves
@@ -53,7 +53,7 @@ public class JuegoTests
         Partida.SinErrores();
     }
 
-    [Fact] // J17: natural resources listed after one that forms no groups (a ground) are still placed
+    [Fact] // natural resources listed after one that forms no groups (a ground) are still placed
     public void LosRecursosTrasUnSueloTambienSePonen()
     {
         Partida.Empezar(() => Partida.Reglas(0, r => { var n = r["naturalResources"].AsArray(); JsonNode arbol = n[0]; n.RemoveAt(0); n.Add(arbol); }));
@@ -63,7 +63,7 @@ public class JuegoTests
         Partida.SinErrores();
     }
 
-    [Fact] // J17: the ruins map gets its ruins and its nuclear plant, never set over a ruin (seed 46 once did)
+    [Fact] // the ruins map gets its ruins and its nuclear plant, never set over a ruin (seed 46 once did)
     public void ElMapaDeRuinasTieneSuCentralEnteraYSusRuinas()
     {
         Partida.Empezar();

@@ -8,7 +8,7 @@ public class MenuTests
 {
     static TMP_Dropdown Lista(string nombre) => Bucle.Vivos().First(g => g.name == nombre).GetComponent<TMP_Dropdown>();
 
-    [Fact] // J1
+    [Fact]
     public void ElMenuArrancaConLosMapasRegionesIdiomasYMods()
     {
         Partida.Empezar(() => Directory.CreateDirectory(Path.Combine(Partida.Mods, "MiMod")));
@@ -22,7 +22,7 @@ public class MenuTests
         Partida.SinErrores();
     }
 
-    [Fact] // J2
+    [Fact]
     public void UnJuegoNuevoLlevaLoElegidoAlMapa()
     {
         Partida.Empezar();

@@ -34,7 +34,7 @@ public class ModsTests
     static Mesh Malla(Motor motor, string constru) =>
         motor.Figuras3D[motor.ModelosTodos.Last(m => m.noCodCon == constru).mod3d].GetComponent<MeshFilter>().mesh;
 
-    [Fact] // J13
+    [Fact]
     public void UnModActivadoEnElMenuTraeSusConstruccionesYModelos()
     {
         Partida.Empezar(() => Mod("Parque", new[] { "parque", "estatua2", "casa2" },
@@ -140,7 +140,7 @@ public class ModsTests
         return Path.Combine(Partida.Datos, "workshop");
     }
 
-    [Fact] // J14
+    [Fact]
     public void SubirUnModLoPublicaEnElTaller()
     {
         string dir = null;
@@ -155,7 +155,7 @@ public class ModsTests
         Partida.SinErrores();
     }
 
-    [Fact] // J14: Steam refuses the upload (the player's Steam Cloud is full)
+    [Fact] // Steam refuses the upload (the player's Steam Cloud is full)
     public void UnEnvioQueSteamRechazaMuestraElErrorYNoElExito()
     {
         string dir = null;

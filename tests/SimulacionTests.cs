@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// J19 month tick, J20 city evolution, J21 global variables and tooltips, J22 place and bulldoze, J24 traffic.
+// month tick, city evolution, global variables and tooltips, place and bulldoze, traffic.
 public class SimulacionTests
 {
     /// <summary>A new game of map 0, 40 x 40, without sea or river (menu lines run before PlayGame).</summary>
@@ -43,7 +43,7 @@ public class SimulacionTests
     static System.Collections.Generic.List<Vehiculo> Vehiculos() =>
         Bucle.Vivos().SelectMany(g => g.GetComponents<MonoBehaviour>().OfType<Vehiculo>()).Where(v => v.tipo != null).ToList();
 
-    [Fact] // J19
+    [Fact]
     public void CadaMesSumaLaProduccionYAvanzaLaFecha()
     {
         Motor m = Nuevo();
@@ -106,7 +106,7 @@ public class SimulacionTests
         Partida.SinErrores();
     }
 
-    [Fact] // J20
+    [Fact]
     public void LasZonasCrecenConElPasoDelTiempo()
     {
         Motor m = Nuevo();
@@ -166,7 +166,7 @@ public class SimulacionTests
         Partida.SinErrores();
     }
 
-    [Fact] // J21
+    [Fact]
     public void LaPoblacionYSusOrigenesSeMuestran()
     {
         Motor m = Nuevo();
@@ -214,7 +214,7 @@ public class SimulacionTests
         Partida.SinErrores();
     }
 
-    [Fact] // J22
+    [Fact]
     public void ConstruirCobraCuentaYUneCaminosYDemolerLoDeshace()
     {
         Motor m = Nuevo();
@@ -282,7 +282,7 @@ public class SimulacionTests
         Partida.SinErrores();
     }
 
-    [Fact] // J24
+    [Fact]
     public void AutosYPeatonesAndanPorLosCaminosYSeVan()
     {
         Motor m = Nuevo();
