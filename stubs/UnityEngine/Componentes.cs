@@ -42,7 +42,7 @@ namespace UnityEngine
         /// <summary>Reads the size of a PNG image, as Unity's decoder would.</summary>
         public bool LoadImage(byte[] datos)
         {
-            if (datos == null || datos.Length < 24 || datos[0] != 0x89 || datos[1] != (byte)'P') return false;
+            if (datos == null || datos.Length < 24 || datos[0] != 0x89 || datos[1] != 'P') return false;
             width = datos[16] << 24 | datos[17] << 16 | datos[18] << 8 | datos[19];
             height = datos[20] << 24 | datos[21] << 16 | datos[22] << 8 | datos[23];
             return true;

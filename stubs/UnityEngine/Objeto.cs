@@ -135,7 +135,6 @@ namespace UnityEngine
 
     public class Coroutine
     {
-        internal IEnumerator pasos;
         internal Stack<IEnumerator> pila = new Stack<IEnumerator>();
         internal MonoBehaviour duenio;
         internal float hasta;
