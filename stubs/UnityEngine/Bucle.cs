@@ -75,7 +75,7 @@ namespace UnityEngine
         public static void Rellenar(GameObject g)
         {
             foreach (Component c in g.componentes.ToList())
-                if (!EsDelMotor(c.GetType()))
+                if (!EsDeUnity(c.GetType()))
                     foreach (FieldInfo f in Clonador.Serializados(c.GetType()))
                         f.SetValue(c, Relleno(f.GetValue(c), f.FieldType, f.Name, g));
             foreach (Transform h in g.transform.hijos.ToList()) Rellenar(h.gameObject);
@@ -84,7 +84,7 @@ namespace UnityEngine
         static object Relleno(object valor, Type tipo, string nombre, GameObject duenio)
         {
             if (tipo == typeof(string)) return valor ?? "";
-            if (tipo == typeof(GameObject) || typeof(Component).IsAssignableFrom(tipo) && EsDelMotor(tipo))
+            if (tipo == typeof(GameObject) || typeof(Component).IsAssignableFrom(tipo) && EsDeUnity(tipo))
                 return valor ?? Marcador(nombre, tipo, duenio);
             if (typeof(Object).IsAssignableFrom(tipo) || tipo.IsValueType) return valor;
             if (tipo.IsArray && tipo.GetArrayRank() == 1)
@@ -114,7 +114,7 @@ namespace UnityEngine
             return typeof(Transform).IsAssignableFrom(tipo) ? g.transform : g.AddComponent(tipo);
         }
 
-        internal static bool EsDelMotor(Type t) => t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
+        internal static bool EsDeUnity(Type t) => t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
 
         internal static Type Concreto(Type t)
         {

@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         internal static bool clonando;
         static readonly Dictionary<Type, FieldInfo[]> serializados = new Dictionary<Type, FieldInfo[]>();
-        static readonly Dictionary<Type, FieldInfo[]> delMotor = new Dictionary<Type, FieldInfo[]>();
+        static readonly Dictionary<Type, FieldInfo[]> camposDeUnity = new Dictionary<Type, FieldInfo[]>();
 
         /// <summary>The fields Unity serializes: public or [SerializeField], not static, const or readonly.</summary>
         internal static FieldInfo[] Serializados(Type t)
@@ -35,15 +35,15 @@ namespace UnityEngine
             return t.IsSerializable && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && t.Namespace != "System";
         }
 
-        static FieldInfo[] DelMotor(Type t)
+        static FieldInfo[] CamposDeUnity(Type t)
         {
-            if (delMotor.TryGetValue(t, out FieldInfo[] r)) return r;
+            if (camposDeUnity.TryGetValue(t, out FieldInfo[] r)) return r;
             var l = new List<FieldInfo>();
             for (Type b = t; b != typeof(Component); b = b.BaseType)
                 if (b != typeof(MonoBehaviour))
                 foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && !f.IsInitOnly) l.Add(f);
-            return delMotor[t] = l.ToArray();
+            return camposDeUnity[t] = l.ToArray();
         }
 
         internal static T Clonar<T>(T original, Vector3? pos, Quaternion? rot, Transform padre) where T : Object
@@ -92,8 +92,8 @@ namespace UnityEngine
 
         static void CopiarCampos(Component de, Component a, Dictionary<Object, Object> mapa)
         {
-            if (Bucle.EsDelMotor(de.GetType()))
-                foreach (FieldInfo f in DelMotor(de.GetType())) f.SetValue(a, Remapear(f.GetValue(de), mapa));
+            if (Bucle.EsDeUnity(de.GetType()))
+                foreach (FieldInfo f in CamposDeUnity(de.GetType())) f.SetValue(a, Remapear(f.GetValue(de), mapa));
             else
             {
                 foreach (FieldInfo f in Serializados(de.GetType())) f.SetValue(a, Copiar(f.GetValue(de), mapa, 0));
