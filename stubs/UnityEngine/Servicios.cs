@@ -86,7 +86,7 @@ namespace UnityEngine
                 foreach (JsonProperty p in JsonDocument.Parse(File.ReadAllText(a)).RootElement.EnumerateObject())
                 {
                     JsonElement v = p.Value[1];
-                    valores[p.Name] = p.Value[0].GetString() switch { "i" => v.GetInt32(), "f" => v.GetSingle(), _ => (object)v.GetString() };
+                    valores[p.Name] = p.Value[0].GetString() switch { "i" => v.GetInt32(), "f" => v.GetSingle(), _ => v.GetString() };
                 }
             return valores;
         }
