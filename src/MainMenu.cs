@@ -1242,7 +1242,7 @@ public class MainMenu : MonoBehaviour
 
     public void ShowExplorer()
     {
-        System.Diagnostics.Process.Start("explorer.exe", Application.streamingAssetsPath.ToString().Replace("/" , "\\"));
+        System.Diagnostics.Process.Start("explorer.exe", Application.streamingAssetsPath.Replace("/" , "\\"));
     }
 
     public void SubirMod()
